@@ -1,0 +1,16 @@
+namespace Bing
+{
+    using System;
+    using System.ComponentModel.DataAnnotations;
+
+    /// <summary>
+    /// Object that represents the Value
+    /// </summary>
+    public class Value6
+    {
+        /// <summary>
+        /// Gets or sets the id
+        /// </summary>
+        public string id { get; set; }
+    }
+}

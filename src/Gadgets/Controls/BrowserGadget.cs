@@ -1,0 +1,6 @@
+namespace Telbeno.Lmo.Gadgets
+{
+    public partial class BrowserGadget
+    {
+    }
+}
