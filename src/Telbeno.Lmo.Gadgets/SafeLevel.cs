@@ -1,0 +1,11 @@
+namespace Telbeno.Lmo.Gadgets
+{
+    /// <summary>
+    /// Safe search level of a Google search
+    /// </summary>
+    public enum SafeLevel
+    {
+        off,
+        active
+    }
+}

@@ -1,0 +1,64 @@
+// Stand-in server: the data file it answers from (Data/StandInData.xml).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
+
+namespace Telbeno.Lmo.Stubs
+{
+    public sealed class StandInData
+    {
+        public StandInData(string path)
+        {
+            Root = XDocument.Load(path).Root;
+        }
+
+        public XElement Root { get; private set; }
+
+        public string Key(string name)
+        {
+            return (string)Root.Element("Keys").Attribute(name);
+        }
+
+        public IEnumerable<XElement> Documents
+        {
+            get { return Root.Element("Documents").Elements("Document"); }
+        }
+
+        /// <summary>
+        /// The words of a query, in lower case
+        /// </summary>
+        public static string[] Words(string text)
+        {
+            return Regex.Matches(text ?? string.Empty, @"[\p{L}\p{N}]+").Cast<Match>().Select(m => m.Value.ToLowerInvariant()).Distinct().ToArray();
+        }
+
+        /// <summary>
+        /// The documents whose title or text holds every word of the query, in the file's order
+        /// </summary>
+        public List<XElement> Search(string query)
+        {
+            string[] words = Words(query);
+            if (words.Length == 0)
+            {
+                return new List<XElement>();
+            }
+            return Documents.Where(d =>
+            {
+                var own = new HashSet<string>(Words((string)d.Attribute("Title") + " " + (string)d.Attribute("Text")));
+                return words.All(own.Contains);
+            }).ToList();
+        }
+
+        /// <summary>
+        /// The sentence of the document's text that holds the first word of the query
+        /// </summary>
+        public static string Snippet(XElement document, string query)
+        {
+            string text = (string)document.Attribute("Text");
+            string first = Words(query).FirstOrDefault() ?? string.Empty;
+            return Regex.Split(text, @"(?<=\.)\s+").FirstOrDefault(s => Words(s).Contains(first)) ?? text;
+        }
+    }
+}

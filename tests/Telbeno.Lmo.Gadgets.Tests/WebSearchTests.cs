@@ -1,0 +1,82 @@
+using System;
+using System.Linq;
+using System.Threading;
+using Bing;
+using Telbeno.Lmo.Common;
+using Xunit;
+
+namespace Telbeno.Lmo.Gadgets.Tests
+{
+    [Collection("StandIn")]
+    public class WebSearchTests
+    {
+        private static string Setting(string key)
+        {
+            return TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue(key);
+        }
+
+        private static BingApiResponse Bing(string term, int count, int offset)
+        {
+            return new BingSearchAPI().Search(new Uri(Setting("BingURL")), CommonFunctions.Decrypt(Setting("BingAccountKey")), term, Setting("BingCountry"), count, offset);
+        }
+
+        private static SearchEventArgs Google(string term, int start, int num)
+        {
+            var search = new GoogleSearch { Key = Setting("GoogleAPIKey2"), CX = Setting("GoogleCX2"), Country = Setting("GoogleCountry") };
+            SearchEventArgs result = null;
+            var done = new ManualResetEventSlim();
+            search.SearchCompleted += (sender, e) => { result = e; done.Set(); };
+            search.Search(term, start, num);
+            done.Wait(TimeSpan.FromSeconds(20));
+            return result;
+        }
+
+        [Fact]
+        public void BingFindsThePagesThatHoldEveryWordAndPagesThem()
+        {
+            BingApiResponse all = Bing("negligence", 10, 0);
+            Assert.Equal(3, all.webPages.totalEstimatedMatches);
+            Assert.Equal(new[] { "Negligence and the duty of care", "Contract formation: offer and acceptance", "Limitation periods" }, all.webPages.value.Select(v => v.name));
+            Assert.Contains("negligence", all.webPages.value[0].snippet);
+            Assert.Equal("research.example/documents/doc-1", all.webPages.value[0].displayUrl);
+
+            BingApiResponse second = Bing("breach contract", 1, 1);
+            Assert.Equal(2, second.webPages.totalEstimatedMatches);
+            Assert.Equal("http://research.example/documents/doc-4", second.webPages.value.Single().url);
+        }
+
+        [Fact]
+        public void BingAnswersNoPagesForATermNoDocumentHolds()
+        {
+            BingApiResponse none = Bing("trademark", 10, 0);
+            Assert.NotNull(none);
+            Assert.Null(none.webPages);
+        }
+
+        [Fact]
+        public void BingWithAWrongKeyGivesNoResponse()
+        {
+            Assert.Null(new BingSearchAPI().Search(new Uri(Setting("BingURL")), "not-the-key", "negligence", "en-US", 10, 0));
+        }
+
+        [Fact]
+        public void GoogleDecryptsTheKeysAndReportsTheFoundItems()
+        {
+            SearchEventArgs found = Google("contract", 1, 10);
+            Assert.Equal(3, found.Response.Queries.Request[0].TotalResults);
+            Assert.Equal("contract", found.Response.Queries.Request[0].SearchTerms);
+            Assert.Equal(new[] { "http://research.example/documents/doc-2", "http://research.example/documents/doc-3", "http://research.example/documents/doc-4" }, found.Response.Items.Select(i => i.Link));
+
+            SearchEventArgs next = Google("contract", 3, 10);
+            Assert.Equal("Limitation periods", next.Response.Items.Single().Title);
+        }
+
+        [Fact]
+        public void GoogleReportsZeroResultsAndNoItemsForATermNoDocumentHolds()
+        {
+            SearchEventArgs none = Google("trademark", 1, 10);
+            Assert.Equal(0, none.Response.Queries.Request[0].TotalResults);
+            Assert.Null(none.Response.Items);
+        }
+    }
+}
