@@ -1,0 +1,23 @@
+namespace Telbeno.Lmo.Common
+{
+    /// <summary>
+    /// The kind of Office window a document or mail is shown in
+    /// </summary>
+    public enum OfficeAppType
+    {
+        None,
+        NotSet,
+        Invalid,
+        Unknown,
+        UnKnown,
+        Word,
+        Excel,
+        PowerPoint,
+        Outlook,
+        OutlookInspector,
+        OutlookReadingPane,
+        OfficeApplication,
+        LMO,
+        Monarch
+    }
+}

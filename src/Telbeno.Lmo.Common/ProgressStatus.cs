@@ -1,0 +1,13 @@
+namespace Telbeno.Lmo.Common
+{
+    /// <summary>
+    /// The state a page shows in its tab while it loads
+    /// </summary>
+    public enum ProgressStatus
+    {
+        Input,
+        Start,
+        InProgress,
+        Success
+    }
+}
