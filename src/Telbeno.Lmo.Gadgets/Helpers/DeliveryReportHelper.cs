@@ -34,7 +34,7 @@ namespace Telbeno.Lmo.Gadgets.Helper
 
                 if (operation == DocumentOperation.LsaPrint)
                 {
-                    Gadgets.ViewModels.LsaSearchGadgetViewModel viewModel = _viewModel as Gadgets.ViewModels.LsaSearchGadgetViewModel;
+                    ViewModels.LsaSearchGadgetViewModel viewModel = _viewModel as ViewModels.LsaSearchGadgetViewModel;
                     htmlDoc.Append(GetLSAReportBody(viewModel));
                 }
 
@@ -153,14 +153,14 @@ namespace Telbeno.Lmo.Gadgets.Helper
             }
         }
 
-        private static string GetLSAReportBody(Gadgets.ViewModels.LsaSearchGadgetViewModel _viewModel)
+        private static string GetLSAReportBody(ViewModels.LsaSearchGadgetViewModel _viewModel)
         {
             try
             {
                 string folderPath = TelbenoConfiguration.TelbenoConfigurationInstance.TelbenoFolderPath;
                 System.Text.StringBuilder htmlDoc = new System.Text.StringBuilder();
                 System.Text.StringBuilder citationHTML = new System.Text.StringBuilder();
-                Gadgets.ViewModels.LsaSearchGadgetViewModel viewmodel = new Gadgets.ViewModels.LsaSearchGadgetViewModel();
+                ViewModels.LsaSearchGadgetViewModel viewmodel = new ViewModels.LsaSearchGadgetViewModel();
 
                 htmlDoc.Append("<table width=\"90%\">"); //Main table tag starts
                 htmlDoc.Append("<tr style=\"padding-top:15px;padding-bottom:{0}\">"); //SearchResult Row tag starts

@@ -1,0 +1,10 @@
+namespace Telbeno.Lmo.Common
+{
+    /// <summary>
+    /// Opens the work folders page
+    /// </summary>
+    public class WorkFolderEventArgs : GadgetEventArgs
+    {
+        public string Operation { get; set; }
+    }
+}
