@@ -1,0 +1,16 @@
+using System;
+
+namespace Telbeno.Lmo.Common
+{
+    /// <summary>
+    /// The document or mail the pane belongs to
+    /// </summary>
+    public class DocumentProperties
+    {
+        public Guid DocumentId { get; set; }
+
+        public OfficeAppType AppType { get; set; }
+
+        public string OfficeVersion { get; set; }
+    }
+}
