@@ -54,6 +54,7 @@ namespace Telbeno.Lmo.Stubs
             Data = new StandInData(Path.Combine(folder, "StandInData.xml"));
             Certificate = new X509Certificate2(Path.Combine(folder, "loopback.pfx"), "loopback", X509KeyStorageFlags.Exportable);
             new SearchApis(Data).Register(m_routes);
+            new BackEnd(Data).Register(m_routes);
         }
 
         public StandInData Data { get; private set; }
