@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 
 namespace Telbeno.Lmo.Common
 {
@@ -29,7 +30,7 @@ namespace Telbeno.Lmo.Common
 
         public CitationViewType CurrentCitationView { get; set; }
 
-        public CitationViewType NavigationView { get; set; }
+        public Collection<CitationAnalysis> NavigationView { get; set; }
 
         public bool isAlphabetical { get; set; }
 

@@ -1,0 +1,30 @@
+using System;
+using System.IO;
+using System.Xml.Linq;
+
+namespace Telbeno.Lmo.Common
+{
+    /// <summary>
+    /// The configuration of the search menu, from Telbeno.Lmo.SearchOptions.xml beside the add-in
+    /// </summary>
+    public class TelbenoVcmConfiguration
+    {
+        public const string FileName = "Telbeno.Lmo.SearchOptions.xml";
+
+        private static readonly TelbenoVcmConfiguration s_current = new TelbenoVcmConfiguration();
+
+        public static TelbenoVcmConfiguration Current
+        {
+            get { return s_current; }
+        }
+
+        /// <summary>
+        /// The search options: &lt;search-options&gt; with a &lt;search-option&gt; (Page, Header, tooltip, icon) for each source
+        /// </summary>
+        public XDocument LoadConfigFile()
+        {
+            string folder = Path.GetDirectoryName(new Uri(typeof(TelbenoVcmConfiguration).Assembly.CodeBase).LocalPath);
+            return XDocument.Load(Path.Combine(folder, FileName));
+        }
+    }
+}
