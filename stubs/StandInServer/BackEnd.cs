@@ -3,8 +3,11 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
+using System.Text.RegularExpressions;
 using System.Web;
+using System.Xml.Linq;
 
 namespace Telbeno.Lmo.Stubs
 {
@@ -26,14 +29,95 @@ namespace Telbeno.Lmo.Stubs
         {
             routes[ServicePath + "signin"] = SignIn;
             routes[ServicePath + "session"] = Session;
+            routes[ServicePath + "contextdata"] = SignedIn(ContextData);
+            routes[ServicePath + "citations"] = SignedIn(Citations);
         }
 
         internal static string Form(HttpListenerRequest request, string name)
         {
+            return Form(request)[name];
+        }
+
+        internal static System.Collections.Specialized.NameValueCollection Form(HttpListenerRequest request)
+        {
             using (var reader = new StreamReader(request.InputStream, request.ContentEncoding))
             {
-                return HttpUtility.ParseQueryString(reader.ReadToEnd())[name];
+                return HttpUtility.ParseQueryString(reader.ReadToEnd());
             }
+        }
+
+        /// <summary>
+        /// The research site's address as the client sees it
+        /// </summary>
+        internal static string Site(HttpListenerRequest request)
+        {
+            return request.Url.GetLeftPart(UriPartial.Authority) + "/lca";
+        }
+
+        private static Answer Xml(XElement root)
+        {
+            return new Answer { ContentType = "application/xml; charset=utf-8", Body = root.ToString() };
+        }
+
+        /// <summary>
+        /// Answers only the requests of a signed-in user
+        /// </summary>
+        private Func<HttpListenerRequest, Answer> SignedIn(Func<HttpListenerRequest, Answer> route)
+        {
+            return request => User(request) == null ? Answer.Error(401, "Sign in first.") : route(request);
+        }
+
+        /// <summary>
+        /// The values of the page's placeholders for the search
+        /// </summary>
+        private Answer ContextData(HttpListenerRequest request)
+        {
+            var form = Form(request);
+            string pageId = form["pageId"];
+            if (string.IsNullOrEmpty(pageId))
+            {
+                return Answer.Error(400, "No page.");
+            }
+            var root = new XElement("ContextData", new XAttribute("Page", pageId));
+            XElement page = m_data.Root.Element("Pages").Elements("Page").FirstOrDefault(p => (string)p.Attribute("Id") == pageId);
+            if (page != null)
+            {
+                Func<XElement, string> url = e => ((string)e.Attribute("Url"))
+                    .Replace("{site}", Site(request))
+                    .Replace("{q}", Uri.EscapeDataString(form["searchText"] ?? string.Empty))
+                    .Replace("{jurisdiction}", Uri.EscapeDataString(form["jurisdictionId"] ?? string.Empty));
+                root.Add(new XElement("Data", new XAttribute("Page", pageId),
+                    page.Elements().Select(e => new XElement(e.Name, new XAttribute("Id", (string)e.Attribute("Id")), url(e)))));
+            }
+            return Xml(root);
+        }
+
+        /// <summary>
+        /// The citations found in the document's text, in the order they stand, with their signals and addresses
+        /// </summary>
+        private Answer Citations(HttpListenerRequest request)
+        {
+            var form = Form(request);
+            string text = form["document"] ?? string.Empty;
+            string site = Site(request);
+            var found = m_data.Root.Element("Citations").Elements("Citation")
+                .SelectMany(c => Regex.Matches(text, Regex.Escape((string)c.Attribute("Text"))).Cast<Match>().Select(m => new { c, m }))
+                .OrderBy(x => x.m.Index)
+                .Select((x, i) => new XElement("Citation",
+                    new XAttribute("Start", i + 1),
+                    new XAttribute("Display", (string)x.c.Attribute("CaseName") + ", " + (string)x.c.Attribute("Text")),
+                    new XAttribute("CaseNameForDelivery", (string)x.c.Attribute("CaseName")),
+                    new XAttribute("DocumentId", (string)x.c.Attribute("DocumentId")),
+                    new XAttribute("ContentComponentId", "cc-" + (string)x.c.Attribute("DocumentId")),
+                    new XAttribute("ShepardId", "shep-" + (string)x.c.Attribute("DocumentId")),
+                    new XAttribute("Signal", (string)x.c.Attribute("Signal")),
+                    new XAttribute("HrefMulti", (string)x.c.Attribute("Kind")),
+                    new XAttribute("CiteUrl", site + "/document?id=" + (string)x.c.Attribute("DocumentId")),
+                    new XAttribute("ShepardReportUrl", site + "/shepards?id=" + (string)x.c.Attribute("DocumentId")),
+                    new XAttribute("Offset", x.m.Index),
+                    new XAttribute("Length", x.m.Length),
+                    new XAttribute("Story", 1)));
+            return Xml(new XElement("Citations", new XAttribute("Operation", form["operation"] ?? string.Empty), found));
         }
 
         /// <summary>
