@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Resources;
 using System.Security.Cryptography;
 using System.Text;
+using System.Web;
+using System.Xml.Linq;
 using Telbeno.Lmo.Logger;
 
 namespace Telbeno.Lmo.Common
@@ -57,6 +60,73 @@ namespace Telbeno.Lmo.Common
             string[] tokens = GetTokens(rememberCookie);
             tokens[0] = tokens[0].Replace(GeneralRequestId, LpaRequestId);
             return tokens;
+        }
+
+        private static readonly XNamespace s_atom = "http://www.w3.org/2005/Atom";
+
+        /// <summary>
+        /// The citations in context: for each citation its number, signal, link and the passage of the cited document
+        /// that the context feed gives for it (an Atom entry whose id is the citation's document id)
+        /// </summary>
+        /// <param name="contextFeed">the Atom feed of the citation context service</param>
+        /// <param name="citations">the citations, in the order to show</param>
+        /// <param name="selectedId">the number of the citation to mark as selected</param>
+        /// <param name="signalId">the signal chosen (-2 or 0 for all)</param>
+        /// <param name="analysisIndex">the index of the analysis chosen in the navigator</param>
+        /// <param name="storyType">the story the citations stand in (0 for all)</param>
+        /// <param name="forDelivery">whether the list is e-mailed or printed: then nothing is marked and the Shepard's report is linked</param>
+        public static string GetCitationContextData(string contextFeed, List<CitationDetails> citations, int selectedId, int signalId, int analysisIndex, int storyType, bool forDelivery = false)
+        {
+            var passages = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            try
+            {
+                foreach (XElement entry in XDocument.Parse(contextFeed).Root.Elements(s_atom + "entry"))
+                {
+                    passages[(string)entry.Element(s_atom + "id")] = (string)entry.Element(s_atom + "summary");
+                }
+            }
+            catch (Exception ex)
+            {
+                AddInTrace.WriteException(ex);
+            }
+            var html = new StringBuilder();
+            html.AppendFormat("<div class='heading'>{0} ({1})</div>", HttpUtility.HtmlEncode(signalId > 0 ? SignalList.GetTitle(signalId) : "All Citations"), citations.Count);
+            foreach (CitationDetails citation in citations)
+            {
+                string passage;
+                passages.TryGetValue(citation.DocumentId ?? string.Empty, out passage);
+                string image = SignalList.GetImageLocation(citation.SignalId);
+                html.AppendFormat("<div class='citation{0}' id='cite{1}'><span class='number'>{1}.</span> {2}<a href=\"{3}\">{4}</a>{5}<div class='context'>{6}</div></div>",
+                    !forDelivery && citation.IdentityNumber == selectedId ? " selected" : string.Empty,
+                    citation.IdentityNumber,
+                    string.IsNullOrEmpty(image) ? string.Empty : "<img src=\"" + TelbenoConfiguration.TelbenoConfigurationInstance.TelbenoFolderPath + image + "\"/> ",
+                    HttpUtility.HtmlAttributeEncode(citation.CitationUrl == null ? string.Empty : citation.CitationUrl.AbsoluteUri),
+                    HttpUtility.HtmlEncode(citation.DisplayName),
+                    forDelivery && citation.ShepardUrl != null ? " <a href=\"" + HttpUtility.HtmlAttributeEncode(citation.ShepardUrl.AbsoluteUri) + "\">Shepard's®</a>" : string.Empty,
+                    HttpUtility.HtmlEncode(passage ?? string.Empty));
+            }
+            return html.ToString();
+        }
+
+        /// <summary>
+        /// The data of a document from its context feed: document id|citation|case name|court, or empty when the feed lacks it
+        /// </summary>
+        public static string GetDocumentData(string contextFeed, string documentId)
+        {
+            try
+            {
+                XNamespace data = "urn:telbeno:atom";
+                XElement document = XDocument.Parse(contextFeed).Root.Elements(s_atom + "entry")
+                    .Where(e => ((string)e.Element(s_atom + "id") ?? string.Empty).EndsWith(documentId, StringComparison.OrdinalIgnoreCase))
+                    .Select(e => e.Element(data + "document"))
+                    .FirstOrDefault(d => d != null);
+                return document == null ? string.Empty : string.Join("|", documentId, (string)document.Attribute("citation"), (string)document.Attribute("casename"), (string)document.Attribute("court"));
+            }
+            catch (Exception ex)
+            {
+                AddInTrace.WriteException(ex);
+                return string.Empty;
+            }
         }
 
         /// <summary>

@@ -30,7 +30,7 @@ namespace Telbeno.Lmo.Common
 
         public CitationViewType CurrentCitationView { get; set; }
 
-        public Collection<CitationAnalysis> NavigationView { get; set; }
+        public Collection<CitationAnalysis> NavigationView { get; set; } = new Collection<CitationAnalysis>();
 
         public bool isAlphabetical { get; set; }
 

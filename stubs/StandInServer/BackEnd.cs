@@ -31,6 +31,8 @@ namespace Telbeno.Lmo.Stubs
             routes[ServicePath + "session"] = Session;
             routes[ServicePath + "contextdata"] = SignedIn(ContextData);
             routes[ServicePath + "citations"] = SignedIn(Citations);
+            routes[ServicePath + "citationcontext"] = SignedIn(CitationContext);
+            routes[ServicePath + "citationobject"] = SignedIn(CitationObject);
         }
 
         internal static string Form(HttpListenerRequest request, string name)
@@ -65,6 +67,64 @@ namespace Telbeno.Lmo.Stubs
         private Func<HttpListenerRequest, Answer> SignedIn(Func<HttpListenerRequest, Answer> route)
         {
             return request => User(request) == null ? Answer.Error(401, "Sign in first.") : route(request);
+        }
+
+        private static readonly XNamespace s_atom = "http://www.w3.org/2005/Atom";
+        private static readonly XNamespace s_data = "urn:telbeno:atom";
+
+        /// <summary>
+        /// The address of the cited document on the research site: its full path names the kind and the document's urn
+        /// </summary>
+        private static string DocumentUrl(string site, XElement citation)
+        {
+            return site + "/document?docfullpath=" + Uri.EscapeDataString("/shared/document/" + (string)citation.Attribute("Kind") + "/urn:contentItem:" + (string)citation.Attribute("DocumentId"));
+        }
+
+        /// <summary>
+        /// An Atom entry for each document asked for ("id;id|chapter;..." or "GetChapterComment,id"):
+        /// the passage of the document about the query's words, and the document's citation data
+        /// </summary>
+        private Answer CitationContext(HttpListenerRequest request)
+        {
+            string ids = request.QueryString["ids"] ?? string.Empty;
+            if (ids.StartsWith("GetChapterComment,", StringComparison.OrdinalIgnoreCase))
+            {
+                ids = ids.Substring("GetChapterComment,".Length);
+            }
+            var feed = new XElement(s_atom + "feed", new XAttribute(XNamespace.Xmlns + "atom", s_atom), new XAttribute(XNamespace.Xmlns + "lnatom", s_data));
+            foreach (string id in ids.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(i => i.Split('|')[0].Trim()))
+            {
+                string documentId = id.Substring(id.LastIndexOf(':') + 1);
+                XElement document = m_data.Documents.FirstOrDefault(d => (string)d.Attribute("Id") == documentId);
+                if (document == null)
+                {
+                    continue;
+                }
+                XElement citation = m_data.Root.Element("Citations").Elements("Citation").FirstOrDefault(c => (string)c.Attribute("DocumentId") == documentId);
+                feed.Add(new XElement(s_atom + "entry",
+                    new XElement(s_atom + "id", id),
+                    new XElement(s_atom + "title", (string)document.Attribute("Title")),
+                    new XElement(s_atom + "summary", StandInData.Snippet(document, citation == null ? string.Empty : (string)citation.Attribute("CaseName"))),
+                    citation == null ? null : new XElement(s_data + "document",
+                        new XAttribute("citation", (string)citation.Attribute("Text")),
+                        new XAttribute("casename", (string)citation.Attribute("CaseName")),
+                        new XAttribute("court", (string)citation.Attribute("Court")))));
+            }
+            feed.Add(new XElement(s_data + "filters"));
+            return new Answer { ContentType = "application/atom+xml; charset=utf-8", Body = feed.ToString() };
+        }
+
+        /// <summary>
+        /// The address of the document that a citation names
+        /// </summary>
+        private Answer CitationObject(HttpListenerRequest request)
+        {
+            var form = Form(request);
+            XElement citation = m_data.Root.Element("Citations").Elements("Citation").FirstOrDefault(c =>
+                (string)c.Attribute("DocumentId") == form["documentId"] || (string)c.Attribute("Text") == form["citation"]);
+            return citation == null
+                ? Answer.Error(404, "No such citation.")
+                : new Answer { ContentType = "text/plain", Body = DocumentUrl(Site(request), citation) };
         }
 
         /// <summary>
@@ -112,7 +172,7 @@ namespace Telbeno.Lmo.Stubs
                     new XAttribute("ShepardId", "shep-" + (string)x.c.Attribute("DocumentId")),
                     new XAttribute("Signal", (string)x.c.Attribute("Signal")),
                     new XAttribute("HrefMulti", (string)x.c.Attribute("Kind")),
-                    new XAttribute("CiteUrl", site + "/document?id=" + (string)x.c.Attribute("DocumentId")),
+                    new XAttribute("CiteUrl", DocumentUrl(site, x.c)),
                     new XAttribute("ShepardReportUrl", site + "/shepards?id=" + (string)x.c.Attribute("DocumentId")),
                     new XAttribute("Offset", x.m.Index),
                     new XAttribute("Length", x.m.Length),
