@@ -20,6 +20,12 @@ namespace Telbeno.Lmo.Stubs
         // session id -> user
         private readonly ConcurrentDictionary<string, string> m_sessions = new ConcurrentDictionary<string, string>();
 
+        // user -> saved preferences
+        private readonly ConcurrentDictionary<string, string> m_preferences = new ConcurrentDictionary<string, string>();
+
+        // delivery job id -> the ids of the documents asked to be delivered
+        private readonly ConcurrentDictionary<string, List<string>> m_jobs = new ConcurrentDictionary<string, List<string>>();
+
         public BackEnd(StandInData data)
         {
             m_data = data;
@@ -33,6 +39,10 @@ namespace Telbeno.Lmo.Stubs
             routes[ServicePath + "citations"] = SignedIn(Citations);
             routes[ServicePath + "citationcontext"] = SignedIn(CitationContext);
             routes[ServicePath + "citationobject"] = SignedIn(CitationObject);
+            routes[ServicePath + "preferences"] = SignedIn(SavePreferences);
+            routes["/lca/courier"] = SignedIn(Courier);
+            routes["/lca/courier/shepards"] = SignedIn(Courier);
+            routes["/lca/courier/workfolder"] = SignedIn(Courier);
         }
 
         internal static string Form(HttpListenerRequest request, string name)
@@ -112,6 +122,62 @@ namespace Telbeno.Lmo.Stubs
             }
             feed.Add(new XElement(s_data + "filters"));
             return new Answer { ContentType = "application/atom+xml; charset=utf-8", Body = feed.ToString() };
+        }
+
+        /// <summary>
+        /// The saved preferences of the user
+        /// </summary>
+        public string Preferences(string user)
+        {
+            string preferences;
+            return m_preferences.TryGetValue(user, out preferences) ? preferences : null;
+        }
+
+        private Answer SavePreferences(HttpListenerRequest request)
+        {
+            string preferences = Form(request, "preferences");
+            XDocument.Parse(preferences);
+            m_preferences[User(request)] = preferences;
+            return new Answer { ContentType = "text/plain", Body = "saved" };
+        }
+
+        /// <summary>
+        /// The courier: a POST naming documents to deliver (in any of its fields) makes a job and answers its id;
+        /// a GET with the job id answers the delivered documents
+        /// </summary>
+        private Answer Courier(HttpListenerRequest request)
+        {
+            if (request.HttpMethod == "POST")
+            {
+                string posted;
+                using (var reader = new StreamReader(request.InputStream, request.ContentEncoding))
+                {
+                    posted = HttpUtility.UrlDecode(reader.ReadToEnd());
+                }
+                var ids = m_data.Documents.Select(d => (string)d.Attribute("Id")).Where(id => Regex.IsMatch(posted, @"\b" + Regex.Escape(id) + @"\b")).ToList();
+                if (ids.Count == 0)
+                {
+                    return Answer.Error(400, "Nothing to deliver.");
+                }
+                string job = "job-" + Guid.NewGuid().ToString("N").Substring(0, 12);
+                m_jobs[job] = ids;
+                return new Answer { ContentType = "text/plain", Body = job };
+            }
+            List<string> asked;
+            if (!m_jobs.TryGetValue(request.QueryString["jobid"] ?? string.Empty, out asked))
+            {
+                return Answer.Error(404, "No such job.");
+            }
+            var html = new System.Text.StringBuilder("<html><body>");
+            foreach (string id in asked)
+            {
+                XElement document = m_data.Documents.FirstOrDefault(d => (string)d.Attribute("Id") == id);
+                if (document != null)
+                {
+                    html.AppendFormat("<h1>{0}</h1><p>{1}</p>", HttpUtility.HtmlEncode((string)document.Attribute("Title")), HttpUtility.HtmlEncode((string)document.Attribute("Text")));
+                }
+            }
+            return new Answer { ContentType = "text/html; charset=utf-8", Body = html.Append("</body></html>").ToString(), FileName = request.QueryString["jobid"] + ".htm" };
         }
 
         /// <summary>

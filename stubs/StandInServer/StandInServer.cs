@@ -23,6 +23,7 @@ namespace Telbeno.Lmo.Stubs
         public int Status = 200;
         public string ContentType = "application/json; charset=utf-8";
         public string Body = string.Empty;
+        public string FileName;
 
         public static Answer Json(object value, int status = 200)
         {
@@ -54,10 +55,13 @@ namespace Telbeno.Lmo.Stubs
             Data = new StandInData(Path.Combine(folder, "StandInData.xml"));
             Certificate = new X509Certificate2(Path.Combine(folder, "loopback.pfx"), "loopback", X509KeyStorageFlags.Exportable);
             new SearchApis(Data).Register(m_routes);
-            new BackEnd(Data).Register(m_routes);
+            BackEnd = new BackEnd(Data);
+            BackEnd.Register(m_routes);
         }
 
         public StandInData Data { get; private set; }
+
+        public BackEnd BackEnd { get; private set; }
 
         /// <summary>
         /// The certificate of the HTTPS port: clients on this machine accept it for 127.0.0.1
@@ -129,6 +133,10 @@ namespace Telbeno.Lmo.Stubs
                 byte[] body = Encoding.UTF8.GetBytes(answer.Body);
                 context.Response.StatusCode = answer.Status;
                 context.Response.ContentType = answer.ContentType;
+                if (answer.FileName != null)
+                {
+                    context.Response.AddHeader("Content-Disposition", "attachment; filename=" + answer.FileName);
+                }
                 context.Response.ContentLength64 = body.Length;
                 context.Response.OutputStream.Write(body, 0, body.Length);
                 context.Response.Close();
