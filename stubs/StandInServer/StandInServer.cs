@@ -57,6 +57,7 @@ namespace Telbeno.Lmo.Stubs
             new SearchApis(Data).Register(m_routes);
             BackEnd = new BackEnd(Data);
             BackEnd.Register(m_routes);
+            new LocalSearch(Data).Register(m_routes);
         }
 
         public StandInData Data { get; private set; }

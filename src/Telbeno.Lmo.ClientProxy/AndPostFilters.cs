@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Telbeno.Lmo.ClientProxy
+{
+    /// <summary>
+    /// A filter the user applied to the firm's documents found: all the details must match
+    /// </summary>
+    public class AndPostFilters
+    {
+        public string FilterTitle { get; set; }
+
+        public string FilterTitleValue { get; set; }
+
+        public List<FilterDetail> FilterDetailList { get; set; }
+
+        /// <summary>
+        /// The details as shown
+        /// </summary>
+        public string FilterDetails
+        {
+            get { return string.Join(", ", (FilterDetailList ?? new List<FilterDetail>()).Select(d => d.FilterDetailDisplay)); }
+        }
+    }
+
+    public class FilterDetail
+    {
+        public string FilterDetailDisplay { get; set; }
+
+        public string FilterDetailValue { get; set; }
+    }
+}
