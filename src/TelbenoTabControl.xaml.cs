@@ -216,7 +216,7 @@ namespace Telbeno.Lmo.Gadgets
                 if (SelectedItem != null)
                 {
                     pgContainer.Notifier.TabChanged((SelectedItem as TelbenoTabItem).TabUrl, (SelectedItem as TelbenoTabItem).TabId);
-                    if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == LMOAdaptation.LN)
+                    if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == TelbenoAdaptation.LN)
                     {
                         if (SelectedItem is TelbenoTabItem && (SelectedItem as TelbenoTabItem).Header != null && (SelectedItem as TelbenoTabItem).Header.ToString() == "Validation")
                         {
@@ -241,7 +241,7 @@ namespace Telbeno.Lmo.Gadgets
         {
             get
             {
-                if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == LMOAdaptation.LN)
+                if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == TelbenoAdaptation.LN)
                 {
                     return gcdHelpVisibility;
                 }
@@ -259,7 +259,7 @@ namespace Telbeno.Lmo.Gadgets
 
         public void GCDHelpLinkEnable()
         {
-            if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == LMOAdaptation.LN)
+            if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == TelbenoAdaptation.LN)
             {
                 GCDHelpVisibility = Visibility.Visible;
             }

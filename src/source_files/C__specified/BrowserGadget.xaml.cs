@@ -366,7 +366,7 @@ namespace Telbeno.Lmo.Gadgets
 		public bool NavigationPressed { get; set; }
 		public Guid LastLinksEventId { get; set; }
 		public Guid CurrentLinksEventId { get; set; }
-		public LmoEventArguments BrowserArguments { get; set; }
+		public BrowserGadgetEventArgs BrowserArguments { get; set; }
 		public bool ShowNavigatorBorder { get; set; }
 
 		public bool IsVisited { get; set; }

@@ -473,7 +473,7 @@ namespace Telbeno.Lmo.Gadgets
                         {
                             if (juris.Jurisdictions == null)
                             {
-                                var fedJurisdictions = JurisdictionDataCollection.Jurisdictions.Federal;
+                                var fedJurisdictions = JurisdictionCollection.Jurisdictions.Federal;
 
                                 if (fedJurisdictions != null)
                                 {

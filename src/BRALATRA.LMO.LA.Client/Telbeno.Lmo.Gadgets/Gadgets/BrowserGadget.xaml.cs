@@ -314,7 +314,7 @@ namespace Telbeno.Lmo.Gadgets
                     int attributeValue;
                     if (m_thisDocument.GetElementById(ShepsignaltypeMetaName) != null && int.TryParse(m_thisDocument.GetElementById(ShepsignaltypeMetaName).GetAttribute("CONTENT"), out attributeValue))
                     {
-                        citation.Signal = (CitationSignal)attributeValue;
+                        citation.Signal = (CitingDecisionSignalMapping)attributeValue;
                     }
                     if (m_thisDocument.GetElementById("shepPageId") != null && m_thisDocument.GetElementById("shepPageId").GetAttribute("CONTENT").Equals("shep"))
                     {

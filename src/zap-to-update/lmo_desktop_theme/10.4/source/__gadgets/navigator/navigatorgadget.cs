@@ -155,11 +155,11 @@ namespace Telbeno.Lmo.Gadgets
                 if (a == CitationViewType.CitationsList.ToString())
                 {
                     this.cmbCiteView.SelectedIndex = 1;
-                    if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == Adaptation.LBENEC)
+                    if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == TelbenoAdaptation.LBENEC)
                     {
                         this.lblAnalysis.Content = "Filter By Treatment";
                     }
-                    else if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == Adaptation.UKTOC)
+                    else if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == TelbenoAdaptation.UKTOC)
                     {
                         this.lblAnalysis.Content = "Filter By Treatment";
                     }
