@@ -130,6 +130,37 @@ namespace Telbeno.Lmo.Common
         }
 
         /// <summary>
+        /// The file of a firm that signs in through its own identity provider (SAML): &lt;saml loginurl="..." /&gt;, in the user's folder
+        /// </summary>
+        public const string SamlAuthFileName = "SamlAuth.xml";
+
+        /// <summary>
+        /// Whether the user's firm signs in through its identity provider
+        /// </summary>
+        public static bool IsSamlAuthFileFound
+        {
+            get { return File.Exists(TelbenoConfiguration.TelbenoConfigurationInstance.TelbenoUserFolderPath + SamlAuthFileName); }
+        }
+
+        /// <summary>
+        /// The address that signs the user in through the firm's identity provider and then opens the page
+        /// </summary>
+        /// <param name="url">the page to open</param>
+        /// <param name="isTelbenoAdvance">whether the page is on the research site (else the identity provider is skipped)</param>
+        /// <param name="forceAuthentication">whether the identity provider is to ask for the user's credentials again</param>
+        public static string GetSAMLTelbenoAdvanceUrl(Uri url, bool isTelbenoAdvance, bool forceAuthentication)
+        {
+            if (!isTelbenoAdvance || !IsSamlAuthFileFound)
+            {
+                return url.AbsoluteUri;
+            }
+            string loginUrl = (string)XDocument.Load(TelbenoConfiguration.TelbenoConfigurationInstance.TelbenoUserFolderPath + SamlAuthFileName).Root.Attribute("loginurl");
+            return string.IsNullOrEmpty(loginUrl)
+                ? url.AbsoluteUri
+                : loginUrl + (loginUrl.Contains("?") ? "&" : "?") + "RelayState=" + Uri.EscapeDataString(url.AbsoluteUri) + (forceAuthentication ? "&ForceAuthn=true" : string.Empty);
+        }
+
+        /// <summary>
         /// Decrypts a value of the configuration, stored as base64 of its AES encryption
         /// </summary>
         /// <exception cref="CryptographicException">the value was not encrypted with the configuration's key</exception>
