@@ -58,6 +58,7 @@ namespace Telbeno.Lmo.Stubs
             BackEnd = new BackEnd(Data);
             BackEnd.Register(m_routes);
             new LocalSearch(Data).Register(m_routes);
+            new ResearchSite(Data).Register(m_routes);
         }
 
         public StandInData Data { get; private set; }
