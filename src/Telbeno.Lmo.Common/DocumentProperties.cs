@@ -12,5 +12,10 @@ namespace Telbeno.Lmo.Common
         public OfficeAppType AppType { get; set; }
 
         public string OfficeVersion { get; set; }
+
+        /// <summary>
+        /// What the user does with the document: "Background", a page id...
+        /// </summary>
+        public string CurrentOperation { get; set; }
     }
 }

@@ -204,8 +204,13 @@ namespace Telbeno.Lmo.Stubs
             {
                 return Answer.Error(400, "No page.");
             }
+            XElement page = m_data.Root.Element("Pages").Elements("Page").FirstOrDefault(p =>
+                (string)p.Attribute("Id") == pageId || ((string)p.Attribute("For") ?? string.Empty).Split(';').Contains(pageId));
+            if (page != null)
+            {
+                pageId = (string)page.Attribute("Id");
+            }
             var root = new XElement("ContextData", new XAttribute("Page", pageId));
-            XElement page = m_data.Root.Element("Pages").Elements("Page").FirstOrDefault(p => (string)p.Attribute("Id") == pageId);
             if (page != null)
             {
                 Func<XElement, string> url = e => ((string)e.Attribute("Url"))
@@ -213,7 +218,7 @@ namespace Telbeno.Lmo.Stubs
                     .Replace("{q}", Uri.EscapeDataString(form["searchText"] ?? string.Empty))
                     .Replace("{jurisdiction}", Uri.EscapeDataString(form["jurisdictionId"] ?? string.Empty));
                 root.Add(new XElement("Data", new XAttribute("Page", pageId),
-                    page.Elements().Select(e => new XElement(e.Name, new XAttribute("Id", (string)e.Attribute("Id")), url(e)))));
+                    page.Elements().Where(e => e.Attribute("Id") != null).Select(e => new XElement(e.Name, new XAttribute("Id", (string)e.Attribute("Id")), url(e)))));
             }
             return Xml(root);
         }
