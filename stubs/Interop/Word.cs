@@ -323,6 +323,19 @@ namespace Microsoft.Office.Interop.Word
             }
         }
 
+        /// <summary>
+        /// Puts the clipboard's text (its HTML fragment, when it holds HTML) in place of the range
+        /// </summary>
+        public void Paste()
+        {
+            string html = System.Windows.Forms.Clipboard.GetText(System.Windows.Forms.TextDataFormat.Html);
+            int start = html.IndexOf("<!--StartFragment-->", StringComparison.Ordinal);
+            int end = html.IndexOf("<!--EndFragment-->", StringComparison.Ordinal);
+            Text = start >= 0 && end > start
+                ? html.Substring(start + "<!--StartFragment-->".Length, end - start - "<!--StartFragment-->".Length)
+                : System.Windows.Forms.Clipboard.GetText();
+        }
+
         public void InsertAfter(string Text)
         {
             m_document.Text.Insert(End, Text);

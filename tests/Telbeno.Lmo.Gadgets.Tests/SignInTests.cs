@@ -29,7 +29,7 @@ namespace Telbeno.Lmo.Gadgets.Tests
                 Assert.True(PreferencesDialogHelper.Current.ExecuteValidateAndOpenForms(false));
                 string session = Tokens()[2];
                 Assert.NotEqual("", session);
-                Assert.Equal(session, Helper.Preferences.Current.LNSessionId);
+                Assert.Equal(session, Lmo.Helper.Preferences.Current.LNSessionId);
                 Assert.Equal(Environment.UserName, Tokens()[3]);
 
                 Assert.True(PreferencesDialogHelper.Current.ExecuteValidateAndOpenForms(false));

@@ -102,6 +102,18 @@ namespace Telbeno.Lmo.Gadgets.Helper
         #endregion
 
         /// <summary>
+        /// Puts the HTML in the document at the bookmark, through the clipboard as Word takes HTML
+        /// </summary>
+        /// <param name="document">Microsoft.Office.Interop.Word.Document</param>
+        /// <param name="bookmarkName">the bookmark where the HTML goes</param>
+        /// <param name="htmlDoc">System.Text.StringBuilder</param>
+        private static void SetBookmark(Microsoft.Office.Interop.Word.Document document, string bookmarkName, System.Text.StringBuilder htmlDoc)
+        {
+            System.Windows.Forms.Clipboard.SetText(HtmlClipboardData(htmlDoc), System.Windows.Forms.TextDataFormat.Html);
+            document.Bookmarks[bookmarkName].Range.Paste();
+        }
+
+        /// <summary>
         /// Method to Extract Current Clipboard Data as HTML
         /// </summary>
         /// <param name="input">System.Text.StringBuilder</param>

@@ -1,5 +1,4 @@
 using Telbeno.Lmo.ClientProxy;
-using Telbeno.Lmo.Gadgets.HelperClasses;
 using Telbeno.Lmo.Helper;
 using System;
 using System.Collections.Generic;
@@ -518,7 +517,7 @@ namespace Telbeno.Lmo.Gadgets.ViewModels
 
             if (lsaSearchResult != null)
             {
-                this.SearchresultCount = Preferences.Current.ResultsName + " " + "(" + lsaSearchResult.props.resultcount + ")";
+                this.SearchresultCount = Lmo.Helper.Preferences.Current.ResultsName + " " + "(" + lsaSearchResult.props.resultcount + ")";
 
                 this.DocTotalCount = lsaSearchResult.props.resultcount;
 

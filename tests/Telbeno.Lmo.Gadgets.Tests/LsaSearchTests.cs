@@ -1,0 +1,61 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using Telbeno.Lmo.ClientProxy;
+using Telbeno.Lmo.Gadgets.ViewModels;
+using Xunit;
+
+namespace Telbeno.Lmo.Gadgets.Tests
+{
+    [Collection("StandIn")]
+    public class LsaSearchTests
+    {
+        // What the LSA search gadget's worker does: the firm's documents found, then their citations
+        private static LsaSearchGadgetViewModel Search(string query, int itemsPerPage, ObservableCollection<AndPostFilters> filters = null)
+        {
+            var viewModel = new LsaSearchGadgetViewModel { ItemsPerPage = itemsPerPage };
+            if (filters != null)
+            {
+                viewModel.AndPostFiltersList = filters;
+            }
+            viewModel.GetSearchResults(LocalLSAIntegrationMgr.GetLocalLSASearchResult(query, viewModel.StartNumber, viewModel.ItemsPerPage, viewModel.SortBy, viewModel.AndPostFiltersList));
+            if (viewModel.LsaSearchList.Count > 0)
+            {
+                viewModel.GetSearchResultsWithScoreCard(LocalLSAIntegrationMgr.GetLocalLsaCitationScorecard(viewModel.DocIds));
+            }
+            viewModel.BuildPagination();
+            return viewModel;
+        }
+
+        [Fact]
+        public void TheFirmsDocumentsAreListedByPageWithTheirCitationsCountedByKind()
+        {
+            LsaSearchGadgetViewModel found = Search("negligence", 2);
+            Assert.Equal(3, found.DocTotalCount);
+            Assert.Equal(2, found.TotalPages);
+            Assert.Equal(new[] { "firm-1", "firm-2" }, found.LsaSearchList.Select(d => d.DocId));
+            Assert.Equal("Acme Ltd", found.LsaSearchList[0].Client);
+            Assert.Equal("client:Acme Ltd", found.LsaSearchList[0].ClientQuery);
+            Assert.Equal("Mar 14, 2025", found.LsaSearchList[0].DocDate);
+            Assert.Equal(2, found.LsaSearchList[0].CitationTotalCount);
+            Assert.Equal(new[] { "Cases", "Legislation" }, found.LsaSearchList[0].CitationList.Select(c => c.Name));
+            Assert.Equal(new[] { 1, 2 }, found.PaginationList.Select(p => p.PageNo));
+            Assert.True(found.NextEnabled);
+            Assert.Equal(new[] { "Client", "Matter", "Type", "Author" }, found.LSAPostfiltersList.Select(p => p.props.title));
+        }
+
+        [Fact]
+        public void AFilterNarrowsTheDocumentsAndASearchWithoutDocumentsListsNone()
+        {
+            var filters = new ObservableCollection<AndPostFilters>
+            {
+                new AndPostFilters { FilterTitle = "Client", FilterTitleValue = "client", FilterDetailList = new List<FilterDetail> { new FilterDetail { FilterDetailDisplay = "Beta plc", FilterDetailValue = "Beta plc" } } }
+            };
+            Assert.Equal(new[] { "firm-4" }, Search("negligence", 10, filters).LsaSearchList.Select(d => d.DocId));
+
+            LsaSearchGadgetViewModel none = Search("trademark", 10);
+            Assert.Equal(0, none.DocTotalCount);
+            Assert.Empty(none.LsaSearchList);
+        }
+    }
+}
