@@ -1,3 +1,5 @@
+using System;
+
 namespace Telbeno.Lmo.CommunicationModel
 {
     /// <summary>
@@ -5,5 +7,14 @@ namespace Telbeno.Lmo.CommunicationModel
     /// </summary>
     public interface ILmoAPI
     {
+        /// <summary>
+        /// The window of the document the pane belongs to
+        /// </summary>
+        IntPtr DocumentWindowHandle { get; }
+
+        /// <summary>
+        /// Puts a quote and its citation into the document where the user dropped them
+        /// </summary>
+        void InsertQuoteWithCite(string quote, string cite);
     }
 }

@@ -1,8 +1,9 @@
-using Telbeno.Zalsatia.Common;
-using Telbeno.Zalsatia.Diagnostics.Service;
-using Telbeno.Zalsatia.Gadgets.Common;
-using Telbeno.Zalsatia.Helper;
-using Telbeno.Zalsatia.Logger;
+using Telbeno.Lmo.Common;
+using Telbeno.Lmo.Common.LmoConstants;
+using Telbeno.Lmo.Diagnostics.Service;
+using Telbeno.Lmo.Gadgets.Common;
+using Telbeno.Lmo.Helper;
+using Telbeno.Lmo.Logger;
 using mshtml;
 using System;
 using System.Collections.Generic;
@@ -16,14 +17,14 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
-using Telbeno.Zalsatia.ExceptionHandler;
+using Telbeno.Lmo.ExceptionHandler;
 using System.Diagnostics.CodeAnalysis;
-using Telbeno.Zalsatia.Gadgets.Gadgets;
+using Telbeno.Lmo.Gadgets.Gadgets;
 using System.Web;
 using System.Collections.Specialized;
 using System.Diagnostics;
 
-namespace Telbeno.Zalsatia.Gadgets
+namespace Telbeno.Lmo.Gadgets
 {
     /// <summary>
     /// Interaction logic for BrowserContent.xaml
@@ -94,8 +95,8 @@ namespace Telbeno.Zalsatia.Gadgets
             if (GadgetContainer != null && GadgetContainer.Notifier != null)
             {
                 double zoomValue = Notifier.ZoomValue;
-                zoomValue /= ZalsatiaContant.ValueHundred;
-                int textSize = zoomValue < 1 ? Convert.ToInt32(zoomValue) : Convert.ToInt32(zoomValue * ZalsatiaContant.Two);
+                zoomValue /= LmoContant.ValueHundred;
+                int textSize = zoomValue < 1 ? Convert.ToInt32(zoomValue) : Convert.ToInt32(zoomValue * LmoContant.Two);
                 if (textSize > 0 || textSize < 4)
                 {
                     this.BrowserControl.ChangeTextSize(textSize); 
@@ -547,7 +548,7 @@ namespace Telbeno.Zalsatia.Gadgets
                     HtmlElement quoteElement = BrowserControl.Document.GetElementById("citrus_quote");
                     HtmlElement citeElement = BrowserControl.Document.GetElementById("citrus_cite");
 
-                    ZalsatiaClipboardObject clipboardObject = new ZalsatiaClipboardObject();
+                    LmoClipboardObject clipboardObject = new LmoClipboardObject();
                     if (quoteElement != null && citeElement != null)
                     {
                         clipboardObject.CitrusQuote = quoteElement.InnerText;
@@ -555,11 +556,11 @@ namespace Telbeno.Zalsatia.Gadgets
                         clipboardObject.SelectedText = GetSelectedText();
                         clipboardObject.CopyType = (int)CopyType.TEXT_PLUS_CITATION;
 
-                        ZalsatiaClipboardManager.ZalsatiaClipboardObjects = new List<ZalsatiaClipboardObject>(){clipboardObject};
+                        LmoClipboardManager.LmoClipboardObjects = new List<LmoClipboardObject>(){clipboardObject};
 
                         if (overlayManager == null)
                         {
-                            overlayManager = new OverlayWindowManager(Notifier.ZalsatiaApi);
+                            overlayManager = new OverlayWindowManager(Notifier.LmoApi);
                         }
 
                         overlayManager.StartOverlaying();

@@ -6,7 +6,6 @@ using System.Windows.Media.Animation;
 using Telbeno.Lmo.Common;
 using Telbeno.Lmo.Logger;
 using Telbeno.Lmo.Helper;
-using Telbeno.Lmo.ClientFacade;
 using Telbeno.LMO.Manager.Client;
 using System.Windows.Forms;
 using mshtml;

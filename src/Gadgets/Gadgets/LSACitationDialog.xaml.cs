@@ -8,7 +8,6 @@ using System.Windows.Input;
 using Telbeno.Lmo.Common;
 using Telbeno.Lmo.Gadgets.ViewModels;
 using Telbeno.Lmo.Logger;
-using Telbeno.Lmo.PreferencesDataService;
 
 namespace Telbeno.Lmo.Gadgets.Gadgets
 {

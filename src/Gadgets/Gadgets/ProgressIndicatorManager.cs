@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Threading;
 using Telbeno.Lmo.Common;
 using Telbeno.Lmo.Logger;
-using PreferenceDialogOptions = Telbeno.Lmo.PreferencesDataService.PreferenceDialogOptions;
 
 namespace Telbeno.Lmo.Gadgets.Common
 {

@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using System.Windows.Forms.Integration;
 using System.Windows.Input;
-using Telbeno.Lmo.ClientFacade;
 using Telbeno.Lmo.ClientProxy;
 using Telbeno.Lmo.Common;
 using Telbeno.Lmo.CommunicationModel;

@@ -22,26 +22,15 @@ namespace Telbeno.Lmo.Gadgets
     using System.Windows.Controls;
     using System.Windows.Forms;
     using System.Xml.Linq;
-    using Exception_Handler;
-    using Gadgets.Database;
     using Helper;
-    using Telbeno.Lmo.ClientProxy.Translation.Model;
-    using LMO.Client.Diagnostics.v1.JavaScriptMessages;
-    using LMO.Client.Diagnostics.v1.Messages;
     using Telbeno.Lmo.Diagnostics.Service;
     using Telbeno.Lmo.Gadgets.Common;
     using Telbeno.Lmo.Logger;
     using Telbeno.LMO.Manager.Client;
-    using Telbeno.Lmo.ClientFacade;
     using Preferences;
     using HtmlDocument = System.Windows.Forms.HtmlDocument;
     using System.Windows.Media.Effects;
     using Telbeno.Lmo.Common;
-    using Common.Delegates;
-    using Gadgets.Gadgets;
-    using Gadgets.Utilities;
-    using Gadgets.Constants;
-    using Telbeno.LMO.Contracts.Shared;
     using System.Windows.Threading;
     using mshtml;
 

@@ -15,26 +15,16 @@ using Telbeno.Lmo.Gadgets.Common;
 using Telbeno.Lmo.Gadgets.Gadgets;
 using Telbeno.Lmo.Common;
 using Telbeno.Lmo.Common.LmoConstants;
-using Telbeno.Lmo.Gadgets.OfficeTruLaunchPad;
 using System.Windows.Automation.Peers;
 using System.Windows.Automation.Provider;
-using Telbeno.LMO.ClientFacade;
-using Manager = Telbeno.LMO.Manager.Manager;
-using Telbeno.LN.LMO.Customer.Preferences;
-using Telbeno.Lmo.Gadgets.ViewModel;
 using System.IO.IsolatedStorage;
-using Telbeno.LN.LMO.Client.Services.WebServices;
 using System.Web;
 using System.Windows.Forms;
 using ButtonBase = System.Windows.Controls.Primitives.ButtonBase;
 using Label = System.Windows.Controls.Label;
 using System.Windows.Forms.Integration;
-using LN.LMO.Shared.Contracts.CommunicationModels;
-using LN.LMO.Shared.Contracts;
 using Telbeno.Lmo.Logger;
 using Microsoft.Win32;
-using LN.OfficeSearchPlugin;
-using Telbeno.LMO.Annotations;
 
 namespace Telbeno.Lmo.Gadgets
 {

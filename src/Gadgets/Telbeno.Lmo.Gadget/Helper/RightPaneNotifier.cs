@@ -28,8 +28,6 @@ using Telbeno.Lmo.Logger;
 using Telbeno.Lmo.Preferences;
 using Telbeno.LMO.Manager.Client;
 
-using LN.LMO.Shared.Contracts;
-using LN.LMO.Shared.Contracts.Data;
 
 using DocumentOperation = Telbeno.Lmo.Common.DocumentOperation;
 using DynamicUIManager = Telbeno.LMO.Manager.Client.DynamicUIManager;

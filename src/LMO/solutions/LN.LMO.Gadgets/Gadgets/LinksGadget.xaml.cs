@@ -8,7 +8,6 @@ using System.Windows.Input;
 using System.Collections.ObjectModel;
 using System.Windows.Controls.Primitives;
 using Telbeno.Lmo.Helper;
-using Telbeno.Lmo.Helper.EventArguments;
 using Telbeno.Lmo.Gadgets.Common;
 using System.Diagnostics.CodeAnalysis;
 using Telbeno.Lmo.Common;
