@@ -21,6 +21,7 @@ namespace Telbeno.Lmo.Gadgets
     /// </summary>
     public partial class RightPane : UserControl
     {
+        public IRightPaneNotifier Notifier { get; set; }
         IntPtr _parentHandle = IntPtr.Zero;
 
         public RightPane(RightPaneNotifier notifier, ApplicationType appType = ApplicationType.Word)

@@ -778,7 +778,7 @@ namespace Telbeno.Lmo.Gadgets
 
         private void imgHelp_MouseLeftButtonDown(object sender,MouseButtonEventArgs e)
         {
-            HelpWindow helpWindow = new HelpWindow(string.Format(TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("GCDHelpURL"), string.Format(Preferences.Current.GetEntitlementMappingForCurrentUser())));
+            HelpWindow helpWindow = new HelpWindow(string.Format(TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("GCDHelpURL"), string.Format(Helper.Preferences.Current.GetEntitlementMappingForCurrentUser())));
             helpWindow.Show();                            
         }
 

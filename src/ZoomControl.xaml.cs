@@ -16,6 +16,7 @@ namespace Telbeno.Lmo.Gadgets
     /// </summary>
     public partial class ZoomControl : Window
     {
+        private IRightPaneNotifier _notifier;
         /// <summary>
         /// Initializes the zoom window with the current zoom value of the pane
         /// </summary>

@@ -17,7 +17,8 @@ namespace Telbeno.LMO.Manager.Client
         /// Posts the form to the service and returns its answer
         /// </summary>
         /// <exception cref="TelbenoAuthenticationException">the user is not signed in</exception>
-        /// <exception cref="TelbenoServiceException">the service failed</exception>
+        /// <exception cref="ServerException">the service failed on its side</exception>
+        /// <exception cref="TelbenoServiceException">the service could not be reached or refused the request</exception>
         internal static string Post(string path, NameValueCollection form)
         {
             string[] tokens = CommonFunctions.GetTokens(CommonFunctions.GetRememberCookie(CookieHelper.GetUriCookieContainer(
@@ -38,6 +39,10 @@ namespace Telbeno.LMO.Manager.Client
                     if (response != null && response.StatusCode == HttpStatusCode.Unauthorized)
                     {
                         throw new TelbenoAuthenticationException();
+                    }
+                    if (response != null && (int)response.StatusCode >= 500)
+                    {
+                        throw new ServerException("The service failed to answer " + path, ex);
                     }
                     throw new TelbenoServiceException("The service failed to answer " + path, ex);
                 }

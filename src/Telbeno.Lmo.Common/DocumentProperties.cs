@@ -11,6 +11,11 @@ namespace Telbeno.Lmo.Common
 
         public OfficeAppType AppType { get; set; }
 
+        /// <summary>
+        /// The name of the document or the subject of the mail
+        /// </summary>
+        public string Name { get; set; }
+
         public string OfficeVersion { get; set; }
 
         /// <summary>

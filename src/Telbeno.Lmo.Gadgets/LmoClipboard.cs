@@ -10,7 +10,21 @@ namespace Telbeno.Lmo.Gadgets
         /// <summary>
         /// The quote followed by its citation
         /// </summary>
-        Default
+        TEXT_PLUS_CITATION = 0,
+
+        /// <summary>
+        /// As the user set no other: the quote followed by its citation
+        /// </summary>
+        Default = TEXT_PLUS_CITATION,
+
+        TEXT_ONLY = 1,
+
+        CITATION_ONLY = 2,
+
+        /// <summary>
+        /// The quote in quotation marks, followed by its citation
+        /// </summary>
+        TEXT_CITATION_IN_QUOTATION = 3
     }
 
     /// <summary>

@@ -19,7 +19,7 @@ namespace Telbeno.Lmo.Helper
         public static string OfficeVersion { get; set; }
 
         public static InstrumentationData PrepareInstrumentationData(string functionality, string category, string appType, string details = null,
-            bool? userAction = null, string searchText = null, string url = null, string message = null)
+            bool? userAction = null, string searchText = null, string url = null, string logInformation = null)
         {
             return new InstrumentationData
             {
@@ -27,7 +27,7 @@ namespace Telbeno.Lmo.Helper
                 Functionality = functionality,
                 Category = category,
                 AppType = appType,
-                Details = string.Join("|", new[] { details, userAction.HasValue ? "user:" + userAction.Value : null, searchText, url, message, OfficeVersion })
+                Details = string.Join("|", new[] { details, userAction.HasValue ? "user:" + userAction.Value : null, searchText, url, logInformation, OfficeVersion })
             };
         }
 

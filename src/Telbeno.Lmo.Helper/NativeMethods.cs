@@ -8,6 +8,10 @@ namespace Telbeno.Lmo.Helper
     /// </summary>
     internal static class NativeMethods
     {
+        internal const int GWL_STYLE = -16;
+        internal const int WS_CHILD = 0x40000000;
+        internal const int WS_POPUP = unchecked((int)0x80000000);
+
         [DllImport("gdi32.dll")]
         internal static extern IntPtr CreateRectRgn(int left, int top, int right, int bottom);
 
@@ -18,6 +22,12 @@ namespace Telbeno.Lmo.Helper
         [return: MarshalAs(UnmanagedType.Bool)]
         internal static extern bool GetWindowRect(IntPtr hWnd, out RECT rect);
 
+        [DllImport("user32.dll")]
+        internal static extern int GetWindowLong(IntPtr hWnd, int index);
+
+        [DllImport("user32.dll")]
+        internal static extern int SetWindowLong(IntPtr hWnd, int index, int value);
+
         [StructLayout(LayoutKind.Sequential)]
         internal struct RECT
         {
@@ -25,6 +35,24 @@ namespace Telbeno.Lmo.Helper
             public int Top;
             public int Right;
             public int Bottom;
+        }
+    }
+}
+
+namespace Telbeno.Lmo.Helper
+{
+    /// <summary>
+    /// Functions of window handles
+    /// </summary>
+    public static class WindowHandleExtensions
+    {
+        /// <summary>
+        /// Makes the window a child window, so that Office can place it in its task pane
+        /// </summary>
+        public static void ConvertToChildWindow(this IntPtr handle)
+        {
+            int style = NativeMethods.GetWindowLong(handle, NativeMethods.GWL_STYLE);
+            NativeMethods.SetWindowLong(handle, NativeMethods.GWL_STYLE, (style & ~NativeMethods.WS_POPUP) | NativeMethods.WS_CHILD);
         }
     }
 }

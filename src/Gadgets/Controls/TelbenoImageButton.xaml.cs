@@ -31,6 +31,24 @@ namespace Telbeno.Lmo.Gadgets
              DependencyProperty.Register("ImageInDisabledState", typeof(ImageSource), typeof(TelbenoImageButton), new UIPropertyMetadata(null));
 
         /// <summary>
+        /// Raised when the image button is clicked
+        /// </summary>
+        public static readonly RoutedEvent ImageButtonClickEvent =
+             EventManager.RegisterRoutedEvent("ImageButtonClick", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(TelbenoImageButton));
+
+        public event RoutedEventHandler ImageButtonClick
+        {
+            add { this.AddHandler(ImageButtonClickEvent, value); }
+            remove { this.RemoveHandler(ImageButtonClickEvent, value); }
+        }
+
+        protected override void OnClick()
+        {
+            base.OnClick();
+            this.RaiseEvent(new RoutedEventArgs(ImageButtonClickEvent, this));
+        }
+
+        /// <summary>
         /// Initializes a new instance of the TelbenoImageButton class
         /// </summary>
         public TelbenoImageButton()

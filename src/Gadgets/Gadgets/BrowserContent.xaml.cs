@@ -165,7 +165,7 @@ namespace Telbeno.Lmo.Gadgets
               null,
               null,
               "wa_ErrorMessage:" + ex.Message.ToString() + "|"
-              + Preferences.Current.LNSessionId.ToString() + "||"));
+              + Helper.Preferences.Current.LNSessionId.ToString() + "||"));
                 AddInTrace.WriteException(ex);
             }
         }
@@ -263,7 +263,7 @@ namespace Telbeno.Lmo.Gadgets
                        null,
                        null,
                        "wa_ErrorMessage:" + ex.Message.ToString() + "|"
-                       + Preferences.Current.LNSessionId.ToString() + "||"));
+                       + Helper.Preferences.Current.LNSessionId.ToString() + "||"));
                     AddInTrace.WriteException(ex);
                 }
                 if (e.Url.AbsolutePath.ToLower().Contains("getworkfoldersreport"))
@@ -277,7 +277,7 @@ namespace Telbeno.Lmo.Gadgets
                        null,
                        null,
                        "wa_ErrorMessage:" + ex.Message.ToString() + "|"
-                       + Preferences.Current.LNSessionId.ToString() + "||"));
+                       + Helper.Preferences.Current.LNSessionId.ToString() + "||"));
                     AddInTrace.WriteException(ex);
                 }
                 e.Cancel = false;
@@ -328,7 +328,7 @@ namespace Telbeno.Lmo.Gadgets
             try
             {
                 if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation.Equals(TelbenoAdaptation.OfficeAddIn) &&
-                    Preferences.Current.TelbenoUserEntitlement.DocTools)
+                    Helper.Preferences.Current.TelbenoUserEntitlement.DocTools)
                 {
                     InsertDTContextMenu();
                 }               
@@ -395,7 +395,7 @@ namespace Telbeno.Lmo.Gadgets
                         head.AppendChild(s);
 
                         BrowserControl.Document.AttachEventHandler("ondragstart", OnDragStart);
-                        if (Preferences.Current.TelbenoUserEntitlement.DocTools)
+                        if (Helper.Preferences.Current.TelbenoUserEntitlement.DocTools)
                         {
                             CreateCustomContextMenu();
                         }
@@ -419,7 +419,7 @@ namespace Telbeno.Lmo.Gadgets
             {
                 if (e.KeyData.ToString() == "C, Control")
                 {
-                    GetSelectedApiCall((int)CopyType.TEXT_PLUS_CITATION);
+                    GetSelectedApiCall((int)LmoClipboardCopyType.TEXT_PLUS_CITATION);
                 }
             }
             catch (Exception ex)
@@ -554,7 +554,7 @@ namespace Telbeno.Lmo.Gadgets
                         clipboardObject.CitrusQuote = quoteElement.InnerText;
                         clipboardObject.CitrusCite = citeElement.InnerText;
                         clipboardObject.SelectedText = GetSelectedText();
-                        clipboardObject.CopyType = (int)CopyType.TEXT_PLUS_CITATION;
+                        clipboardObject.CopyType = LmoClipboardCopyType.TEXT_PLUS_CITATION;
 
                         LmoClipboardManager.LmoClipboardObjects = new List<LmoClipboardObject>(){clipboardObject};
 
@@ -579,7 +579,7 @@ namespace Telbeno.Lmo.Gadgets
             try
             {
                 GadgetHelper.InstrumentGadgetLog(InstrumentationFunctionality.CLICK_LINK.ToString(), InstrumentationCategory.RIGHT_PANE_CONTEXT_MENU_COPY.ToString(), GadgetContainer);
-                GetSelectedApiCall((int)CopyType.TEXT_ONLY);
+                GetSelectedApiCall((int)LmoClipboardCopyType.TEXT_ONLY);
             }
             catch (Exception ex)
             {
@@ -660,7 +660,7 @@ namespace Telbeno.Lmo.Gadgets
             try
             {
                 GadgetHelper.InstrumentGadgetLog(InstrumentationFunctionality.CLICK_LINK.ToString(), sender.ToString(), GadgetContainer);
-                GetSelectedApiCall((int)CopyType.CITATION_ONLY, "true");
+                GetSelectedApiCall((int)LmoClipboardCopyType.CITATION_ONLY, "true");
             }
             catch (Exception ex)
             {
@@ -673,7 +673,7 @@ namespace Telbeno.Lmo.Gadgets
             try
             {
                 GadgetHelper.InstrumentGadgetLog(InstrumentationFunctionality.CLICK_LINK.ToString(), sender.ToString(), GadgetContainer);
-                GetSelectedApiCall((int)CopyType.TEXT_CITATION_IN_QUOTATION);
+                GetSelectedApiCall((int)LmoClipboardCopyType.TEXT_CITATION_IN_QUOTATION);
             }
             catch (Exception ex)
             {
@@ -686,7 +686,7 @@ namespace Telbeno.Lmo.Gadgets
             try
             {
                 GadgetHelper.InstrumentGadgetLog(InstrumentationFunctionality.CLICK_LINK.ToString(), sender.ToString(), GadgetContainer);
-                GetSelectedApiCall((int)CopyType.TEXT_PLUS_CITATION);
+                GetSelectedApiCall((int)LmoClipboardCopyType.TEXT_PLUS_CITATION);
             }
             catch (Exception ex)
             {

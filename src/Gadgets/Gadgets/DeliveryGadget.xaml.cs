@@ -18,7 +18,7 @@ using Telbeno.Lmo.Logger;
 using System.Collections.Specialized;
 using System.Collections.ObjectModel;
 using Telbeno.Lmo.Common;
-using Telbeno.Lmo.Gadgets.Helper;
+using Telbeno.Lmo.Gadgets.Helpers;
 using Telbeno.Lmo.ClientProxy;
 using Telbeno.Lmo.Diagnostics.Service;
 using WebBrowser = System.Windows.Forms.WebBrowser;
@@ -413,7 +413,7 @@ namespace Telbeno.Lmo.Gadgets
                 {
                     Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(InstrumentationFunctionality.InsightGadget_DeliveryErrors.ToString(),
                         InstrumentationCategory.InstrumentationError.ToString(), Delivery_BrowserGadget.AppType.ToString().Equals(OfficeAppType.Invalid.ToString()) ? OfficeAppType.Word.ToString() : Delivery_BrowserGadget.AppType.ToString(),
-                        logInformation: "wa_ErrorMessage:" + ex.Message.ToString() + "|" + Preferences.Current.LNSessionId.ToString() + "||"));
+                        logInformation: "wa_ErrorMessage:" + ex.Message.ToString() + "|" + Helper.Preferences.Current.LNSessionId.ToString() + "||"));
                     AddInTrace.WriteException(ex);
                 }
 }
@@ -495,7 +495,7 @@ namespace Telbeno.Lmo.Gadgets
             {
                 Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(InstrumentationFunctionality.InsightGadget_SaveWorkFolder.ToString(),
                         InstrumentationCategory.InstrumentationError.ToString(), Delivery_BrowserGadget.AppType.ToString().Equals(OfficeAppType.Invalid.ToString()) ? OfficeAppType.Word.ToString() : Delivery_BrowserGadget.AppType.ToString(),
-                        logInformation: "wa_ErrorMessage:" + ex.Message.ToString() + "|" + Preferences.Current.LNSessionId.ToString() + "||"));
+                        logInformation: "wa_ErrorMessage:" + ex.Message.ToString() + "|" + Helper.Preferences.Current.LNSessionId.ToString() + "||"));
                 AddInTrace.WriteException(ex);
             }
         }
@@ -757,7 +757,7 @@ namespace Telbeno.Lmo.Gadgets
                 {
                     Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(InstrumentationFunctionality.InsightGadget_EmailErrors.ToString(),
                 InstrumentationCategory.InstrumentationError.ToString(), Delivery_BrowserGadget.AppType.ToString().Equals(OfficeAppType.Invalid.ToString()) ? OfficeAppType.Word.ToString() : Delivery_BrowserGadget.AppType.ToString(),
-                                        logInformation: "wa_ErrorMessage:" + ex.Message.ToString() + "|" + Preferences.Current.LNSessionId.ToString() + "||"));
+                                        logInformation: "wa_ErrorMessage:" + ex.Message.ToString() + "|" + Helper.Preferences.Current.LNSessionId.ToString() + "||"));
                     AddInTrace.WriteException(ex);
                 }
         }
@@ -870,7 +870,7 @@ namespace Telbeno.Lmo.Gadgets
                     Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(InstrumentationFunctionality.InsightGadget_PrintErrors.ToString(),
                     InstrumentationCategory.InstrumentationError.ToString(), m_BrowserGadget != null && !m_BrowserGadget.AppType.ToString().Equals(OfficeAppType.Invalid.ToString())
                                                                                                                             ? m_BrowserGadget.AppType.ToString() : OfficeAppType.Word.ToString(),
-                                logInformation: "wa_ErrorMessage:" + ex.Message.ToString() + "|" + Preferences.Current.LNSessionId.ToString() + "||"));
+                                logInformation: "wa_ErrorMessage:" + ex.Message.ToString() + "|" + Helper.Preferences.Current.LNSessionId.ToString() + "||"));
                     AddInTrace.WriteException(ex);
                 }
             }

@@ -64,7 +64,7 @@ namespace Telbeno.Lmo.Gadgets
                             this.m_thisDocument.Body.Style = string.Format("Zoom: {0}%", Notifier.ZoomValue);
                         }
                         //Changes done for DocTools context menu
-                        if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation.Equals(TelbenoAdaptation.LbuDocTools) && Preferences.Current.TelbenoUserEntitlement.DocTools)
+                        if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation.Equals(TelbenoAdaptation.LbuDocTools) && Helper.Preferences.Current.TelbenoUserEntitlement.DocTools)
                         {
                             InsertDTContextMenu();
                         }
@@ -521,7 +521,7 @@ namespace Telbeno.Lmo.Gadgets
 
                         headCollection.AppendChild(scriptEl);
                         m_thisDocument.AttachEventHandler("ondragstart", OnDragStart);
-                        isDocToolsEntitled = Preferences.Current.TelbenoUserEntitlement.DocTools;
+                        isDocToolsEntitled = Helper.Preferences.Current.TelbenoUserEntitlement.DocTools;
                         if (isDocToolsEntitled)
                         {
                             CreateCustomContextMenu();

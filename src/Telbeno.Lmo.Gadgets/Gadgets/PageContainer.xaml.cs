@@ -36,6 +36,7 @@ namespace Telbeno.Lmo.Gadgets
 
     public partial class PageContainer : UserControl
     {
+        public IRightPaneNotifier Notifier { get; set; }
         private object m_parameters;
         private Theme m_CurrentTheme;
         private string m_OfficeVersion;

@@ -8,7 +8,7 @@ using Telbeno.Lmo.Helper;
 using Telbeno.Lmo.Logger;
 using System.Xml.XPath;
 
-namespace Telbeno.Lmo.Gadgets.Helper
+namespace Telbeno.Lmo.Gadgets.Helpers
 {
     /// <summary> 
     /// Class for Handling Delivery Report operations

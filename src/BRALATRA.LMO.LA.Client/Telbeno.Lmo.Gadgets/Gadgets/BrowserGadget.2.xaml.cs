@@ -441,27 +441,27 @@ namespace Telbeno.Lmo.Gadgets
         {
             AddInTrace.LogMethodEntry();
             StringBuilder jurisdictionQueryString = new StringBuilder();
-            if (Preferences.Current.DefaultJurisdictionList != null)
+            if (Helper.Preferences.Current.DefaultJurisdictionList != null)
             {
                 string jurisTemplate = "{0}_{1}_{2}_{3};";
 
-                if (Preferences.Current.DefaultJurisdictionList.AllJurisdiction != null)
+                if (Helper.Preferences.Current.DefaultJurisdictionList.AllJurisdiction != null)
                 {
                     AddInTrace.LogMethodExit();
                     return string.Empty;
                 }
 
-                if (Preferences.Current.DefaultJurisdictionList.Federal != null)
+                if (Helper.Preferences.Current.DefaultJurisdictionList.Federal != null)
                 {
-                    if (Preferences.Current.DefaultJurisdictionList.Federal.Jurisdictions == null)
+                    if (Helper.Preferences.Current.DefaultJurisdictionList.Federal.Jurisdictions == null)
                     {
-                        var juris = Preferences.Current.DefaultJurisdictionList.Federal;
+                        var juris = Helper.Preferences.Current.DefaultJurisdictionList.Federal;
                         jurisdictionQueryString.Append(string.Format(jurisTemplate, "poly-jurisdiction", juris.Id, juris.Title,
                             "Court"));
 
-                        if (Preferences.Current.DefaultJurisdictionList.TribalCourt != null)
+                        if (Helper.Preferences.Current.DefaultJurisdictionList.TribalCourt != null)
                         {
-                            juris = Preferences.Current.DefaultJurisdictionList.TribalCourt;
+                            juris = Helper.Preferences.Current.DefaultJurisdictionList.TribalCourt;
 
                             jurisdictionQueryString.Append(string.Format(jurisTemplate, "poly-jurisdiction", juris.Id, juris.Title,
                             "Court"));
@@ -469,7 +469,7 @@ namespace Telbeno.Lmo.Gadgets
                     }
                     else
                     {
-                        foreach (var juris in Preferences.Current.DefaultJurisdictionList.Federal.Jurisdictions)
+                        foreach (var juris in Helper.Preferences.Current.DefaultJurisdictionList.Federal.Jurisdictions)
                         {
                             if (juris.Jurisdictions == null)
                             {
@@ -499,17 +499,17 @@ namespace Telbeno.Lmo.Gadgets
                     }
                 }
 
-                if (Preferences.Current.DefaultJurisdictionList.States != null)
+                if (Helper.Preferences.Current.DefaultJurisdictionList.States != null)
                 {
-                    if (Preferences.Current.DefaultJurisdictionList.States.Jurisdictions == null)
+                    if (Helper.Preferences.Current.DefaultJurisdictionList.States.Jurisdictions == null)
                     {
-                        var juris = Preferences.Current.DefaultJurisdictionList.States;
+                        var juris = Helper.Preferences.Current.DefaultJurisdictionList.States;
                         jurisdictionQueryString.Append(string.Format(jurisTemplate, "poly-jurisdiction", juris.Id, juris.HeaderName,
                             "Jurisdiction"));
                     }
                     else
                     {
-                        foreach (var juris in Preferences.Current.DefaultJurisdictionList.States.Jurisdictions)
+                        foreach (var juris in Helper.Preferences.Current.DefaultJurisdictionList.States.Jurisdictions)
                         {
                             jurisdictionQueryString.Append(string.Format(jurisTemplate, "poly-jurisdiction", juris.Id, juris.Title,
                                 "Jurisdiction"));

@@ -236,7 +236,7 @@ namespace Telbeno.Lmo.Gadgets.Helpers
 						citeData = PaneNotifierManager.GetCitationService(
 							document,
 							AppId,
-							Preferences.Current.DefaultJurisdiction.JurisdictionId,
+							Helper.Preferences.Current.DefaultJurisdiction.JurisdictionId,
 							operation,
 							dtCitesList);
 					}
@@ -418,12 +418,12 @@ namespace Telbeno.Lmo.Gadgets.Helpers
 
 				citeStack = BuildNavigationListForAll(dtoNavigator, citeStack, setImage);
 
-				if (Preferences.Current.DefaultGetCitedDocs.Value == "Citations List")
+				if (Helper.Preferences.Current.DefaultGetCitedDocs.Value == "Citations List")
 				{
 					dtoNavigator.CurrentCitationView = CitationViewType.ListView;
 					dtoNavigator.Url = null;
 				}
-				else if (Preferences.Current.DefaultGetCitedDocs.Value == "Citations with Context")
+				else if (Helper.Preferences.Current.DefaultGetCitedDocs.Value == "Citations with Context")
 				{
 					dtoNavigator.CurrentCitationView = CitationViewType.ContextView;
 					dtoNavigator.Url = null;
@@ -1864,7 +1864,7 @@ namespace Telbeno.Lmo.Gadgets.Helpers
 						string jurisdictionId = string.Empty;
 						if (!TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation.Equals(TelbenoAdaptation.TelbenoUp))
 						{
-							jurisdictionId = Preferences.Current.DefaultJurisdiction.JurisdictionId;
+							jurisdictionId = Helper.Preferences.Current.DefaultJurisdiction.JurisdictionId;
 						}
 
 						queryString = queryString.Replace("%JURISDICTION_ID%", jurisdictionId);
@@ -2115,13 +2115,13 @@ namespace Telbeno.Lmo.Gadgets.Helpers
 				DynamicUIManager dynamicUIManager = new DynamicUIManager();
 				PaneNotifierManager notifierManager = new PaneNotifierManager();
 				InstrumentationHelper.startTime = DateTime.Now;
-				string jurId = Preferences.Current.DefaultJurisdiction.JurisdictionId.Equals("1") ? string.Empty : Preferences.Current.DefaultJurisdiction.JurisdictionId;
+				string jurId = Helper.Preferences.Current.DefaultJurisdiction.JurisdictionId.Equals("1") ? string.Empty : Helper.Preferences.Current.DefaultJurisdiction.JurisdictionId;
 				XDocument dataDoc = dynamicUIManager.GetContextBasedData(Context, searchText, jurId, pageId, additionalParameters, DocProperties.AppType.ToString());
 				pageId = dataDoc.Root.FirstAttribute.Value;
 				XDocument configDoc = new XDocument(notifierManager.ConfigurationDocument);
 
 
-				if (!string.IsNullOrWhiteSpace(Preferences.Current.LsaFappUrl))
+				if (!string.IsNullOrWhiteSpace(Helper.Preferences.Current.LsaFappUrl))
 				{
 					this.GetLocalLsaState();
 				}
@@ -2147,7 +2147,7 @@ namespace Telbeno.Lmo.Gadgets.Helpers
 						// For private data
 						// Only write if it is defaulted to copycolstateflag value of 0.
 						// Only important when users change the search result page display it should not replace it when doing a new search.
-						if (Preferences.Current.LocalLsaState != LSAState.TabRightPaneOpen)
+						if (Helper.Preferences.Current.LocalLsaState != LSAState.TabRightPaneOpen)
 						{
 							pairs = from datum in pageDataPair.data.Descendants("Datum")
 									from attrib in pageDataPair.pageItem.DescendantsAndSelf().Attributes()
@@ -2187,7 +2187,7 @@ namespace Telbeno.Lmo.Gadgets.Helpers
 						node.Attribute("Image").Value = notifierManager.GetStringEncodedImage(node.Attribute("Image").Value);
 					}
 
-					if (Preferences.Current.LocalLsaState != LSAState.TabRightPaneOpen)
+					if (Helper.Preferences.Current.LocalLsaState != LSAState.TabRightPaneOpen)
 					{
 						// Hide the KS My Firm section in the navigation tree
 						(from node in pageNode.Elements("Section").Elements("Link").Elements("Section").Elements("Link")
@@ -2196,7 +2196,7 @@ namespace Telbeno.Lmo.Gadgets.Helpers
 					}
 
 					//hide my computer section in the navigation tree
-					if (!Preferences.Current.TelbenoUserEntitlement.MyComputer)
+					if (!Helper.Preferences.Current.TelbenoUserEntitlement.MyComputer)
 					{
 						(from node in pageNode.Elements("Section").Elements("Link")
 						  where node.Attribute("Title") != null && node.Attribute("Title").Value.Equals("My Computer", StringComparison.CurrentCultureIgnoreCase)
@@ -2204,7 +2204,7 @@ namespace Telbeno.Lmo.Gadgets.Helpers
 					}
 
 					//hide work folders in the navigation tree
-					if (!Preferences.Current.TelbenoUserEntitlement.WorkFolders)
+					if (!Helper.Preferences.Current.TelbenoUserEntitlement.WorkFolders)
 					{
 						(from node in pageNode.Elements("Section").Elements("Link")
 						  where node.Attribute("Title") != null && node.Attribute("Title").Value.Equals("Work Folders", StringComparison.CurrentCultureIgnoreCase)
@@ -2215,7 +2215,7 @@ namespace Telbeno.Lmo.Gadgets.Helpers
 						IEnumerable<XElement> glossarySectionLink = (from node in pageNode.Elements("Section").Elements("Link")
 																	 where node.Attribute("Title") != null && node.Attribute("Title").Value == "Telbeno® Firstlook"
 																	 select node);
-						if (Preferences.Current.TelbenoUserEntitlement.LPA)
+						if (Helper.Preferences.Current.TelbenoUserEntitlement.LPA)
 						{
 							if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation.Equals(TelbenoAdaptation.TelbenoUp))
 							{
@@ -2260,7 +2260,7 @@ namespace Telbeno.Lmo.Gadgets.Helpers
 		private void GetLocalLsaState()
 		{
 			string localLsaState = Telbeno.Lmo.ClientProxy.LocalLSAIntegrationMgr.GetLocalLsaState();
-			Preferences.Current.LocalLsaState = ((LSAState)Enum.Parse(typeof(LSAState), localLsaState));
+			Helper.Preferences.Current.LocalLsaState = ((LSAState)Enum.Parse(typeof(LSAState), localLsaState));
 		}
 
 		private ICitation GetCiteByCiteView(NavigatorReturnDtoEventArgs dtoNavigator, ICitation cite)

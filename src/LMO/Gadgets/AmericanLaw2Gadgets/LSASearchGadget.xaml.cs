@@ -16,7 +16,7 @@ using Telbeno.Lmo.Common;
 using Telbeno.Lmo.Diagnostics.Service;
 using Telbeno.Lmo.Gadgets.Common;
 using Telbeno.Lmo.Gadgets.Gadgets;
-using Telbeno.Lmo.Gadgets.Helper;
+using Telbeno.Lmo.Gadgets.Helpers;
 using Telbeno.Lmo.Gadgets.ViewModels;
 using Telbeno.Lmo.Helper;
 using Telbeno.Lmo.Logger;

@@ -342,9 +342,9 @@ namespace Telbeno.Lmo.Gadgets
                                 string strAccept = "Accept: application/atom+xml";
                                 string _headers = strAccept + "\r\n" + xSession + "\r\n" + xApplication + "\r\n" + xRequest;
                                 var moduleId = string.Empty;
-                                if (!string.IsNullOrEmpty(Preferences.Current.PracticeAdviceModules))
+                                if (!string.IsNullOrEmpty(Helper.Preferences.Current.PracticeAdviceModules))
                                 {
-                                    moduleId = Preferences.Current.PracticeAdviceModules.Contains(';') ? Preferences.Current.PracticeAdviceModules.Split(';')[0] : Preferences.Current.PracticeAdviceModules;
+                                    moduleId = Helper.Preferences.Current.PracticeAdviceModules.Contains(';') ? Helper.Preferences.Current.PracticeAdviceModules.Split(';')[0] : Helper.Preferences.Current.PracticeAdviceModules;
                                 }
                                 else
                                 {

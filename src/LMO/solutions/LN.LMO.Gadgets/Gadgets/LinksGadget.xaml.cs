@@ -139,7 +139,7 @@ namespace Telbeno.Lmo.Gadgets
                 foreach (XElement btnCongigElem in btnElemsConfigNodes)
                 {
                  //if there is a practice advisor restricted link, ensure adaption is LPA US
-                    if (btnCongigElem.Attribute("practiceAdvisorVisibility") != null && (btnCongigElem.Attribute("practiceAdvisorVisibility") == null || !Preferences.Current.TelbenoUserEntitlement.LPA || TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation != TelbenoAdaptation.PADUS_en_US))
+                    if (btnCongigElem.Attribute("practiceAdvisorVisibility") != null && (btnCongigElem.Attribute("practiceAdvisorVisibility") == null || !Helper.Preferences.Current.TelbenoUserEntitlement.LPA || TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation != TelbenoAdaptation.PADUS_en_US))
                     {
                         continue;
                     }
@@ -200,7 +200,7 @@ namespace Telbeno.Lmo.Gadgets
                     {
                         //Load Default the first link
                     BrowserGadgetEventArgs eventArgs = parameters as BrowserGadgetEventArgs;
-                    if ((Preferences.Current.TelbenoUserEntitlement.LPA || Preferences.Current.TelbenoUserEntitlement.LPAOnly) && TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == TelbenoAdaptation.PADUS_en_US && m_lstLinks.Count > 1 && parameters != null && (eventArgs.Operation == "Background") &&  eventArgs.EntityType != null && eventArgs.EntityType != "GlossaryTerm")
+                    if ((Helper.Preferences.Current.TelbenoUserEntitlement.LPA || Helper.Preferences.Current.TelbenoUserEntitlement.LPAOnly) && TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == TelbenoAdaptation.PADUS_en_US && m_lstLinks.Count > 1 && parameters != null && (eventArgs.Operation == "Background") &&  eventArgs.EntityType != null && eventArgs.EntityType != "GlossaryTerm")
                     {
                         m_IsFirstLinkClickedAsDefault = true;
                         lnkElement_Click(m_lstLinks[1], new RoutedEventArgs());
@@ -211,11 +211,11 @@ namespace Telbeno.Lmo.Gadgets
                         Button linkBtnToClick = m_lstLinks[0];
                         if ((GadgetParent as BaseGadget).GadgetName.Equals("2-searchall") || (GadgetParent as BaseGadget).GadgetName.Equals("2"))
                         {
-                            if (Preferences.Current.SearchTab != null)
+                            if (Helper.Preferences.Current.SearchTab != null)
                             {
                                 foreach (var link in m_lstLinks)
                                 {
-                                    if (Preferences.Current.SearchTab.HighLevelContentType != null && Preferences.Current.SearchTab.HighLevelContentType.Equals(link.Content.ToString(), System.StringComparison.OrdinalIgnoreCase))
+                                    if (Helper.Preferences.Current.SearchTab.HighLevelContentType != null && Helper.Preferences.Current.SearchTab.HighLevelContentType.Equals(link.Content.ToString(), System.StringComparison.OrdinalIgnoreCase))
                                     {
                                         linkBtnToClick = link;
                                         break;

@@ -19,7 +19,7 @@ namespace Telbeno.Lmo.Gadgets
     using System.Xml.Linq;
     using System.ComponentModel;
 
-    public partial class JurisdictionGadget : BaseGadget, INotifyPropertyChanged
+    public partial class ContentTypeGadget : BaseGadget, INotifyPropertyChanged
     {
         List<Button> m_lstButtons;
         object _lastSelecteditem;
@@ -113,13 +113,15 @@ namespace Telbeno.Lmo.Gadgets
 
         /// <summary>Constructor. 
         /// </summary>
-        public JurisdictionGadget(
+        public ContentTypeGadget(
                                      object parentGadget, 
                                      PageContainer gadgetContainer,
                                      PageControl gadgetPage
                                  ) : base(parentGadget, gadgetContainer, gadgetPage)
         { 
-           
+            InitializeComponent();
+            SetBorder(parentGadget);
+            InitJurisdictionGadget();
         }
 
         /// <summary>
@@ -223,6 +225,19 @@ namespace Telbeno.Lmo.Gadgets
 
         public IGadget SelectedGadget { get; set; }
 
+        /// <summary>
+        /// How the search of the link shown was asked for: "tabclick" when its button was clicked
+        /// </summary>
+        public string SearchOption { get; set; }
+
+        /// <summary>
+        /// The buttons of the gadget's links
+        /// </summary>
+        public List<Button> LstButtons
+        {
+            get { return m_lstButtons; }
+        }
+
         public object GadgetParameters { get; set; }
 
         /// <summary>
@@ -231,7 +246,29 @@ namespace Telbeno.Lmo.Gadgets
         /// <param name="gadgetNode"></param>
         public override void Load(XElement gadgetNode, object parameters)
         {
-            
+            try
+            {
+                base.Load(gadgetNode, parameters);
+                GadgetParameters = parameters;
+                JurisdictionChildGadgets = new System.Collections.ObjectModel.Collection<IGadget>();
+                foreach (XElement linkNode in gadgetNode.Elements("Link"))
+                {
+                    LinkButton btnElement = ButtonElement(linkNode);
+                    btnElement.Tag = linkNode;
+                    stkButtons.Children.Add(btnElement);
+                    m_lstButtons.Add(btnElement);
+                }
+                ResetButtonStyles();
+                if (m_lstButtons.Count > 0)
+                {
+                    m_IsFirstLinkClickedAsDefault = true;
+                    btnElement_Click(m_lstButtons[0], new RoutedEventArgs());
+                }
+            }
+            catch (Exception ex)
+            {
+                AddInTrace.WriteException(ex);
+            }
         }
         #region Events
 
@@ -310,8 +347,8 @@ namespace Telbeno.Lmo.Gadgets
                         gadget.OnGadgetEventHandler -= browserGadget.InvokeGadget;
                         gadget.OnGadgetEventHandler += browserGadget.InvokeGadget;
 
-                        ((BrowserGadget)browserGadget).OnBrowserHistoryChange -= ((JurisdictionGadget)gadget).SetJurisdictionID;
-                        ((BrowserGadget)browserGadget).OnBrowserHistoryChange += ((JurisdictionGadget)gadget).SetJurisdictionID;
+                        ((BrowserGadget)browserGadget).OnBrowserHistoryChange -= ((ContentTypeGadget)gadget).SetJurisdictionID;
+                        ((BrowserGadget)browserGadget).OnBrowserHistoryChange += ((ContentTypeGadget)gadget).SetJurisdictionID;
                     }
                 }
             }
@@ -345,7 +382,7 @@ namespace Telbeno.Lmo.Gadgets
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void btnElement_Click(object sender, RoutedEventArgs e)
+        public void btnElement_Click(object sender, RoutedEventArgs e)
         {
             ResetButtonStyles();
 
