@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Windows.Threading;
+using System.Xml.Linq;
+using Telbeno.Lmo.Common;
+using Telbeno.Lmo.Gadgets.Helpers;
+using Telbeno.Lmo.Preferences;
+using Xunit;
+
+namespace Telbeno.Lmo.Gadgets.Tests
+{
+    [Collection("StandIn")]
+    public class NotifierTests
+    {
+        // The UI thread's loop, which the notifier pumps while it waits for the service: a tick wakes it to see the wait is over
+        private static Timer Ticking()
+        {
+            Dispatcher dispatcher = Dispatcher.CurrentDispatcher;
+            return new Timer(_ => dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => { })), null, 50, 50);
+        }
+
+        private static RightPaneNotifier SignedInNotifier()
+        {
+            Assert.True(PreferencesDialogHelper.Current.ExecuteValidateAndOpenForms(false));
+            return new RightPaneNotifier(new Microsoft.Office.Interop.Word.Document(), null, null);
+        }
+
+        [Fact]
+        public void ASearchRaisesTheSearchEventAndItsPageHoldsTheServicesAddresses()
+        {
+            RightPaneNotifier notifier = SignedInNotifier();
+            BrowserGadgetEventArgs raised = null;
+            string page = null;
+            notifier.OnSearchEventHandler += (sender, args, selectedItem) => { raised = args; page = selectedItem; };
+
+            notifier.ExecuteSearch("duty of care", "2-searchall", "Search");
+            Assert.Equal("duty of care", raised.SearchText);
+            Assert.Equal("2-searchall", page);
+
+            XElement pageNode = notifier.ReadConfigNodes(raised.SearchText, page).Root;
+            Assert.Equal("2-searchall", (string)pageNode.Attribute("Id"));
+            var browser = pageNode.Descendants("Section").First(s => (string)s.Attribute("Id") == "brwSearchAll");
+            Assert.Equal("http://127.0.0.1:18080/lca/search?q=duty%20of%20care&source=all&jurisdiction=", (string)browser.Attribute("Url"));
+        }
+
+        // The add-in's part: the context of the document from the citation service's answer
+        private static Context ContextOf(string citations)
+        {
+            var context = new Context();
+            foreach (XElement c in XDocument.Parse(citations).Root.Elements("Citation"))
+            {
+                var citation = new CitationBE
+                {
+                    Start = (int)c.Attribute("Start"),
+                    Display = (string)c.Attribute("Display"),
+                    CaseNameForDelivery = (string)c.Attribute("CaseNameForDelivery"),
+                    DocumentId = (string)c.Attribute("DocumentId"),
+                    ContentComponentId = (string)c.Attribute("ContentComponentId"),
+                    ShepardId = (string)c.Attribute("ShepardId"),
+                    Signal = (int)c.Attribute("Signal"),
+                    HrefMulti = (string)c.Attribute("HrefMulti"),
+                    CiteUrl = (string)c.Attribute("CiteUrl"),
+                    ShepardReportUrl = (string)c.Attribute("ShepardReportUrl"),
+                    Link = (string)c.Attribute("CiteUrl")
+                };
+                citation.MultiSignalList.Add(new SignalListData { ShepardsSignal = citation.Signal, ShepardSignalReportUrl = citation.ShepardReportUrl });
+                context.Citations.Add(citation);
+            }
+            return context;
+        }
+
+        [Fact]
+        public void TheCitationsOfADocumentAreFoundAndShownInContextWithTheirSignals()
+        {
+            RightPaneNotifier notifier = SignedInNotifier();
+            string found;
+            using (Ticking())
+            {
+                found = notifier.ExecuteGetCitations("The duty in Donoghue v Stevenson, [1932] AC 562 was limited by Hadley v Baxendale, (1854) 9 Exch 341.", DocumentOperation.Validate, null);
+            }
+            Context context = ContextOf(found);
+            Assert.Equal(new[] { "Donoghue v Stevenson, [1932] AC 562", "Hadley v Baxendale, (1854) 9 Exch 341" }, context.Citations.Select(c => c.Display));
+            notifier.ExecuteContextChanged(context);
+
+            NavigatorReturnDtoEventArgs shown = null;
+            notifier.OnShowCitedCasesEventHandler += (sender, args) => shown = args;
+            notifier.ExecuteShowCitedCases(context.Citations[0], 1, context.Citations.Count);
+            Assert.Equal(new[] { -2, 1, 4 }, shown.NavigationView.Select(a => a.SignalId));
+            Assert.Equal(new[] { "2", "1", "1" }, shown.NavigationView.Select(a => a.Count));
+
+            shown.CurrentCitationView = CitationViewType.ContextView;
+            notifier.GetValidationView(shown, false);
+            Assert.Contains("Donoghue v Stevenson, [1932] AC 562 and Caparo Industries", notifier.CitationContext);
+            Assert.Contains("limits recovery to losses", notifier.CitationContext);
+            Assert.Equal(2, notifier.LsaCitation.Count);
+            Assert.EndsWith("CitationContext.html", shown.Url);
+        }
+
+        [Fact]
+        public void ADocumentWithoutCitationsHasNone()
+        {
+            string found;
+            using (Ticking())
+            {
+                found = SignedInNotifier().ExecuteGetCitations("A letter about nothing in particular.", DocumentOperation.Validate, null);
+            }
+            Assert.Empty(ContextOf(found).Citations);
+        }
+    }
+}
