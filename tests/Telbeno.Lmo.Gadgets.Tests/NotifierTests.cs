@@ -108,5 +108,34 @@ namespace Telbeno.Lmo.Gadgets.Tests
             }
             Assert.Empty(ContextOf(found).Citations);
         }
+
+        [Fact]
+        public void ACitedDocumentOpensAsTheBackgroundPageOfItsCase()
+        {
+            RightPaneNotifier notifier = SignedInNotifier();
+            var clicks = new List<Tuple<BrowserGadgetEventArgs, string>>();
+            notifier.OnEntityClickHandler += (sender, args, entityType) => clicks.Add(Tuple.Create(args, entityType));
+
+            notifier.ExecuteGetDocumentContent(new Context(), "doc-3", PreferenceCallerType.AppSetting);
+            Assert.Equal("Hadley v Baxendale", clicks.Single().Item1.SearchText);
+            Assert.Equal("case", clicks.Single().Item2);
+
+            XElement page = notifier.ReadConfigNodes(clicks[0].Item1.SearchText, clicks[0].Item2, "Background").Root;
+            Assert.Equal("Background", (string)page.Attribute("Id"));
+            Assert.Equal("http://127.0.0.1:18080/lca/search?q=Hadley%20v%20Baxendale&source=background",
+                (string)page.Descendants("Section").Single(s => (string)s.Attribute("Id") == "brwBackground").Attribute("Url"));
+            Assert.Null(notifier.ReadConfigNodes("Hadley v Baxendale", "Vessel", "Background"));
+        }
+
+        [Fact]
+        public void ALinkOpensInATabNamedAfterItsPage()
+        {
+            RightPaneNotifier notifier = SignedInNotifier();
+            BrowserGadgetEventArgs opened = null;
+            notifier.OnOpenLinkEventHandler += (sender, args) => opened = args;
+            notifier.ExecuteOpenLinkOnRightPane("http://127.0.0.1:18080/lca/document?id=doc-2");
+            Assert.Equal("Contract formation: offer and acceptance", opened.SearchText);
+            Assert.Equal(BrowserUrlType.Weblink, opened.BrowserDataType);
+        }
     }
 }
