@@ -1,17 +1,30 @@
 namespace Telbeno.Lmo.Common
 {
     /// <summary>
-    /// How the citations of a document are shown
+    /// How the citations of a document are shown; the first three are the navigator's views, in its order
+    /// (the files name the list and the context views under several names)
     /// </summary>
     public enum CitationViewType
     {
-        List,
-        ListView,
-        CitationsList,
-        CitationsInContext,
-        WithContext,
-        ContextView,
-        Navigator,
+        /// <summary>
+        /// One citation at a time ("Cite by Cite")
+        /// </summary>
+        Navigator = 0,
+
+        /// <summary>
+        /// The citations listed
+        /// </summary>
+        ListView = 1,
+        CitationsList = ListView,
+        List = ListView,
+
+        /// <summary>
+        /// The citations with the passages of their documents
+        /// </summary>
+        ContextView = 2,
+        CitationsInContext = ContextView,
+        WithContext = ContextView,
+
         Document,
         FullText,
         FreeCite,

@@ -14,30 +14,11 @@ namespace Telbeno.Lmo.Gadgets
     using System.Windows.Markup;
     using System.Xml.Linq;
 
-    public class NavigatorGadget : BaseGadget, IComponentConnector
+    public partial class NavigatorGadget : BaseGadget
     {
         public static int narrowbySelectedIndex;
         public static bool isCmbSortingAlphabetical;
         private string m_refBrowserName;
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-        internal Label lblAnalysis;
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-        internal ComboBox cmbAnalysis;
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-        internal NavigatorControl navControl;
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-        internal Label lblShow;
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-        internal ComboBox cmbCiteView;
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-        internal Label lblNarrow;
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-        internal ComboBox cmbBoxNarrowBy;
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-        internal Label lblSorting;
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-        internal ComboBox cmbBoxSorting;
-        private bool _contentLoaded;
 
         public NavigatorGadget(object parentGadget, PageContainer gadgetContainer, PageControl gadgetPage) : base(parentGadget, gadgetContainer, gadgetPage)
         {
@@ -562,67 +543,6 @@ namespace Telbeno.Lmo.Gadgets
             {
                 AddInTrace.WriteException(exception);
             }
-        }
-
-        [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0"), SuppressMessage("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
-        internal Delegate _CreateDelegate(Type delegateType, string handler)
-        {
-            return Delegate.CreateDelegate(delegateType, this, handler);
-        }
-
-        [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (!this._contentLoaded)
-            {
-                this._contentLoaded = true;
-                Uri resourceLocator = new Uri("/Telbeno.Lmo.Gadgets;component/gadgets/navigatorgadget.xaml", UriKind.Relative);
-                Application.LoadComponent(this, resourceLocator);
-            }
-        }
-
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0"), SuppressMessage("Microsoft.Design", "CA1033:InterfaceMethodsShouldBeCallableByChildTypes"), DebuggerNonUserCode, SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity"), EditorBrowsable(EditorBrowsableState.Never), SuppressMessage("Microsoft.Performance", "CA1800:DoNotCastUnnecessarily")]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    this.lblAnalysis = (Label)target;
-                    return;
-
-                case 2:
-                    this.cmbAnalysis = (ComboBox)target;
-                    return;
-
-                case 3:
-                    this.navControl = (NavigatorControl)target;
-                    return;
-
-                case 4:
-                    this.lblShow = (Label)target;
-                    return;
-
-                case 5:
-                    this.cmbCiteView = (ComboBox)target;
-                    return;
-
-                case 6:
-                    this.lblNarrow = (Label)target;
-                    return;
-
-                case 7:
-                    this.cmbBoxNarrowBy = (ComboBox)target;
-                    return;
-
-                case 8:
-                    this.lblSorting = (Label)target;
-                    return;
-
-                case 9:
-                    this.cmbBoxSorting = (ComboBox)target;
-                    return;
-            }
-            this._contentLoaded = true;
         }
     }
 }
