@@ -63,15 +63,6 @@ namespace Telbeno.Lmo.Gadgets.Helpers
         protected string entireCitationHtmlData;
 
         /// <summary>
-        /// Starts the document's properties and context
-        /// </summary>
-        protected void InitDocumentObject()
-        {
-            DocProperties = new DocumentProperties();
-            Context = new Context();
-        }
-
-        /// <summary>
         /// Runs a method of the add-in for the document
         /// </summary>
         protected void ExecuteLeft(object document, string methodName, object source, params object[] args)
