@@ -11,7 +11,6 @@ using System.Windows.Media.Animation;
 using System.Xml.Linq;
 using Telbeno.Lmo.Common;
 using Telbeno.Lmo.Gadgets.Common;
-using Telbeno.Lmo.ClientProxy.ServiceDataContracts;
 using Telbeno.Lmo.ClientProxy;
 using System.Windows.Threading;
 using System.Runtime.Serialization.Json;

@@ -11,7 +11,6 @@ using System.Windows.Controls;
 using Telbeno.Lmo.Gadgets.Common;
 using Telbeno.Lmo.Common;
 using Telbeno.Lmo.Helper;
-using Telbeno.Lmo.Gadgets.Adapters;
 using System.Diagnostics.CodeAnalysis;
 
 namespace Telbeno.Lmo.Gadgets
@@ -30,7 +29,7 @@ namespace Telbeno.Lmo.Gadgets
         private PageContainer _gadgetContainer;
         private AdvancedWindowsFormsHost _winformsHost = new AdvancedWindowsFormsHost();
 
-        private SpinnerControl _spinnerControl;
+        private WaitControl _spinnerControl;
         private ExpanderBrowserContent _browser;
         private ContentExpanderViewModel _viewModel;
         #endregion
@@ -292,7 +291,7 @@ namespace Telbeno.Lmo.Gadgets
             {
                 if (gridBrowserProgressBar.Children.Contains(_winformsHost))
                 {
-                    _spinnerControl = new SpinnerControl();
+                    _spinnerControl = new WaitControl();
                     _spinnerControl.InitializeControl();                                        
                     gridBrowserProgressBar.Children.Remove(_winformsHost);
                     gridBrowserProgressBar.Children.Add(_spinnerControl);
@@ -376,7 +375,7 @@ namespace Telbeno.Lmo.Gadgets
 
         public void InitiateZoomUpdate()
         {
-            _gadgetContainer.Notifier.ZoomChangeEventHandler += new Action<object>(UpdateZoomValue);
+            _gadgetContainer.Notifier.OnZoomChangeEventHandler += new Action<object>(UpdateZoomValue);
         }
 
 

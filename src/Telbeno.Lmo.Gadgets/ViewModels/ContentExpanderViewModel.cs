@@ -1,0 +1,45 @@
+using System;
+using System.Windows;
+
+namespace Telbeno.Lmo.Gadgets.ViewModels
+{
+    /// <summary>
+    /// A pane that opens to show a page: shown when it has a page and is allowed, open when it has room
+    /// </summary>
+    public class ContentExpanderViewModel : BaseViewModel
+    {
+        private Visibility m_expanderVisibility = Visibility.Collapsed;
+        private bool m_isExpanded;
+
+        /// <summary>
+        /// The page the pane shows
+        /// </summary>
+        public Uri BrowseUrl { get; set; }
+
+        public double ExpanderHeight { get; set; }
+
+        public Visibility ExpanderVisibility
+        {
+            get { return m_expanderVisibility; }
+            set { m_expanderVisibility = value; OnPropertyChanged("ExpanderVisibility"); }
+        }
+
+        public bool IsExpanded
+        {
+            get { return m_isExpanded; }
+            private set { m_isExpanded = value; OnPropertyChanged("IsExpanded"); }
+        }
+
+        /// <summary>
+        /// Hides the pane that has no page to show, and opens the one that has room
+        /// </summary>
+        public void SetExpanderState()
+        {
+            if (BrowseUrl == null)
+            {
+                ExpanderVisibility = Visibility.Collapsed;
+            }
+            IsExpanded = ExpanderVisibility == Visibility.Visible && ExpanderHeight > 0;
+        }
+    }
+}
