@@ -1,0 +1,52 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection.Metadata;
+using System.Reflection.PortableExecutable;
+using System.Xml.Linq;
+using Telbeno.Lmo.Common;
+using Telbeno.LMO.Manager.Client;
+using Xunit;
+
+namespace Telbeno.Lmo.Gadgets.Tests
+{
+    public class PageDefinitionTests
+    {
+        // The pages the code opens by their ids, beside those of the search menu
+        private static readonly string[] s_pagesOpened =
+        {
+            "CitedCases", "report", "Background", "TermOfArt", "WorkFolders", "3", "4", "ClausesContracts", "SamplesForms",
+            "PracticeAdvisor", "2-telbeno-practice-advice-browse", "2-telbeno-forms-browse", "2-telbeno-practice-advice-browse-subtopic",
+            "LSAPage", "Document", "AddNewPage", "LGBPage", "CA_Quickcite"
+        };
+
+        // The full names of the types the assembly declares, read from its metadata (its screens cannot be loaded here)
+        private static HashSet<string> DeclaredTypes()
+        {
+            using (var file = File.OpenRead(new Uri(typeof(TelbenoConfiguration).Assembly.CodeBase).LocalPath))
+            using (var pe = new PEReader(file))
+            {
+                MetadataReader reader = pe.GetMetadataReader();
+                return new HashSet<string>(reader.TypeDefinitions.Select(h => reader.GetTypeDefinition(h))
+                    .Select(t => reader.GetString(t.Namespace) + "." + reader.GetString(t.Name)));
+            }
+        }
+
+        [Fact]
+        public void EveryPageOpenedIsDefinedAndEverySectionIsAGadgetOfTheAssembly()
+        {
+            XDocument pages = new PaneNotifierManager().ConfigurationDocument;
+            var defined = new HashSet<string>(pages.Descendants("Page").Select(p => (string)p.Attribute("Id")));
+            var opened = TelbenoVcmConfiguration.Current.LoadConfigFile().Descendants()
+                .Where(e => e.Name == "search-option" || e.Name == "search-sub-option")
+                .Select(e => (string)e.Attribute("Page"))
+                .Concat(s_pagesOpened);
+            Assert.Equal(new string[0], opened.Where(id => !defined.Contains(id)).ToArray());
+
+            HashSet<string> declared = DeclaredTypes();
+            var sectionTypes = pages.Descendants("Section").Select(s => (string)s.Attribute("Type")).Distinct().ToList();
+            Assert.Equal(new string[0], sectionTypes.Where(type => !declared.Contains(TelbenoConfiguration.TelbenoConfigurationInstance.GetTypeName(type == "Jurisdiction" ? "ContentType" : type) ?? "?")).ToArray());
+        }
+    }
+}
