@@ -79,7 +79,8 @@ namespace Telbeno.Lmo.Stubs
             }
             XElement citation = m_data.Root.Element("Citations").Elements("Citation").FirstOrDefault(c => (string)c.Attribute("DocumentId") == id);
             string site = request.Url.GetLeftPart(UriPartial.Authority) + SitePath;
-            string head = Meta("titleId", (string)document.Attribute("Title"))
+            string head = Meta("lmofulldocmeta", id)
+                + Meta("titleId", (string)document.Attribute("Title"))
                 + Meta("publicUriId", site + "document?id=" + id)
                 + Meta("permaUriId", site + "document?id=" + id)
                 + Meta("deliveryUriId", site + "courier?docs=" + id);
