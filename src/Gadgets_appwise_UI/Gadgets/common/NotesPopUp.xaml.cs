@@ -48,7 +48,7 @@ typeof(NotesPopUp), new UIPropertyMetadata(false));
         }
 
         public static readonly DependencyProperty NoteLabelWidthProperty = DependencyProperty.Register("NoteLabelWidth", typeof(Double),
-typeof(CustomImageButton), new UIPropertyMetadata(16.0));
+typeof(NotesPopUp), new UIPropertyMetadata(16.0));
 
         public Double NoteLabelWidth
         {
@@ -57,7 +57,7 @@ typeof(CustomImageButton), new UIPropertyMetadata(16.0));
         }
 
         public static readonly DependencyProperty NoteLabelHeightProperty = DependencyProperty.Register("NoteLabelHeight", typeof(Double),
-typeof(CustomImageButton), new UIPropertyMetadata(16.0));
+typeof(NotesPopUp), new UIPropertyMetadata(16.0));
 
         public Double NoteLabelHeight
         {
@@ -88,7 +88,7 @@ typeof(RoutedEventHandler), typeof(NotesPopUp));
         public NotesPopUp()
         {
             InitializeComponent();
-            string imgPath = Common.TelbenoConfiguration.TelbenoConfigurationInstance.TelbenoFolderPath + @"PushPin\drag.jpg";
+            string imgPath = Telbeno.Lmo.Common.TelbenoConfiguration.TelbenoConfigurationInstance.TelbenoFolderPath + @"PushPin\drag.jpg";
             btnResizeNotes.Source = new System.Windows.Media.ImageSourceConverter().ConvertFromString(imgPath) as ImageSource;
             txtDateTime.Text = DateTime.Now.ToString("g");
             notesPopupText. MaxLength  = 3950;
