@@ -1,6 +1,4 @@
 using System;
-using System.Net;
-using System.Security.Cryptography.X509Certificates;
 using System.Windows;
 using Document = Microsoft.Office.Interop.Word.Document;
 using ApplicationClass = Microsoft.Office.Interop.Word.ApplicationClass;
@@ -23,9 +21,7 @@ namespace WordHost
             using (var server = new StandInServer())
             {
                 server.Start();
-                string thumbprint = server.Certificate.Thumbprint;
-                ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, errors) =>
-                    errors == System.Net.Security.SslPolicyErrors.None || new X509Certificate2(certificate).Thumbprint == thumbprint;
+                server.TrustCertificate();
 
                 var app = new System.Windows.Application();
                 Document document = new ApplicationClass().Documents.Add();

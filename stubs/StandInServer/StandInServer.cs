@@ -70,6 +70,16 @@ namespace Telbeno.Lmo.Stubs
         /// </summary>
         public X509Certificate2 Certificate { get; private set; }
 
+        /// <summary>
+        /// Lets the HTTPS clients of this process accept the certificate of the HTTPS port
+        /// </summary>
+        public void TrustCertificate()
+        {
+            string thumbprint = Certificate.Thumbprint;
+            ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, errors) =>
+                errors == SslPolicyErrors.None || new X509Certificate2(certificate).Thumbprint == thumbprint;
+        }
+
         public void Start()
         {
             m_listener.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", HttpPort));

@@ -1,5 +1,4 @@
 using System;
-using System.Net;
 using System.Threading;
 using System.Windows.Threading;
 using Telbeno.Lmo.Common;
@@ -19,9 +18,7 @@ namespace Telbeno.Lmo.Gadgets.Tests
         {
             Server = new StandInServer();
             Server.Start();
-            string thumbprint = Server.Certificate.Thumbprint;
-            ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, errors) =>
-                errors == System.Net.Security.SslPolicyErrors.None || new System.Security.Cryptography.X509Certificates.X509Certificate2(certificate).Thumbprint == thumbprint;
+            Server.TrustCertificate();
             var ready = new ManualResetEventSlim();
             m_uiThread = new Thread(() =>
             {
