@@ -5,6 +5,8 @@ using Telbeno.Lmo.Logger;
 using Microsoft.Office.Interop.Word;
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Media;
 
@@ -98,6 +100,39 @@ namespace Telbeno.Lmo.Gadgets
                 }
             }
 
+        }
+
+        private IEnumerable<RightPane> PanesOf(Guid documentId)
+        {
+            return _panes.Values.Where(p => p.Notifier != null && p.Notifier.DocProperties != null && p.Notifier.DocProperties.DocumentId == documentId);
+        }
+
+        public void NotifyPinSync(Guid documentId, bool isPinned)
+        {
+            foreach (RightPane pane in PanesOf(documentId))
+            {
+                foreach (PinnedItemsHeader gadget in pane.GadgetContainer.GetChildGadgets<PinnedItemsHeader>() ?? new List<PinnedItemsHeader>())
+                {
+                    gadget.InvokeGadget(this, isPinned);
+                }
+            }
+        }
+
+        public void NotifyNoteSync(Guid documentId, string noteButtonId, string notesPreview)
+        {
+            foreach (RightPane pane in PanesOf(documentId))
+            {
+                foreach (BrowserGadget gadget in pane.GadgetContainer.GetChildGadgets<BrowserGadget>() ?? new List<BrowserGadget>())
+                {
+                    gadget.SynchNote(noteButtonId, notesPreview);
+                }
+            }
+        }
+
+        public IntPtr GetPaneHandle(IntPtr customPaneHandle)
+        {
+            RightPane pane = _panes.Values.FirstOrDefault(p => p.Notifier != null && p.Notifier.CustomPaneHandle == customPaneHandle);
+            return pane == null ? customPaneHandle : pane.ParentHandle;
         }
 
         private void Route(object doc, string methodName, object source, object[] args)

@@ -22,5 +22,10 @@ namespace Telbeno.Lmo.Common
         /// What the user does with the document: "Background", a page id...
         /// </summary>
         public string CurrentOperation { get; set; }
+
+        /// <summary>
+        /// Whether the mail is being written (not read)
+        /// </summary>
+        public bool MailComposeMode { get; set; }
     }
 }

@@ -23,6 +23,11 @@ namespace Telbeno.Lmo.Gadgets
 
         IntPtr WpfHandle { get; set; }
 
+        /// <summary>
+        /// The window of the Office custom task pane the pane is shown in
+        /// </summary>
+        IntPtr CustomPaneHandle { get; set; }
+
         DocumentProperties DocProperties { get; }
 
         IPaneManager PaneManager { get; }
@@ -126,5 +131,9 @@ namespace Telbeno.Lmo.Gadgets
         void CloseProgressBarForGcd();
 
         void OnSendMailOptionChanged(string sendEmailOption);
+
+        void OnPinnedItemCountChanged(int change);
+
+        void EmbedPinnedItems(Guid documentId, string sendEmailOption);
     }
 }

@@ -28,6 +28,9 @@ namespace Telbeno.Lmo.Helper
         [DllImport("user32.dll")]
         internal static extern int SetWindowLong(IntPtr hWnd, int index, int value);
 
+        [DllImport("user32.dll")]
+        internal static extern IntPtr SetParent(IntPtr hWndChild, IntPtr hWndNewParent);
+
         [StructLayout(LayoutKind.Sequential)]
         internal struct RECT
         {

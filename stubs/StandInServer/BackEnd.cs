@@ -26,6 +26,9 @@ namespace Telbeno.Lmo.Stubs
         // delivery job id -> the ids of the documents asked to be delivered
         private readonly ConcurrentDictionary<string, List<string>> m_jobs = new ConcurrentDictionary<string, List<string>>();
 
+        // delivery job id -> the note to put on top of its documents
+        private readonly ConcurrentDictionary<string, string> m_notes = new ConcurrentDictionary<string, string>();
+
         public BackEnd(StandInData data)
         {
             m_data = data;
@@ -43,6 +46,7 @@ namespace Telbeno.Lmo.Stubs
             routes["/lca/courier"] = SignedIn(Courier);
             routes["/lca/courier/shepards"] = SignedIn(Courier);
             routes["/lca/courier/workfolder"] = SignedIn(Courier);
+            routes["/lca/courier/status"] = SignedIn(CourierStatus);
         }
 
         internal static string Form(HttpListenerRequest request, string name)
@@ -142,7 +146,8 @@ namespace Telbeno.Lmo.Stubs
         }
 
         /// <summary>
-        /// The courier: a POST naming documents to deliver (in any of its fields) makes a job and answers its id;
+        /// The courier: a POST naming documents to deliver (in its address or any of its fields) makes a job and answers its id,
+        /// or, asked for XML, the address where to ask for the job (a note posted goes on top of the documents);
         /// a GET with the job id answers the delivered documents
         /// </summary>
         private Answer Courier(HttpListenerRequest request)
@@ -152,23 +157,32 @@ namespace Telbeno.Lmo.Stubs
                 string posted;
                 using (var reader = new StreamReader(request.InputStream, request.ContentEncoding))
                 {
-                    posted = HttpUtility.UrlDecode(reader.ReadToEnd());
+                    posted = reader.ReadToEnd();
                 }
-                var ids = m_data.Documents.Select(d => (string)d.Attribute("Id")).Where(id => Regex.IsMatch(posted, @"\b" + Regex.Escape(id) + @"\b")).ToList();
+                string named = HttpUtility.UrlDecode(request.Url.Query + "&" + posted);
+                var ids = m_data.Documents.Select(d => (string)d.Attribute("Id")).Where(id => Regex.IsMatch(named, @"\b" + Regex.Escape(id) + @"\b")).ToList();
                 if (ids.Count == 0)
                 {
                     return Answer.Error(400, "Nothing to deliver.");
                 }
                 string job = "job-" + Guid.NewGuid().ToString("N").Substring(0, 12);
                 m_jobs[job] = ids;
-                return new Answer { ContentType = "text/plain", Body = job };
+                m_notes[job] = HttpUtility.ParseQueryString(posted)["notes"] ?? string.Empty;
+                return (request.AcceptTypes ?? new string[0]).Any(t => t.Contains("xml"))
+                    ? Xml(new XElement("refreshURL", Site(request) + "/courier/status?jobid=" + job))
+                    : new Answer { ContentType = "text/plain", Body = job };
             }
             List<string> asked;
             if (!m_jobs.TryGetValue(request.QueryString["jobid"] ?? string.Empty, out asked))
             {
                 return Answer.Error(404, "No such job.");
             }
+            string note;
             var html = new System.Text.StringBuilder("<html><body>");
+            if (m_notes.TryGetValue(request.QueryString["jobid"], out note) && note.Length > 0)
+            {
+                html.AppendFormat("<p>Note: {0}</p><hr/>", HttpUtility.HtmlEncode(note));
+            }
             foreach (string id in asked)
             {
                 XElement document = m_data.Documents.FirstOrDefault(d => (string)d.Attribute("Id") == id);
@@ -178,6 +192,21 @@ namespace Telbeno.Lmo.Stubs
                 }
             }
             return new Answer { ContentType = "text/html; charset=utf-8", Body = html.Append("</body></html>").ToString(), FileName = request.QueryString["jobid"] + ".htm" };
+        }
+
+        /// <summary>
+        /// Where to fetch the documents of a delivery job: named after its first document
+        /// </summary>
+        private Answer CourierStatus(HttpListenerRequest request)
+        {
+            List<string> asked;
+            string job = request.QueryString["jobid"] ?? string.Empty;
+            if (!m_jobs.TryGetValue(job, out asked))
+            {
+                return Answer.Error(404, "No such job.");
+            }
+            string title = (string)m_data.Documents.First(d => (string)d.Attribute("Id") == asked[0]).Attribute("Title");
+            return Xml(new XElement("downloadURL", Site(request) + "/courier?jobid=" + job + "&fileName=" + Uri.EscapeDataString(title)));
         }
 
         /// <summary>
@@ -252,12 +281,13 @@ namespace Telbeno.Lmo.Stubs
         }
 
         /// <summary>
-        /// The user of the request's session, or null when it has none
+        /// The user of the request's session (in its header or its sign-in cookie), or null when it has none
         /// </summary>
         internal string User(HttpListenerRequest request)
         {
             string user;
-            string session = request.Headers["X-LN-Session"];
+            Cookie remember = request.Cookies["LNRememberMe"];
+            string session = request.Headers["X-LN-Session"] ?? (remember == null ? null : Uri.UnescapeDataString(remember.Value).Split('|').ElementAtOrDefault(2));
             return session != null && m_sessions.TryGetValue(session, out user) ? user : null;
         }
 

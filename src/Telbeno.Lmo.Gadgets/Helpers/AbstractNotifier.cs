@@ -21,6 +21,8 @@ namespace Telbeno.Lmo.Gadgets.Helpers
 
         public IntPtr WpfHandle { get; set; }
 
+        public IntPtr CustomPaneHandle { get; set; }
+
         public IPaneManager PaneManager { get; protected set; }
 
         public ILmoAPI LmoApi { get; protected set; }

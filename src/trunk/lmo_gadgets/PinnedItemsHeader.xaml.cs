@@ -26,7 +26,7 @@ namespace Telbeno.Lmo.Gadgets
     using Telbeno.Lmo.Helper;
     using Telbeno.Lmo.Logger;
     using Telbeno.Lmo.Services;
-    using Telbeno.Lmo.Diagnostics;
+    using Telbeno.Lmo.Diagnostics.Service;
     using Telbeno.Lmo.Server;
     using Telbeno.Lmo.Common;
     using Microsoft.Search.Interop;
@@ -47,9 +47,9 @@ namespace Telbeno.Lmo.Gadgets
         {
             get
             {
-                if (this.GadgetContainer != null && this.GadgetContainer.Notifier != null && this.GadgetContainer.Notifier.Document != null)
+                if (this.GadgetContainer != null && this.GadgetContainer.Notifier != null && this.GadgetContainer.Notifier.DocProperties != null)
                 {
-                    return this.GadgetContainer.Notifier.Document.AppType;
+                    return this.GadgetContainer.Notifier.DocProperties.AppType;
                 }
                 return OfficeAppType.None;
             }
@@ -184,7 +184,7 @@ namespace Telbeno.Lmo.Gadgets
                 this.IsVisibleChanged += this.PinnedItemsHeader_IsVisibleChanged;
                 PinnedItemsHeader.tabWidth = this.GadgetContainer.MainTabControl.ActualWidth;
                 IUserStorageAreaProvider userStorageAreaProvider = Facade.Current.UserStorageArea;
-                Guid docID = this.GadgetContainer.Notifier.Document.DocumentId;
+                Guid docID = this.GadgetContainer.Notifier.DocProperties.DocumentId;
                 string notes = string.Empty;
                 this.PinnedItemsCollection = userStorageAreaProvider.GetPinnedItems(docID, notes, true);
                 PinnedItemsCol = this.PinnedItemsCollection;
@@ -224,7 +224,7 @@ namespace Telbeno.Lmo.Gadgets
             try
             {
                 IUserStorageAreaProvider userStorageAreaProvider = Facade.Current.UserStorageArea;
-                Guid docId = this.GadgetContainer.Notifier.Document.DocumentId; 
+                Guid docId = this.GadgetContainer.Notifier.DocProperties.DocumentId; 
                 String notes = String.Empty;
                 this.PinnedItemsCollection = userStorageAreaProvider.GetPinnedItems(docId, notes, this.PinnedItemsCollection, shepSignalChangeRequired);
                 PinnedItemsCol = this.PinnedItemsCollection;
@@ -824,9 +824,9 @@ namespace Telbeno.Lmo.Gadgets
                 string notesPreview = noteText.Substring(0, noteText.Length > 250 ? 250 : noteText.Length);
                 notesPinBtnForSync = "NoteButton" + this.m_notes.PinID;
                 IUserStorageAreaProvider userStorageAreaProvider = Facade.Current.UserStorageArea;
-                userStorageAreaProvider.AddUpdateNote(new Guid(notesPinBtnForSync.Replace("NoteButton", string.Empty)), noteText, this.GadgetContainer.Notifier.Document.AppType);
+                userStorageAreaProvider.AddUpdateNote(new Guid(notesPinBtnForSync.Replace("NoteButton", string.Empty)), noteText, this.GadgetContainer.Notifier.DocProperties.AppType);
                 this.UpdatePinnedItemsTab();
-                this.GadgetContainer.Notifier.PaneManager.NotifyNoteSync(this.GadgetContainer.Notifier.Document.DocumentId, notesPinBtnForSync, notesPreview);
+                this.GadgetContainer.Notifier.PaneManager.NotifyNoteSync(this.GadgetContainer.Notifier.DocProperties.DocumentId, notesPinBtnForSync, notesPreview);
 
                 if (this.m_noteWindow != null && this.m_noteWindow.IsVisible)
                 {
@@ -873,7 +873,7 @@ namespace Telbeno.Lmo.Gadgets
         {
             try
             {
-                OfficeAppType appType = this.GadgetContainer.Notifier.Document.AppType;
+                OfficeAppType appType = this.GadgetContainer.Notifier.DocProperties.AppType;
                 if (appType == OfficeAppType.None)
                 {
                     return;
@@ -919,7 +919,7 @@ namespace Telbeno.Lmo.Gadgets
         private void InitializeOutlookHeader()
         {
             this.lblSendPinnedItemInEmail.Text = "When I reply or forward:";
-            if (this.GadgetContainer.Notifier.Document.MailComposeMode)
+            if (this.GadgetContainer.Notifier.DocProperties.MailComposeMode)
             {
                 this.lblSendPinnedItemInEmail.Text = "In this message:";
                 this.txtSendNow.Visibility = Visibility.Visible;
@@ -936,10 +936,10 @@ namespace Telbeno.Lmo.Gadgets
             string imageUri = "pack://application:,,,/Telbeno.Lmo.Gadgets;component/Images/OutlookIcon.jpg";
             this.imgDocEmailImage.Source = new ImageSourceConverter().ConvertFromString(imageUri) as ImageSource;
 
-            this.lblDocEmailName.Content = this.GadgetContainer.Notifier.Document.Name;
-            this.lblDocEmailName.ToolTip = this.GadgetContainer.Notifier.Document.Name;
+            this.lblDocEmailName.Content = this.GadgetContainer.Notifier.DocProperties.Name;
+            this.lblDocEmailName.ToolTip = this.GadgetContainer.Notifier.DocProperties.Name;
 
-            if (!this.GadgetContainer.Notifier.Document.MailComposeMode)
+            if (!this.GadgetContainer.Notifier.DocProperties.MailComposeMode)
             {
                 ComboBoxItem optionOne = new ComboBoxItem();
                 optionOne.Content = "Do not include these items";
@@ -995,8 +995,8 @@ namespace Telbeno.Lmo.Gadgets
             string imageUri = "pack://application:,,,/Telbeno.Lmo.Gadgets;component/Images/WordIcon.jpg";
             this.imgDocEmailImage.Source = new ImageSourceConverter().ConvertFromString(imageUri) as ImageSource;
 
-            this.lblDocEmailName.Content = this.GadgetContainer.Notifier.Document.Name;
-            this.lblDocEmailName.ToolTip = this.GadgetContainer.Notifier.Document.Name;
+            this.lblDocEmailName.Content = this.GadgetContainer.Notifier.DocProperties.Name;
+            this.lblDocEmailName.ToolTip = this.GadgetContainer.Notifier.DocProperties.Name;
             OutlookTelbenoStatus outlookTelbenoStatus = PinNotesHelper.CheckIfOutlookAndLmoExist();
             this.lblSendPinnedItemInEmail.Visibility = Visibility.Collapsed;
             this.cmbSendEmailOptions.Visibility = Visibility.Collapsed;
@@ -1183,7 +1183,7 @@ namespace Telbeno.Lmo.Gadgets
 
             PinnedItem currentPinnedItem = (from p in this.PinnedItemsCollection where p.PinId == currentItemID select p).FirstOrDefault();
                                                
-            currentPinnedItem.AppType = this.GadgetContainer.Notifier.Document.AppType;
+            currentPinnedItem.AppType = this.GadgetContainer.Notifier.DocProperties.AppType;
             IUserStorageAreaProvider userStorageAreaProvider = Facade.Current.UserStorageArea;
             userStorageAreaProvider.UnpinItem(currentPinnedItem);
             this.PinnedItemsCollection.Remove(currentPinnedItem);
@@ -1192,7 +1192,7 @@ namespace Telbeno.Lmo.Gadgets
             this.GadgetContainer.Notifier.OnPinnedItemCountChanged(-1);
             this.UpdatePinnedItemCount();
 
-            this.GadgetContainer.Notifier.PaneManager.NotifyPinSync(this.GadgetContainer.Notifier.Document.DocumentId, false);
+            this.GadgetContainer.Notifier.PaneManager.NotifyPinSync(this.GadgetContainer.Notifier.DocProperties.DocumentId, false);
             if (this.PinnedItemsCollection.Count < 1)
             {
                 this.stkPnlNoPinnedItems.Visibility = Visibility.Visible;
@@ -1287,13 +1287,13 @@ namespace Telbeno.Lmo.Gadgets
                 return;
             }
 
-            if (this.GadgetContainer.Notifier.Document.AppType == OfficeAppType.Outlook)
+            if (this.GadgetContainer.Notifier.DocProperties.AppType == OfficeAppType.Outlook)
             {
                 //// Upating the status in compose mail. Update in this Compose mode whenever user clicks on Email this list of Links.
-                if (this.GadgetContainer.Notifier.Document.MailComposeMode)
+                if (this.GadgetContainer.Notifier.DocProperties.MailComposeMode)
                 {
                     this.EmbedPinnedItemsAsLinksForComposeMode();
-                    Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(InstrumentationFunctionality.PinnedItemHeaderLinksEmailSend.ToString(), string.Empty, this.GadgetContainer.Notifier.Document.AppType.ToString(), string.Empty, true));
+                    Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(InstrumentationFunctionality.PinnedItemHeaderLinksEmailSend.ToString(), string.Empty, this.GadgetContainer.Notifier.DocProperties.AppType.ToString(), string.Empty, true));
                 }
 
                 e.Handled = true;
@@ -1301,7 +1301,7 @@ namespace Telbeno.Lmo.Gadgets
             }
 
             /////Instrumentation
-            Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(InstrumentationFunctionality.PinnedItemHeaderLinksEmailSend.ToString(), string.Empty, this.GadgetContainer.Notifier.Document.AppType.ToString(), string.Empty, true));
+            Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(InstrumentationFunctionality.PinnedItemHeaderLinksEmailSend.ToString(), string.Empty, this.GadgetContainer.Notifier.DocProperties.AppType.ToString(), string.Empty, true));
             //// In Word the non-compose mode. Handle the Sending the mail in event handler itself
             dynamic oOutlook = null;
             int tryCount = 3;
@@ -1686,10 +1686,10 @@ namespace Telbeno.Lmo.Gadgets
         /// <returns>Color in string</returns>
         private string ConvertColorFormatToString(Microsoft.Office.Interop.Word.WdColor docColor)
         {
-            string value = ((int)docColor).ToString("X");
-            string r = value.Substring(2, 2);
+            string value = ((int)docColor).ToString("X8");
+            string b = value.Substring(2, 2);
             string g = value.Substring(4, 2);
-            string b = value.Substring(6, 2);
+            string r = value.Substring(6, 2);
 
             return System.Drawing.Color.FromArgb(int.Parse(r, NumberStyles.HexNumber), int.Parse(g, NumberStyles.HexNumber), int.Parse(b, NumberStyles.HexNumber)).Name;
         }
@@ -1817,7 +1817,7 @@ namespace Telbeno.Lmo.Gadgets
             if (result == MessageBoxResult.OK)
             {
                 IUserStorageAreaProvider userStorageAreaProvider = Facade.Current.UserStorageArea;
-                userStorageAreaProvider.UnpinAll(this.GadgetContainer.Notifier.Document.DocumentId, string.Empty);
+                userStorageAreaProvider.UnpinAll(this.GadgetContainer.Notifier.DocProperties.DocumentId, string.Empty);
                 int pinItemsCount = Math.Abs(this.PinnedItemsCollection.Count) * -1;
                 this.GadgetContainer.Notifier.OnPinnedItemCountChanged(pinItemsCount);
                 this.PinnedItemsCollection.Clear();
@@ -1831,7 +1831,7 @@ namespace Telbeno.Lmo.Gadgets
                 this.grdViewHeaderPinnedTitle.Content = " Pinned Item Title";
                 this.UpdatePinnedItemCount();
                 this.CloseNotesWindow();
-                Collection<PinnedItem> pin = userStorageAreaProvider.GetPinnedItems(this.GadgetContainer.Notifier.Document.DocumentId, string.Empty, false);
+                Collection<PinnedItem> pin = userStorageAreaProvider.GetPinnedItems(this.GadgetContainer.Notifier.DocProperties.DocumentId, string.Empty, false);
                 PinnedItemsCol = this.PinnedItemsCollection;
                 if (pin == null)
                 {
@@ -1839,14 +1839,14 @@ namespace Telbeno.Lmo.Gadgets
                 }
                 else
                 {
-                    this.GadgetContainer.Notifier.PaneManager.NotifyPinSync(this.GadgetContainer.Notifier.Document.DocumentId, false);
+                    this.GadgetContainer.Notifier.PaneManager.NotifyPinSync(this.GadgetContainer.Notifier.DocProperties.DocumentId, false);
                     this.stkPnlNoPinnedItems.Visibility = Visibility.Visible;
                     this.OnPinnedItemsCountChange();
                 }
             }
 
             /////Instrumentation
-            Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(InstrumentationFunctionality.PinnedItemHeaderUnpinAll.ToString(), string.Empty, this.GadgetContainer.Notifier.Document.AppType.ToString(), string.Empty, true));
+            Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(InstrumentationFunctionality.PinnedItemHeaderUnpinAll.ToString(), string.Empty, this.GadgetContainer.Notifier.DocProperties.AppType.ToString(), string.Empty, true));
             e.Handled = true;
         }
 
@@ -1897,7 +1897,7 @@ namespace Telbeno.Lmo.Gadgets
             ////Instrumentation
             if (e.RemovedItems is object[] && (e.RemovedItems as object[]).Count() > 0)
             {
-                Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(instrumentationFunctionality.ToString(), string.Empty, this.GadgetContainer.Notifier.Document.AppType.ToString(), string.Empty, true));
+                Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(instrumentationFunctionality.ToString(), string.Empty, this.GadgetContainer.Notifier.DocProperties.AppType.ToString(), string.Empty, true));
             }
         }
 
@@ -1946,7 +1946,7 @@ namespace Telbeno.Lmo.Gadgets
                                 this.SaveAll();
 
                                 /////Instrumentation
-                                Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(InstrumentationFunctionality.PinnedItemsFolderSelected.ToString(), string.Empty, this.GadgetContainer.Notifier.Document.AppType.ToString(), string.Empty, true));
+                                Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(InstrumentationFunctionality.PinnedItemsFolderSelected.ToString(), string.Empty, this.GadgetContainer.Notifier.DocProperties.AppType.ToString(), string.Empty, true));
                                 break;
                         }
                     }
@@ -1964,7 +1964,7 @@ namespace Telbeno.Lmo.Gadgets
                         this.SaveAll();
                         
                         /////Instrumentation
-                        Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(InstrumentationFunctionality.PinnedItemsFolderSelected.ToString(), string.Empty, this.GadgetContainer.Notifier.Document.AppType.ToString()));
+                        Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(InstrumentationFunctionality.PinnedItemsFolderSelected.ToString(), string.Empty, this.GadgetContainer.Notifier.DocProperties.AppType.ToString()));
                     }
                 }
             }
@@ -1993,6 +1993,63 @@ namespace Telbeno.Lmo.Gadgets
         private void backgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             this.AttachFullTextDoc(null, this.m_selectFolderForm.Path);
+        }
+
+        /// <summary>
+        /// Fetches the document of each pinned item, with its note, into the folder, and attaches it to the mail when there is one
+        /// </summary>
+        /// <param name="newMailItem">the mail the documents are attached to; null to save them only</param>
+        /// <param name="activeDir">the folder the documents are saved to</param>
+        private void AttachFullTextDoc(Microsoft.Office.Interop.Outlook._MailItem newMailItem, string activeDir)
+        {
+            string tempFiles = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Microsoft.Office.Interop.Word.Application wordSaveApp = null;
+            this.count = 1;
+            try
+            {
+                Directory.CreateDirectory(tempFiles);
+                foreach (PinnedItem pinnedItem in this.PinnedItemsCollection.ToList())
+                {
+                    this.wordFileName = string.Empty;
+                    bool carryOn = true;
+                    if (pinnedItem.Citation != null && pinnedItem.Citation.CitationDeliveryUrl != null)
+                    {
+                        carryOn = this.PerformDocumentDelivery(newMailItem, activeDir, this.PinnedItemsCollection.Count, pinnedItem);
+                    }
+                    else if (pinnedItem.Citation != null && pinnedItem.Citation.CitationPermaUrl != null)
+                    {
+                        carryOn = this.ConvertToWord(newMailItem, activeDir, tempFiles, ref wordSaveApp, pinnedItem);
+                    }
+
+                    if (!carryOn || this.tokenSource.IsCancellationRequested)
+                    {
+                        break;
+                    }
+
+                    if (newMailItem != null && !string.IsNullOrEmpty(this.wordFileName))
+                    {
+                        newMailItem.Attachments.Add(this.wordFileName);
+                    }
+                }
+            }
+            catch (SystemException ex)
+            {
+                AddInTrace.WriteException(ex);
+                Instrumentation.Current.InstrumentError(InstrumentationHelper.PrepareFunctionalityErrorData(ErrorCategory.AddInFunctionality.ToString(), ex.Message, ex.StackTrace, this.AppType.ToString()));
+            }
+            finally
+            {
+                if (wordSaveApp != null)
+                {
+                    object saveChanges = false;
+                    wordSaveApp.Quit(ref saveChanges);
+                }
+
+                if (Directory.Exists(tempFiles))
+                {
+                    Directory.Delete(tempFiles, true);
+                }
+            }
         }
 
         /// <summary>
@@ -2035,7 +2092,7 @@ namespace Telbeno.Lmo.Gadgets
             {
                 if (infoObject != null)
                 {
-                    this.GadgetContainer.Notifier.EmbedPinnedItems(this.GadgetContainer.Notifier.Document.DocumentId, "Embed this list as links");
+                    this.GadgetContainer.Notifier.EmbedPinnedItems(this.GadgetContainer.Notifier.DocProperties.DocumentId, "Embed this list as links");
                 }
             }
         }
@@ -2213,7 +2270,7 @@ namespace Telbeno.Lmo.Gadgets
                     PinnedItemsCol = this.PinnedItemsCollection;
                     PinnedItem item = (from p in this.PinnedItemsCollection where p.PinId == currentItemID select p).FirstOrDefault();
                     
-                    item.AppType = this.GadgetContainer.Notifier.Document.AppType;
+                    item.AppType = this.GadgetContainer.Notifier.DocProperties.AppType;
                     IUserStorageAreaProvider userStorageAreaProvider = Facade.Current.UserStorageArea;
                     userStorageAreaProvider.UnpinItem(item);
                     this.PinnedItemsCollection.Remove(item);
@@ -2221,7 +2278,7 @@ namespace Telbeno.Lmo.Gadgets
                     this.GadgetContainer.Notifier.OnPinnedItemCountChanged(-1);
                     this.UpdatePinnedItemCount();
                     this.CloseNotesWindow();
-                    this.GadgetContainer.Notifier.PaneManager.NotifyPinSync(this.GadgetContainer.Notifier.Document.DocumentId, false);
+                    this.GadgetContainer.Notifier.PaneManager.NotifyPinSync(this.GadgetContainer.Notifier.DocProperties.DocumentId, false);
                     if (this.PinnedItemsCollection.Count < 1)
                     {
                         this.stkPnlNoPinnedItems.Visibility = Visibility.Visible;

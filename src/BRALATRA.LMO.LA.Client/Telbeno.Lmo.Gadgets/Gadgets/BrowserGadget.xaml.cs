@@ -269,6 +269,25 @@ namespace Telbeno.Lmo.Gadgets
         }
 
         /// <summary>
+        /// Shows a note's new text on its note button, where the page has one
+        /// </summary>
+        public void SynchNote(string noteButtonId, string notesPreview)
+        {
+            try
+            {
+                HtmlElement noteButton = m_thisDocument == null ? null : m_thisDocument.GetElementById(noteButtonId);
+                if (noteButton != null)
+                {
+                    noteButton.SetAttribute("title", notesPreview);
+                }
+            }
+            catch (Exception exc)
+            {
+                AddInTrace.WriteException(exc);
+            }
+        }
+
+        /// <summary>
         /// Get citation details from web page.
         /// </summary>
         /// <returns>Telbeno citation.</returns>

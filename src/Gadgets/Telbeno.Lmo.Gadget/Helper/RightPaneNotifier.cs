@@ -332,6 +332,36 @@ namespace Telbeno.Lmo.Gadgets.Helpers
 			}
 		}
 
+		/// <summary>
+		/// Tells the add-in that items were pinned (a positive change) or unpinned (a negative one)
+		/// </summary>
+		public void OnPinnedItemCountChanged(int change)
+		{
+			try
+			{
+				ExecuteLeft(Document, "ExecuteOnPinnedItemCountChanged", null, change);
+			}
+			catch (Exception ex)
+			{
+				AddInTrace.WriteException(ex);
+			}
+		}
+
+		/// <summary>
+		/// Asks the add-in to put the document's pinned items in the mail being written
+		/// </summary>
+		public void EmbedPinnedItems(Guid documentId, string sendEmailOption)
+		{
+			try
+			{
+				ExecuteLeft(Document, "ExecuteEmbedPinnedItems", null, documentId, sendEmailOption);
+			}
+			catch (Exception ex)
+			{
+				AddInTrace.WriteException(ex);
+			}
+		}
+
 		public void ExecuteOpenWorkFolders()
 		{
 			try

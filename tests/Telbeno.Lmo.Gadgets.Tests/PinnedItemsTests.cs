@@ -1,0 +1,104 @@
+using System;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Telbeno.Lmo.Common;
+using Telbeno.Lmo.Helper;
+using Telbeno.Lmo.Preferences;
+using Telbeno.Lmo.Server;
+using Telbeno.Lmo.Services;
+using Xunit;
+
+namespace Telbeno.Lmo.Gadgets.Tests
+{
+    [Collection("StandIn")]
+    public class PinnedItemsTests
+    {
+        private static readonly Guid s_brief = Guid.NewGuid();
+        private static readonly Guid s_other = Guid.NewGuid();
+        private static readonly string s_longNote = "Check the dissent. " + new string('x', 300);
+
+        private static XElement Pin(Guid pinId, Guid documentId, string user, string appType, string title, string documentOnSite, string note)
+        {
+            string site = "http://127.0.0.1:18080/lca/";
+            return new XElement("Pin", new XAttribute("Id", pinId), new XAttribute("DocumentId", documentId), new XAttribute("UserId", user),
+                new XAttribute("AppType", appType), new XAttribute("Title", title), new XAttribute("PinDateTime", "2026-11-02T10:00:00"),
+                new XAttribute("Url", site + "document?id=" + documentOnSite), new XAttribute("PermaUrl", site + "document?id=" + documentOnSite),
+                new XAttribute("DeliveryUrl", site + "courier?docs=" + documentOnSite), note);
+        }
+
+        // What the pinning screens of the research pages leave in the user's folder
+        private static Guid[] PinsPinned()
+        {
+            Guid[] pins = { Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid() };
+            new XDocument(new XElement("PinnedItems",
+                Pin(pins[0], s_brief, "jdoe", "Word", "Hadley v Baxendale", "doc-3", s_longNote),
+                Pin(pins[1], s_brief, "asmith", "Word", "Donoghue & Stevenson", "doc-1", "Leading case"),
+                Pin(pins[2], s_other, "jdoe", "Outlook", "Carlill v Carbolic", "doc-2", string.Empty)))
+                .Save(TelbenoConfiguration.TelbenoConfigurationInstance.TelbenoUserFolderPath + "PinnedItems.xml");
+            return pins;
+        }
+
+        [Fact]
+        public void TheListOfADocumentShowsItsPinsNotesAreKeptAndItemsUnpinned()
+        {
+            Guid[] pins = PinsPinned();
+            IUserStorageAreaProvider store = Facade.Current.UserStorageArea;
+
+            Collection<PinnedItem> listed = store.GetPinnedItems(s_brief, string.Empty, true);
+            Assert.Equal(new[] { "Hadley v Baxendale", "Donoghue & Stevenson" }, listed.Select(p => p.Title));
+            Assert.Equal(250, listed[0].NotesPreview.Length);
+            Assert.Equal(s_longNote, store.GetNote(pins[0]));
+            Assert.Equal("Carlill v Carbolic", store.GetPinnedItems(s_other, "jdoe", true).Single().Title);
+            Assert.Empty(store.GetPinnedItems(s_brief, "nobody", false));
+
+            // a note is kept for the pin of the window it was written in
+            store.AddUpdateNote(pins[1], "Overruled?", OfficeAppType.Outlook);
+            store.AddUpdateNote(pins[1], "Still good law", OfficeAppType.Word);
+            Assert.Equal("Still good law", store.GetPinnedItems(s_brief, "asmith", listed, true).Single().NotesPreview);
+
+            PinnedItem first = store.GetPinnedItems(s_brief, string.Empty, false).First();
+            store.UnpinItem(first);
+            Assert.Equal("Donoghue & Stevenson", store.GetPinnedItems(s_brief, string.Empty, true).Single().Title);
+            store.UnpinAll(s_brief, string.Empty);
+            Assert.Empty(store.GetPinnedItems(s_brief, string.Empty, true));
+            Assert.Single(store.GetPinnedItems(s_other, string.Empty, true));
+        }
+
+        [Fact]
+        public void TheListMailedAsLinksHoldsEachTitleLinkAndWholeNote()
+        {
+            PinsPinned();
+            IUserStorageAreaProvider store = Facade.Current.UserStorageArea;
+            Collection<PinnedItem> listed = store.GetPinnedItems(s_brief, string.Empty, true);
+
+            string mail = PinNotesHelper.GetHeader() + PinNotesHelper.GetBody("Black", "Calibri", listed, store) + PinNotesHelper.GetFooter();
+            Assert.Equal(2, XElement.Parse(mail).Descendants("li").Count());
+            Assert.Contains("<a href=\"http://127.0.0.1:18080/lca/document?id=doc-1\">Donoghue &amp; Stevenson</a>", mail);
+            Assert.Contains("Note: " + s_longNote, mail);
+            Assert.Contains("color:Black;font-family:Calibri", mail);
+        }
+
+        // Save All: the courier delivers the document of a pin with its note; the download is named after it
+        [Fact]
+        public void APinnedDocumentIsDeliveredWithItsNoteAndDownloaded()
+        {
+            Assert.True(Facade.Current.ExecuteValidateAndOpenForms(false));
+            string refresh = XElement.Parse(ServiceClient.Current.PostDeliveryUrl("http://127.0.0.1:18080/lca/courier?docs=doc-3", "Check the dissent")).Value;
+            XElement download = XElement.Parse(ServiceClient.Current.GetDownloadXml(refresh));
+            Assert.Equal("downloadURL", download.Name.LocalName);
+
+            var uri = new Uri(download.Value);
+            Assert.EndsWith("&fileName=Damages%20for%20breach%20of%20contract", uri.Query);
+            string saved = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pdf");
+            new CookieAwareWebClient().DownloadFile(uri, saved);
+            string delivered = File.ReadAllText(saved);
+            Assert.StartsWith("<html><body><p>Note: Check the dissent</p>", delivered);
+            Assert.Contains("(1854) 9 Exch 341", delivered);
+
+            // a document the courier does not have: no address to ask for it
+            Assert.Equal(string.Empty, ServiceClient.Current.PostDeliveryUrl("http://127.0.0.1:18080/lca/courier?docs=doc-none", string.Empty));
+        }
+    }
+}
