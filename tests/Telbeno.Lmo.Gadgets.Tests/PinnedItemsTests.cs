@@ -54,8 +54,8 @@ namespace Telbeno.Lmo.Gadgets.Tests
             Assert.Empty(store.GetPinnedItems(s_brief, "nobody", false));
 
             // a note is kept for the pin of the window it was written in
-            store.AddUpdateNote(pins[1], "Overruled?", OfficeAppType.Outlook);
             store.AddUpdateNote(pins[1], "Still good law", OfficeAppType.Word);
+            store.AddUpdateNote(pins[1], "Overruled?", OfficeAppType.Outlook);
             Assert.Equal("Still good law", store.GetPinnedItems(s_brief, "asmith", listed, true).Single().NotesPreview);
 
             PinnedItem first = store.GetPinnedItems(s_brief, string.Empty, false).First();
