@@ -57,10 +57,18 @@ namespace Telbeno.Lmo.Server
 
         public string GetNote(Guid pinId)
         {
-            lock (m_lock)
+            try
             {
-                XElement pin = Pins().FirstOrDefault(p => (Guid)p.Attribute("Id") == pinId);
-                return pin == null ? string.Empty : pin.Value;
+                lock (m_lock)
+                {
+                    XElement pin = Pins().FirstOrDefault(p => (Guid)p.Attribute("Id") == pinId);
+                    return pin == null ? string.Empty : pin.Value;
+                }
+            }
+            catch (Exception ex)
+            {
+                AddInTrace.WriteException(ex);
+                return string.Empty;
             }
         }
 
