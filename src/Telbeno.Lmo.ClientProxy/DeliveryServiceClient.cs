@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using Telbeno.Lmo.Common;
-using Telbeno.Lmo.Helper;
 using Telbeno.Lmo.Logger;
 using Outlook = Microsoft.Office.Interop.Outlook;
 
@@ -28,11 +27,9 @@ namespace Telbeno.Lmo.ClientProxy
         {
             try
             {
-                string[] tokens = CommonFunctions.GetTokens(CommonFunctions.GetRememberCookie(CookieHelper.GetUriCookieContainer(
-                    new Uri(TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("CookieDomainUrl")))));
                 using (var client = new WebClient())
                 {
-                    client.Headers.Add("X-LN-Session", tokens[2]);
+                    client.Headers.Add("X-LN-Session", Helper.Preferences.Current.LNSessionId);
                     client.QueryString.Add("jobid", jobId);
                     byte[] document = client.DownloadData(TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("LCADomainUrl")
                         + TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("CourierApi"));

@@ -3,7 +3,6 @@ using System.Net;
 using System.Text;
 using Telbeno.Lmo.Common;
 using Telbeno.Lmo.ExceptionHandler;
-using Telbeno.Lmo.Helper;
 
 namespace Telbeno.Lmo.ClientProxy
 {
@@ -18,11 +17,9 @@ namespace Telbeno.Lmo.ClientProxy
         /// </summary>
         public string GetCitationContext(string ids)
         {
-            string[] tokens = CommonFunctions.GetTokens(CommonFunctions.GetRememberCookie(CookieHelper.GetUriCookieContainer(
-                new Uri(TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("CookieDomainUrl")))));
             using (var client = new WebClient { Encoding = Encoding.UTF8 })
             {
-                client.Headers.Add("X-LN-Session", tokens[2]);
+                client.Headers.Add("X-LN-Session", Helper.Preferences.Current.LNSessionId);
                 client.QueryString.Add("ids", ids ?? string.Empty);
                 try
                 {

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Specialized;
 using System.Net;
 using System.Text;
-using Telbeno.Lmo.Common;
-using Telbeno.Lmo.Helper;
 using Telbeno.Lmo.Logger;
 
 namespace Telbeno.Lmo.Services
@@ -42,11 +40,9 @@ namespace Telbeno.Lmo.Services
         {
             try
             {
-                string[] tokens = CommonFunctions.GetTokens(CommonFunctions.GetRememberCookie(CookieHelper.GetUriCookieContainer(
-                    new Uri(TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("CookieDomainUrl")))));
                 using (var client = new WebClient())
                 {
-                    client.Headers.Add("X-LN-Session", tokens[2]);
+                    client.Headers.Add("X-LN-Session", Helper.Preferences.Current.LNSessionId);
                     client.Headers.Add(HttpRequestHeader.Accept, "application/xml");
                     return call(client);
                 }
