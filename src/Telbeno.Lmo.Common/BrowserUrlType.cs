@@ -11,9 +11,9 @@ namespace Telbeno.Lmo.Common
         GenericUrl,
         TabLink,
         TermEntity,
-        LocalFile,
-        HtmlData,
         HTMLDataUrl,
+        LocalFile = URL,
+        HtmlData = HTMLDataUrl,
         VerySimple
     }
 }

@@ -10,6 +10,8 @@ namespace Telbeno.Lmo.Common
         /// One citation at a time ("Cite by Cite")
         /// </summary>
         Navigator = 0,
+        Document = Navigator,
+        FreeCite = Navigator,
 
         /// <summary>
         /// The citations listed
@@ -17,6 +19,7 @@ namespace Telbeno.Lmo.Common
         ListView = 1,
         CitationsList = ListView,
         List = ListView,
+        FullText = ListView,
 
         /// <summary>
         /// The citations with the passages of their documents
@@ -24,10 +27,6 @@ namespace Telbeno.Lmo.Common
         ContextView = 2,
         CitationsInContext = ContextView,
         WithContext = ContextView,
-
-        Document,
-        FullText,
-        FreeCite,
-        ReferenceLinks
+        ReferenceLinks = ContextView
     }
 }

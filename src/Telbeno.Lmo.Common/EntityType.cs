@@ -12,6 +12,6 @@ namespace Telbeno.Lmo.Common
         Attorney,
         Person,
         Term,
-        TermsOfArt
+        TermsOfArt = Term
     }
 }

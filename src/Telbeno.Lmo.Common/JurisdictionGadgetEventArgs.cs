@@ -7,6 +7,6 @@ namespace Telbeno.Lmo.Common
     {
         public int JurisdictionId { get; set; }
 
-        public string ReloadUrl { get; set; }
+        public string ReloadUrl { get; set; } = string.Empty;
     }
 }

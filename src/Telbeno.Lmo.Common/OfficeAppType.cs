@@ -9,7 +9,7 @@ namespace Telbeno.Lmo.Common
         NotSet,
         Invalid,
         Unknown,
-        UnKnown,
+        UnKnown = Unknown,
         Word,
         Excel,
         PowerPoint,

@@ -6,12 +6,12 @@ namespace Telbeno.Lmo.Common
     public enum PrecedentsMode
     {
         Cases,
-        CaseMode,
+        CaseMode = Cases,
         BriefBank,
-        BmpMode,
+        BmpMode = BriefBank,
         SamplesAndForms,
-        SamplesFormsMode,
+        SamplesFormsMode = SamplesAndForms,
         ClausesAndContracts,
-        ClausesAndContractsMode
+        ClausesAndContractsMode = ClausesAndContracts
     }
 }

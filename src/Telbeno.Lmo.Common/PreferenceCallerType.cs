@@ -5,6 +5,7 @@ namespace Telbeno.Lmo.Common
     /// </summary>
     public enum PreferenceCallerType
     {
+        None,
         AppSetting
     }
 }

@@ -5,9 +5,9 @@ namespace Telbeno.Lmo.Common
     /// </summary>
     public enum ProgressStatus
     {
-        Input,
         Start,
         InProgress,
-        Success
+        Success,
+        Input = Success
     }
 }

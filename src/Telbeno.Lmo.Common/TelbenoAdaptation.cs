@@ -9,7 +9,7 @@ namespace Telbeno.Lmo.Common
         CANADA,
         CA_FRENCH,
         AUSTRALIA,
-        Australia,
+        Australia = AUSTRALIA,
         Aus_Case_Law,
         NewZealand,
         NewZealand_Case_Law,

@@ -38,6 +38,8 @@ namespace Telbeno.Lmo.Gadgets.Tests
             notifier.ExecuteSearch("duty of care", "2-searchall", "Search");
             Assert.Equal("duty of care", raised.SearchText);
             Assert.Equal("2-searchall", page);
+            // No host call has given a caller type: the search menu keeps the sources an entitled user has
+            Assert.NotEqual(PreferenceCallerType.AppSetting, notifier.CallerType);
 
             XElement pageNode = notifier.ReadConfigNodes(raised.SearchText, page).Root;
             Assert.Equal("2-searchall", (string)pageNode.Attribute("Id"));

@@ -79,6 +79,7 @@ namespace Telbeno.Lmo.Gadgets
 						}
 
 						InitInitialEventArgs(browserEventArgs);
+						IsVisited = false;
 						AssignBrowserData(browserEventArgs);
 					}
 
