@@ -9,13 +9,13 @@ namespace Telbeno.Lmo.Gadgets.Properties
     /// </summary>
     internal static class Resources
     {
-        private static ResourceManager s_resourceManager;
+        private static ResourceManager _resourceManager;
 
         internal static ResourceManager ResourceManager
         {
             get
             {
-                return s_resourceManager ?? (s_resourceManager = new ResourceManager("Telbeno.Lmo.Gadgets.Properties.Resources", typeof(Resources).Assembly));
+                return _resourceManager ?? (_resourceManager = new ResourceManager("Telbeno.Lmo.Gadgets.Properties.Resources", typeof(Resources).Assembly));
             }
         }
 

@@ -5,15 +5,15 @@ namespace Telbeno.LMO.Manager.Client
     /// </summary>
     public class VCMManager
     {
-        private static bool s_ignoreDeliveryGadget;
+        private static bool _ignoreDeliveryGadget;
 
         /// <summary>
         /// Whether the page loaded shows its own delivery, so that the pane's delivery gadget stays hidden
         /// </summary>
         public bool IgnoreDeliveryGadget
         {
-            get { return s_ignoreDeliveryGadget; }
-            set { s_ignoreDeliveryGadget = value; }
+            get { return _ignoreDeliveryGadget; }
+            set { _ignoreDeliveryGadget = value; }
         }
     }
 }

@@ -17,11 +17,11 @@ namespace Telbeno.Lmo.Common
     /// </summary>
     public static class CommonFunctions
     {
-        private static readonly ResourceManager s_resources = new ResourceManager("Telbeno.Lmo.Gadgets.Properties.Resources", typeof(CommonFunctions).Assembly);
+        private static readonly ResourceManager _resources = new ResourceManager("Telbeno.Lmo.Gadgets.Properties.Resources", typeof(CommonFunctions).Assembly);
 
         // The key and vector with which the installer encrypts the service keys kept in the configuration
-        private static readonly byte[] s_key = Encoding.ASCII.GetBytes("Telbeno.Lmo.Gadgets.Settings.Key");
-        private static readonly byte[] s_vector = Encoding.ASCII.GetBytes("Telbeno.Lmo.IV16");
+        private static readonly byte[] _key = Encoding.ASCII.GetBytes("Telbeno.Lmo.Gadgets.Settings.Key");
+        private static readonly byte[] _vector = Encoding.ASCII.GetBytes("Telbeno.Lmo.IV16");
 
         /// <summary>
         /// The cookie in which the research service keeps the user's sign-in
@@ -62,7 +62,7 @@ namespace Telbeno.Lmo.Common
             return tokens;
         }
 
-        private static readonly XNamespace s_atom = "http://www.w3.org/2005/Atom";
+        private static readonly XNamespace _atom = "http://www.w3.org/2005/Atom";
 
         /// <summary>
         /// The citations in context: for each citation its number, signal, link and the passage of the cited document
@@ -80,9 +80,9 @@ namespace Telbeno.Lmo.Common
             var passages = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             try
             {
-                foreach (XElement entry in XDocument.Parse(contextFeed).Root.Elements(s_atom + "entry"))
+                foreach (XElement entry in XDocument.Parse(contextFeed).Root.Elements(_atom + "entry"))
                 {
-                    passages[(string)entry.Element(s_atom + "id")] = (string)entry.Element(s_atom + "summary");
+                    passages[(string)entry.Element(_atom + "id")] = (string)entry.Element(_atom + "summary");
                 }
             }
             catch (Exception ex)
@@ -96,14 +96,15 @@ namespace Telbeno.Lmo.Common
                 string passage;
                 passages.TryGetValue(citation.DocumentId ?? string.Empty, out passage);
                 string image = SignalList.GetImageLocation(citation.SignalId);
-                html.AppendFormat("<div class='citation{0}' id='cite{1}'><span class='number'>{1}.</span> {2}<a href=\"{3}\">{4}</a>{5}<div class='context'>{6}</div></div>",
+                html.AppendFormat("<div class='citation{0}' id='cite{1}'><span class='number'>{1}.</span> {2}<a id='CitationContextNumber:{1}:{7}:{8}' href=\"{3}\">{4}</a>{5}<div class='context'>{6}</div></div>",
                     !forDelivery && citation.IdentityNumber == selectedId ? " selected" : string.Empty,
                     citation.IdentityNumber,
                     string.IsNullOrEmpty(image) ? string.Empty : "<img src=\"" + TelbenoConfiguration.TelbenoConfigurationInstance.TelbenoFolderPath + image + "\"/> ",
                     HttpUtility.HtmlAttributeEncode(citation.CitationUrl == null ? string.Empty : citation.CitationUrl.AbsoluteUri),
                     HttpUtility.HtmlEncode(citation.DisplayName),
                     forDelivery && citation.ShepardUrl != null ? " <a href=\"" + HttpUtility.HtmlAttributeEncode(citation.ShepardUrl.AbsoluteUri) + "\">Shepard's®</a>" : string.Empty,
-                    HttpUtility.HtmlEncode(passage ?? string.Empty));
+                    HttpUtility.HtmlEncode(passage ?? string.Empty),
+                    signalId, storyType);
             }
             return html.ToString();
         }
@@ -116,8 +117,8 @@ namespace Telbeno.Lmo.Common
             try
             {
                 XNamespace data = "urn:telbeno:atom";
-                XElement document = XDocument.Parse(contextFeed).Root.Elements(s_atom + "entry")
-                    .Where(e => ((string)e.Element(s_atom + "id") ?? string.Empty).EndsWith(documentId, StringComparison.OrdinalIgnoreCase))
+                XElement document = XDocument.Parse(contextFeed).Root.Elements(_atom + "entry")
+                    .Where(e => ((string)e.Element(_atom + "id") ?? string.Empty).EndsWith(documentId, StringComparison.OrdinalIgnoreCase))
                     .Select(e => e.Element(data + "document"))
                     .FirstOrDefault(d => d != null);
                 return document == null ? string.Empty : string.Join("|", documentId, (string)document.Attribute("citation"), (string)document.Attribute("casename"), (string)document.Attribute("court"));
@@ -176,7 +177,7 @@ namespace Telbeno.Lmo.Common
                 throw new CryptographicException("The value is not encrypted.", ex);
             }
             using (var aes = Aes.Create())
-            using (var decryptor = aes.CreateDecryptor(s_key, s_vector))
+            using (var decryptor = aes.CreateDecryptor(_key, _vector))
             using (var stream = new CryptoStream(new MemoryStream(cipher), decryptor, CryptoStreamMode.Read))
             using (var reader = new StreamReader(stream, Encoding.UTF8))
             {
@@ -191,7 +192,7 @@ namespace Telbeno.Lmo.Common
         {
             try
             {
-                return s_resources.GetString(name) ?? name;
+                return _resources.GetString(name) ?? name;
             }
             catch (Exception ex)
             {

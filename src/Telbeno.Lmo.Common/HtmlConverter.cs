@@ -35,13 +35,15 @@ namespace Telbeno.Lmo.Common
             {
                 number++;
                 string image = SignalList.GetImageLocation(citation.Signal);
-                html.AppendFormat("<tr{0} id='cite{1}'><td>{2}.</td><td>{3}</td><td><a href=\"{4}\">{5}</a></td></tr>",
+                html.AppendFormat("<tr{0} id='cite{1}'><td>{2}.</td><td>{3}</td><td><a id='CurrentCitationNumber:{2}:{6}:{7}:{8}:{9}:{10}:{11}' href=\"{4}\">{5}</a></td></tr>",
                     current != null && current.Start == citation.Start ? " class='selected'" : string.Empty,
                     citation.Start,
                     number,
                     string.IsNullOrEmpty(image) ? string.Empty : "<img src=\"" + TelbenoConfiguration.TelbenoConfigurationInstance.TelbenoFolderPath + image + "\" alt=\"" + HttpUtility.HtmlAttributeEncode(SignalList.GetTitle(citation.Signal)) + "\"/>",
                     HttpUtility.HtmlAttributeEncode(citation.CiteUrl ?? string.Empty),
-                    HttpUtility.HtmlEncode(citation.Display));
+                    HttpUtility.HtmlEncode(citation.Display),
+                    // what the pane's click handler reads back: position, signal, analysis, story, index, narrow by, sorted
+                    signalId, analysisIndex, storyType, number - 1, narrowBy, alphabetical ? 1 : 0);
             }
             return html.Append("</table>").Append(PageEnd).ToString();
         }

@@ -13,11 +13,11 @@ namespace Telbeno.Lmo.Common
     {
         public const string ConfigurationFileName = "Telbeno.Lmo.PreferencesConfiguration.xml";
 
-        private static readonly Lazy<JurisdictionList> s_jurisdictions = new Lazy<JurisdictionList>(Load);
+        private static readonly Lazy<JurisdictionList> _jurisdictions = new Lazy<JurisdictionList>(Load);
 
         public static JurisdictionList Jurisdictions
         {
-            get { return s_jurisdictions.Value; }
+            get { return _jurisdictions.Value; }
         }
 
         /// <summary>

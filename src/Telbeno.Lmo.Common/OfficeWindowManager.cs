@@ -5,11 +5,11 @@ namespace Telbeno.Lmo.Common
     /// </summary>
     public class OfficeWindowManager
     {
-        private static readonly OfficeWindowManager s_current = new OfficeWindowManager();
+        private static readonly OfficeWindowManager _current = new OfficeWindowManager();
 
         public static OfficeWindowManager Current
         {
-            get { return s_current; }
+            get { return _current; }
         }
 
         /// <summary>

@@ -24,7 +24,6 @@ namespace Telbeno.Lmo.Common
         OfficeAddIn,
         ShepardsReport,
         TermsOfAuthority,
-        Telbeno,
         Telbeno_Advance,
         TelbenoAdvanceNewBranding,
         TelbenoCA,
@@ -37,7 +36,6 @@ namespace Telbeno.Lmo.Common
         LMO_PADCAN_en_CA,
         LMO_PADCAN_fr_CA,
         LMO_PADUK_en_GB,
-        PADUS,
         PADUS_en_US
     }
 }

@@ -14,7 +14,7 @@ namespace Telbeno.Lmo.Common
     {
         private const string ConfigurationFileName = "Telbeno.Lmo.Configuration.xml";
 
-        private static readonly Lazy<TelbenoConfiguration> s_instance = new Lazy<TelbenoConfiguration>(() => new TelbenoConfiguration());
+        private static readonly Lazy<TelbenoConfiguration> _instance = new Lazy<TelbenoConfiguration>(() => new TelbenoConfiguration());
 
         private readonly XElement m_root;
 
@@ -32,7 +32,7 @@ namespace Telbeno.Lmo.Common
 
         public static TelbenoConfiguration TelbenoConfigurationInstance
         {
-            get { return s_instance.Value; }
+            get { return _instance.Value; }
         }
 
         public TelbenoAdaptation Adaptation { get; private set; }

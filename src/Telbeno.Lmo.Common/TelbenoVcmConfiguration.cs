@@ -11,11 +11,11 @@ namespace Telbeno.Lmo.Common
     {
         public const string FileName = "Telbeno.Lmo.SearchOptions.xml";
 
-        private static readonly TelbenoVcmConfiguration s_current = new TelbenoVcmConfiguration();
+        private static readonly TelbenoVcmConfiguration _current = new TelbenoVcmConfiguration();
 
         public static TelbenoVcmConfiguration Current
         {
-            get { return s_current; }
+            get { return _current; }
         }
 
         /// <summary>

@@ -10,11 +10,11 @@ namespace Telbeno.Lmo.Common
     /// </summary>
     public static class UIThreadSynchronization
     {
-        private static UIThreadDispatcher s_dispatcher;
+        private static UIThreadDispatcher _dispatcher;
 
         public static UIThreadDispatcher Dispatcher
         {
-            get { return s_dispatcher ?? (s_dispatcher = new UIThreadDispatcher(System.Windows.Threading.Dispatcher.CurrentDispatcher)); }
+            get { return _dispatcher ?? (_dispatcher = new UIThreadDispatcher(System.Windows.Threading.Dispatcher.CurrentDispatcher)); }
         }
     }
 

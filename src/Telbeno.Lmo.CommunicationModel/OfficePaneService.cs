@@ -10,11 +10,11 @@ namespace Telbeno.Lmo.CommunicationModel
     /// </summary>
     public class OfficePaneService
     {
-        private static readonly OfficePaneService s_current = new OfficePaneService();
+        private static readonly OfficePaneService _current = new OfficePaneService();
 
         public static OfficePaneService Current
         {
-            get { return s_current; }
+            get { return _current; }
         }
 
         /// <summary>

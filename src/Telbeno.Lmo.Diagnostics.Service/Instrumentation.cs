@@ -28,12 +28,12 @@ namespace Telbeno.Lmo.Diagnostics.Service
     /// </summary>
     public class Instrumentation
     {
-        private static readonly Instrumentation s_current = new Instrumentation();
+        private static readonly Instrumentation _current = new Instrumentation();
         private readonly object m_lock = new object();
 
         public static Instrumentation Current
         {
-            get { return s_current; }
+            get { return _current; }
         }
 
         /// <summary>

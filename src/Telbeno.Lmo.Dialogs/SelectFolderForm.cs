@@ -1,5 +1,4 @@
 using System.Drawing;
-using System.IO;
 using System.Windows.Forms;
 
 namespace Telbeno.Lmo.Dialogs
@@ -30,7 +29,6 @@ namespace Telbeno.Lmo.Dialogs
             m_path.BringToFront();
             browse.BringToFront();
             ClientSize = new Size(380, 170);
-            FormClosing += (sender, e) => e.Cancel = DialogResult == DialogResult.OK && !Directory.Exists(Path);
         }
 
         public string Path

@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.Serialization;
 
 namespace Telbeno.Lmo.ExceptionHandler
 {
@@ -9,18 +8,8 @@ namespace Telbeno.Lmo.ExceptionHandler
     [Serializable]
     public class ServerException : Exception
     {
-        public ServerException()
-            : base("The service failed.")
-        {
-        }
-
         public ServerException(string message, Exception innerException)
             : base(message, innerException)
-        {
-        }
-
-        protected ServerException(SerializationInfo info, StreamingContext context)
-            : base(info, context)
         {
         }
     }

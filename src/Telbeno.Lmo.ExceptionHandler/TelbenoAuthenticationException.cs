@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.Serialization;
 
 namespace Telbeno.Lmo.ExceptionHandler
 {
@@ -11,16 +10,6 @@ namespace Telbeno.Lmo.ExceptionHandler
     {
         public TelbenoAuthenticationException()
             : base("You are not signed in to the research service.")
-        {
-        }
-
-        public TelbenoAuthenticationException(string message, Exception innerException)
-            : base(message, innerException)
-        {
-        }
-
-        protected TelbenoAuthenticationException(SerializationInfo info, StreamingContext context)
-            : base(info, context)
         {
         }
     }

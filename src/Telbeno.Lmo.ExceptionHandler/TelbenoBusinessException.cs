@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.Serialization;
 
 namespace Telbeno.Lmo.ExceptionHandler
 {
@@ -9,18 +8,8 @@ namespace Telbeno.Lmo.ExceptionHandler
     [Serializable]
     public class TelbenoBusinessException : Exception
     {
-        public TelbenoBusinessException()
-            : base("The operation is not allowed.")
-        {
-        }
-
         public TelbenoBusinessException(string message, Exception innerException)
             : base(message, innerException)
-        {
-        }
-
-        protected TelbenoBusinessException(SerializationInfo info, StreamingContext context)
-            : base(info, context)
         {
         }
     }

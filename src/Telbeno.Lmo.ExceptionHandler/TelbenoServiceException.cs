@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.Serialization;
 
 namespace Telbeno.Lmo.ExceptionHandler
 {
@@ -9,18 +8,8 @@ namespace Telbeno.Lmo.ExceptionHandler
     [Serializable]
     public class TelbenoServiceException : Exception
     {
-        public TelbenoServiceException()
-            : base("The research service failed.")
-        {
-        }
-
         public TelbenoServiceException(string message, Exception innerException)
             : base(message, innerException)
-        {
-        }
-
-        protected TelbenoServiceException(SerializationInfo info, StreamingContext context)
-            : base(info, context)
         {
         }
     }

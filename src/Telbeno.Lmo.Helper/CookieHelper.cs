@@ -13,7 +13,7 @@ namespace Telbeno.Lmo.Helper
     public static class CookieHelper
     {
         private const string FileName = "Cookies.txt";
-        private static readonly object s_lock = new object();
+        private static readonly object _lock = new object();
 
         /// <summary>
         /// The cookies that go with requests to the address
@@ -21,7 +21,7 @@ namespace Telbeno.Lmo.Helper
         public static CookieContainer GetUriCookieContainer(Uri uri)
         {
             var container = new CookieContainer();
-            lock (s_lock)
+            lock (_lock)
             {
                 foreach (string line in File.Exists(Path) ? File.ReadAllLines(Path) : new string[0])
                 {
@@ -42,7 +42,7 @@ namespace Telbeno.Lmo.Helper
         {
             try
             {
-                lock (s_lock)
+                lock (_lock)
                 {
                     string server = uri.GetLeftPart(UriPartial.Authority);
                     var lines = (File.Exists(Path) ? File.ReadAllLines(Path) : new string[0])

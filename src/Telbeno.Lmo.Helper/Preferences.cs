@@ -16,7 +16,7 @@ namespace Telbeno.Lmo.Helper
     {
         public const string FileName = "Preferences.xml";
 
-        private static readonly Lazy<Preferences> s_current = new Lazy<Preferences>(() => new Preferences());
+        private static readonly Lazy<Preferences> _current = new Lazy<Preferences>(() => new Preferences());
 
         private Preferences()
         {
@@ -43,7 +43,7 @@ namespace Telbeno.Lmo.Helper
 
         public static Preferences Current
         {
-            get { return s_current.Value; }
+            get { return _current.Value; }
         }
 
         /// <summary>

@@ -13,11 +13,11 @@ namespace Telbeno.Lmo.Preferences
     /// </summary>
     public class PreferencesDialogHelper
     {
-        private static readonly PreferencesDialogHelper s_current = new PreferencesDialogHelper();
+        private static readonly PreferencesDialogHelper _current = new PreferencesDialogHelper();
 
         public static PreferencesDialogHelper Current
         {
-            get { return s_current; }
+            get { return _current; }
         }
 
         /// <summary>

@@ -7,13 +7,13 @@ namespace Telbeno.Lmo.Server
     /// </summary>
     public class Facade
     {
-        private static readonly Facade s_current = new Facade();
+        private static readonly Facade _current = new Facade();
 
         private readonly IUserStorageAreaProvider m_userStorageArea = new UserStorageArea();
 
         public static Facade Current
         {
-            get { return s_current; }
+            get { return _current; }
         }
 
         public IUserStorageAreaProvider UserStorageArea

@@ -11,11 +11,11 @@ namespace Telbeno.Lmo.Services
     /// </summary>
     public class ServiceClient
     {
-        private static readonly ServiceClient s_current = new ServiceClient();
+        private static readonly ServiceClient _current = new ServiceClient();
 
         public static ServiceClient Current
         {
-            get { return s_current; }
+            get { return _current; }
         }
 
         /// <summary>

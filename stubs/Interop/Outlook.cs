@@ -37,7 +37,7 @@ namespace Microsoft.Office.Interop.Outlook
     /// </summary>
     public class ApplicationClass : Application
     {
-        private static readonly Dictionary<string, MailItem> s_items = new Dictionary<string, MailItem>();
+        private static readonly Dictionary<string, MailItem> _items = new Dictionary<string, MailItem>();
 
         /// <summary>
         /// The mail items shown to the user, in the order they were shown
@@ -49,25 +49,25 @@ namespace Microsoft.Office.Interop.Outlook
         public object CreateItem(OlItemType ItemType)
         {
             var item = new MailItemClass();
-            lock (s_items)
+            lock (_items)
             {
-                s_items[item.EntryID] = item;
+                _items[item.EntryID] = item;
             }
             return item;
         }
 
         internal static MailItem Find(string entryId)
         {
-            lock (s_items)
+            lock (_items)
             {
                 MailItem item;
-                return s_items.TryGetValue(entryId, out item) ? item : null;
+                return _items.TryGetValue(entryId, out item) ? item : null;
             }
         }
 
         internal static void Show(MailItem item)
         {
-            lock (s_items)
+            lock (_items)
             {
                 Displayed.Add(item);
             }

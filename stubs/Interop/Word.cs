@@ -82,17 +82,9 @@ namespace Microsoft.Office.Interop.Word
         public bool Visible { get; set; }
         public WdAlertLevel DisplayAlerts { get; set; }
 
-        /// <summary>
-        /// The text of each document printed, with the printer it went to
-        /// </summary>
-        public List<KeyValuePair<string, string>> Printed { get; } = new List<KeyValuePair<string, string>>();
-
+        // No printer: a document printed goes nowhere
         public void PrintOut(ref object Background)
         {
-            if (m_documents.Active != null)
-            {
-                Printed.Add(new KeyValuePair<string, string>(ActivePrinter, m_documents.Active.Content.Text));
-            }
         }
 
         public void Quit(ref object SaveChanges)
@@ -171,7 +163,6 @@ namespace Microsoft.Office.Interop.Word
     {
         Application Application { get; }
         string Name { get; }
-        string FullName { get; }
         Range Content { get; }
         PageSetup PageSetup { get; }
         Bookmarks Bookmarks { get; }
@@ -213,7 +204,6 @@ namespace Microsoft.Office.Interop.Word
 
         public Application Application { get { return m_application; } }
         public string Name { get; private set; }
-        public string FullName { get { return m_path ?? Name; } }
         public Range Content { get { return new Range(this, 0, Text.Length); } }
         public PageSetup PageSetup { get; private set; }
         public Bookmarks Bookmarks { get; private set; }
@@ -411,11 +401,8 @@ namespace Microsoft.Office.Interop.Word
     public class FillFormat
     {
         public ColorFormat ForeColor { get; } = new ColorFormat();
-        public bool IsSolid { get; private set; }
-
         public void Solid()
         {
-            IsSolid = true;
         }
     }
 

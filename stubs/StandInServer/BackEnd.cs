@@ -1,4 +1,4 @@
-// Stand-in for the product's back-end service: sign-in and sessions (more of its calls are added beside them).
+// Stand-in for the product's back-end service: sign-in and sessions, the pages' data for a search, citations and their context, saved preferences, and the research site's courier.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -83,8 +83,8 @@ namespace Telbeno.Lmo.Stubs
             return request => User(request) == null ? Answer.Error(401, "Sign in first.") : route(request);
         }
 
-        private static readonly XNamespace s_atom = "http://www.w3.org/2005/Atom";
-        private static readonly XNamespace s_data = "urn:telbeno:atom";
+        private static readonly XNamespace _atom = "http://www.w3.org/2005/Atom";
+        private static readonly XNamespace _data = "urn:telbeno:atom";
 
         /// <summary>
         /// The address of the cited document on the research site: its full path names the kind and the document's urn
@@ -105,7 +105,7 @@ namespace Telbeno.Lmo.Stubs
             {
                 ids = ids.Substring("GetChapterComment,".Length);
             }
-            var feed = new XElement(s_atom + "feed", new XAttribute(XNamespace.Xmlns + "atom", s_atom), new XAttribute(XNamespace.Xmlns + "lnatom", s_data));
+            var feed = new XElement(_atom + "feed", new XAttribute(XNamespace.Xmlns + "atom", _atom), new XAttribute(XNamespace.Xmlns + "lnatom", _data));
             foreach (string id in ids.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(i => i.Split('|')[0].Trim()))
             {
                 string documentId = id.Substring(id.LastIndexOf(':') + 1);
@@ -115,26 +115,17 @@ namespace Telbeno.Lmo.Stubs
                     continue;
                 }
                 XElement citation = m_data.Root.Element("Citations").Elements("Citation").FirstOrDefault(c => (string)c.Attribute("DocumentId") == documentId);
-                feed.Add(new XElement(s_atom + "entry",
-                    new XElement(s_atom + "id", id),
-                    new XElement(s_atom + "title", (string)document.Attribute("Title")),
-                    new XElement(s_atom + "summary", StandInData.Snippet(document, citation == null ? string.Empty : (string)citation.Attribute("CaseName"))),
-                    citation == null ? null : new XElement(s_data + "document",
+                feed.Add(new XElement(_atom + "entry",
+                    new XElement(_atom + "id", id),
+                    new XElement(_atom + "title", (string)document.Attribute("Title")),
+                    new XElement(_atom + "summary", StandInData.Snippet(document, citation == null ? string.Empty : (string)citation.Attribute("CaseName"))),
+                    citation == null ? null : new XElement(_data + "document",
                         new XAttribute("citation", (string)citation.Attribute("Text")),
                         new XAttribute("casename", (string)citation.Attribute("CaseName")),
                         new XAttribute("court", (string)citation.Attribute("Court")))));
             }
-            feed.Add(new XElement(s_data + "filters"));
+            feed.Add(new XElement(_data + "filters"));
             return new Answer { ContentType = "application/atom+xml; charset=utf-8", Body = feed.ToString() };
-        }
-
-        /// <summary>
-        /// The saved preferences of the user
-        /// </summary>
-        public string Preferences(string user)
-        {
-            string preferences;
-            return m_preferences.TryGetValue(user, out preferences) ? preferences : null;
         }
 
         private Answer SavePreferences(HttpListenerRequest request)

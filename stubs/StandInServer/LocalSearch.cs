@@ -13,7 +13,7 @@ namespace Telbeno.Lmo.Stubs
     {
         public const string ServicePath = "/lsa/";
 
-        private static readonly string[] s_fields = { "client", "matter", "type", "author" };
+        private static readonly string[] _fields = { "client", "matter", "type", "author" };
 
         private readonly StandInData m_data;
 
@@ -111,7 +111,7 @@ namespace Telbeno.Lmo.Stubs
                     pages = Enumerable.Range(Math.Max(1, page - 2), Math.Min(pages, page + 2) - Math.Max(1, page - 2) + 1).ToList()
                 }
             };
-            var pods = s_fields.Select(f => new
+            var pods = _fields.Select(f => new
             {
                 props = new { title = char.ToUpperInvariant(f[0]) + f.Substring(1), value = f },
                 collections = new { poditems = found.Select(d => Field(d, f)).Distinct().OrderBy(v => v).Select(v => new { props = new { display = v, value = v } }).ToList() }

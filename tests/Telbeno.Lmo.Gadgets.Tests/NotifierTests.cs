@@ -98,6 +98,12 @@ namespace Telbeno.Lmo.Gadgets.Tests
             Assert.Contains("limits recovery to losses", notifier.CitationContext);
             Assert.Equal(2, notifier.LsaCitation.Count);
             Assert.EndsWith("CitationContext.html", shown.Url);
+            // A click on a citation highlights it in the document: the anchors carry what the click handler splits on ':'
+            Assert.Contains("id='CitationContextNumber:2:-2:0'", notifier.CitationContext);
+
+            // The list view's page (its notifier path loads the WPF delivery bar, which cannot load here)
+            string list = HtmlConverter.ConvertCitationsToHtml(context.Citations.ToArray(), 0, shown.SignalId, shown.CurrentAnalysisIndex, shown.StoryType, shown.CurrentNarrowByIndex, shown.isAlphabetical);
+            Assert.Contains("id='CurrentCitationNumber:2:-2:0:0:1:0:0'", list);
         }
 
         [Fact]

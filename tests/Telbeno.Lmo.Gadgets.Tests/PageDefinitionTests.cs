@@ -14,7 +14,7 @@ namespace Telbeno.Lmo.Gadgets.Tests
     public class PageDefinitionTests
     {
         // The pages the code opens by their ids, beside those of the search menu
-        private static readonly string[] s_pagesOpened =
+        private static readonly string[] _pagesOpened =
         {
             "CitedCases", "report", "Background", "TermOfArt", "WorkFolders", "3", "4", "ClausesContracts", "SamplesForms",
             "PracticeAdvisor", "2-telbeno-practice-advice-browse", "2-telbeno-forms-browse", "2-telbeno-practice-advice-browse-subtopic",
@@ -41,7 +41,7 @@ namespace Telbeno.Lmo.Gadgets.Tests
             var opened = TelbenoVcmConfiguration.Current.LoadConfigFile().Descendants()
                 .Where(e => e.Name == "search-option" || e.Name == "search-sub-option")
                 .Select(e => (string)e.Attribute("Page"))
-                .Concat(s_pagesOpened);
+                .Concat(_pagesOpened);
             Assert.Equal(new string[0], opened.Where(id => !defined.Contains(id)).ToArray());
 
             HashSet<string> declared = DeclaredTypes();

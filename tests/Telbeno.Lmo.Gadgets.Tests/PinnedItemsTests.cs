@@ -15,9 +15,9 @@ namespace Telbeno.Lmo.Gadgets.Tests
     [Collection("StandIn")]
     public class PinnedItemsTests
     {
-        private static readonly Guid s_brief = Guid.NewGuid();
-        private static readonly Guid s_other = Guid.NewGuid();
-        private static readonly string s_longNote = "Check the dissent. " + new string('x', 300);
+        private static readonly Guid _brief = Guid.NewGuid();
+        private static readonly Guid _other = Guid.NewGuid();
+        private static readonly string _longNote = "Check the dissent. " + new string('x', 300);
 
         private static XElement Pin(Guid pinId, Guid documentId, string user, string appType, string title, string documentOnSite, string note)
         {
@@ -33,9 +33,9 @@ namespace Telbeno.Lmo.Gadgets.Tests
         {
             Guid[] pins = { Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid() };
             new XDocument(new XElement("PinnedItems",
-                Pin(pins[0], s_brief, "jdoe", "Word", "Hadley v Baxendale", "doc-3", s_longNote),
-                Pin(pins[1], s_brief, "asmith", "Word", "Donoghue & Stevenson", "doc-1", "Leading case"),
-                Pin(pins[2], s_other, "jdoe", "Outlook", "Carlill v Carbolic", "doc-2", string.Empty)))
+                Pin(pins[0], _brief, "jdoe", "Word", "Hadley v Baxendale", "doc-3", _longNote),
+                Pin(pins[1], _brief, "asmith", "Word", "Donoghue & Stevenson", "doc-1", "Leading case"),
+                Pin(pins[2], _other, "jdoe", "Outlook", "Carlill v Carbolic", "doc-2", string.Empty)))
                 .Save(TelbenoConfiguration.TelbenoConfigurationInstance.TelbenoUserFolderPath + "PinnedItems.xml");
             return pins;
         }
@@ -46,24 +46,24 @@ namespace Telbeno.Lmo.Gadgets.Tests
             Guid[] pins = PinsPinned();
             IUserStorageAreaProvider store = Facade.Current.UserStorageArea;
 
-            Collection<PinnedItem> listed = store.GetPinnedItems(s_brief, string.Empty, true);
+            Collection<PinnedItem> listed = store.GetPinnedItems(_brief, string.Empty, true);
             Assert.Equal(new[] { "Hadley v Baxendale", "Donoghue & Stevenson" }, listed.Select(p => p.Title));
             Assert.Equal(250, listed[0].NotesPreview.Length);
-            Assert.Equal(s_longNote, store.GetNote(pins[0]));
-            Assert.Equal("Carlill v Carbolic", store.GetPinnedItems(s_other, "jdoe", true).Single().Title);
-            Assert.Empty(store.GetPinnedItems(s_brief, "nobody", false));
+            Assert.Equal(_longNote, store.GetNote(pins[0]));
+            Assert.Equal("Carlill v Carbolic", store.GetPinnedItems(_other, "jdoe", true).Single().Title);
+            Assert.Empty(store.GetPinnedItems(_brief, "nobody", false));
 
             // a note is kept for the pin of the window it was written in
             store.AddUpdateNote(pins[1], "Still good law", OfficeAppType.Word);
             store.AddUpdateNote(pins[1], "Overruled?", OfficeAppType.Outlook);
-            Assert.Equal("Still good law", store.GetPinnedItems(s_brief, "asmith", listed, true).Single().NotesPreview);
+            Assert.Equal("Still good law", store.GetPinnedItems(_brief, "asmith", listed, true).Single().NotesPreview);
 
-            PinnedItem first = store.GetPinnedItems(s_brief, string.Empty, false).First();
+            PinnedItem first = store.GetPinnedItems(_brief, string.Empty, false).First();
             store.UnpinItem(first);
-            Assert.Equal("Donoghue & Stevenson", store.GetPinnedItems(s_brief, string.Empty, true).Single().Title);
-            store.UnpinAll(s_brief, string.Empty);
-            Assert.Empty(store.GetPinnedItems(s_brief, string.Empty, true));
-            Assert.Single(store.GetPinnedItems(s_other, string.Empty, true));
+            Assert.Equal("Donoghue & Stevenson", store.GetPinnedItems(_brief, string.Empty, true).Single().Title);
+            store.UnpinAll(_brief, string.Empty);
+            Assert.Empty(store.GetPinnedItems(_brief, string.Empty, true));
+            Assert.Single(store.GetPinnedItems(_other, string.Empty, true));
         }
 
         [Fact]
@@ -71,12 +71,12 @@ namespace Telbeno.Lmo.Gadgets.Tests
         {
             PinsPinned();
             IUserStorageAreaProvider store = Facade.Current.UserStorageArea;
-            Collection<PinnedItem> listed = store.GetPinnedItems(s_brief, string.Empty, true);
+            Collection<PinnedItem> listed = store.GetPinnedItems(_brief, string.Empty, true);
 
             string mail = PinNotesHelper.GetHeader() + PinNotesHelper.GetBody("Black", "Calibri", listed, store) + PinNotesHelper.GetFooter();
             Assert.Equal(2, XElement.Parse(mail).Descendants("li").Count());
             Assert.Contains("<a href=\"http://127.0.0.1:18080/lca/document?id=doc-1\">Donoghue &amp; Stevenson</a>", mail);
-            Assert.Contains("Note: " + s_longNote, mail);
+            Assert.Contains("Note: " + _longNote, mail);
             Assert.Contains("color:Black;font-family:Calibri", mail);
         }
 
