@@ -4,7 +4,8 @@ using System.Linq;
 namespace Telbeno.Lmo.ClientProxy
 {
     /// <summary>
-    /// A filter the user applied to the firm's documents found: all the details must match
+    /// A filter the user applied to a field of the firm's documents found: a document matches any of its details,
+    /// and every filter applied
     /// </summary>
     public class AndPostFilters
     {

@@ -24,7 +24,9 @@ namespace Telbeno.Lmo.ClientProxy
                 { "start", startNumber.ToString() },
                 { "count", itemsPerPage.ToString() },
                 { "sort", sortBy ?? string.Empty },
-                { "filters", string.Join(";", (filters ?? Enumerable.Empty<AndPostFilters>()).SelectMany(f => (f.FilterDetailList ?? new List<FilterDetail>()).Select(d => f.FilterTitleValue + ":" + d.FilterDetailValue))) }
+                // each field filtered with its values as alternatives: "field:value|value;field:value"
+                { "filters", string.Join(";", (filters ?? Enumerable.Empty<AndPostFilters>()).Where(f => f.FilterDetailList != null && f.FilterDetailList.Count > 0)
+                    .Select(f => f.FilterTitleValue + ":" + string.Join("|", f.FilterDetailList.Select(d => d.FilterDetailValue)))) }
             };
             return new JavaScriptSerializer().Deserialize<LocalLSASearchDocumentResponse>(Get("search", parameters));
         }

@@ -37,7 +37,7 @@ namespace Microsoft.Office.Interop.Outlook
     /// </summary>
     public class ApplicationClass : Application
     {
-        private static readonly Dictionary<string, MailItem> _items = new Dictionary<string, MailItem>();
+        private static readonly Dictionary<string, MailItem> _items = new Dictionary<string, MailItem>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>
         /// The mail items shown to the user, in the order they were shown
@@ -108,7 +108,7 @@ namespace Microsoft.Office.Interop.Outlook
     {
         public MailItemClass()
         {
-            EntryID = Guid.NewGuid().ToString("N");
+            EntryID = Guid.NewGuid().ToString("N").ToUpperInvariant();
             BodyFormat = OlBodyFormat.olFormatHTML;
             Attachments = new Attachments();
             GetInspector = new Inspector { CurrentItem = this };

@@ -87,11 +87,13 @@ namespace Telbeno.Lmo.Stubs
         private static readonly XNamespace _data = "urn:telbeno:atom";
 
         /// <summary>
-        /// The address of the cited document on the research site: its full path names the kind and the document's urn
+        /// The address of the cited document on the research site: its full path names the kind and the document's urn;
+        /// it opens in a tab titled after the case
         /// </summary>
         private static string DocumentUrl(string site, XElement citation)
         {
-            return site + "/document?docfullpath=" + Uri.EscapeDataString("/shared/document/" + (string)citation.Attribute("Kind") + "/urn:contentItem:" + (string)citation.Attribute("DocumentId"));
+            return site + "/getcontentview?docfullpath=" + Uri.EscapeDataString("/shared/document/" + (string)citation.Attribute("Kind") + "/urn:contentItem:" + (string)citation.Attribute("DocumentId"))
+                + "&doctitle=" + Uri.EscapeDataString((string)citation.Attribute("CaseName"));
         }
 
         /// <summary>
@@ -150,27 +152,33 @@ namespace Telbeno.Lmo.Stubs
                 {
                     posted = reader.ReadToEnd();
                 }
-                string named = HttpUtility.UrlDecode(request.Url.Query + "&" + posted);
-                var ids = m_data.Documents.Select(d => (string)d.Attribute("Id")).Where(id => Regex.IsMatch(named, @"\b" + Regex.Escape(id) + @"\b")).ToList();
+                var ids = Named(request.Url.Query + "&" + posted);
                 if (ids.Count == 0)
                 {
                     return Answer.Error(400, "Nothing to deliver.");
                 }
-                string job = "job-" + Guid.NewGuid().ToString("N").Substring(0, 12);
-                m_jobs[job] = ids;
-                m_notes[job] = HttpUtility.ParseQueryString(posted)["notes"] ?? string.Empty;
+                string newJob = "job-" + Guid.NewGuid().ToString("N").Substring(0, 12);
+                m_jobs[newJob] = ids;
+                m_notes[newJob] = HttpUtility.ParseQueryString(posted)["notes"] ?? string.Empty;
                 return (request.AcceptTypes ?? new string[0]).Any(t => t.Contains("xml"))
-                    ? Xml(new XElement("refreshURL", Site(request) + "/courier/status?jobid=" + job))
-                    : new Answer { ContentType = "text/plain", Body = job };
+                    ? Xml(new XElement("refreshURL", Site(request) + "/courier/status?jobid=" + newJob))
+                    : new Answer { ContentType = "text/plain", Body = newJob };
             }
             List<string> asked;
-            if (!m_jobs.TryGetValue(request.QueryString["jobid"] ?? string.Empty, out asked))
+            string job = request.QueryString["jobid"] ?? string.Empty;
+            if (!m_jobs.TryGetValue(job, out asked))
             {
-                return Answer.Error(404, "No such job.");
+                // a document's own delivery address names its documents in the path (courier;docs=...&mode=...)
+                asked = Named(request.Url.AbsolutePath);
+                if (asked.Count == 0)
+                {
+                    return Answer.Error(404, "No such job.");
+                }
+                job = asked[0];
             }
             string note;
             var html = new System.Text.StringBuilder("<html><body>");
-            if (m_notes.TryGetValue(request.QueryString["jobid"], out note) && note.Length > 0)
+            if (m_notes.TryGetValue(job, out note) && note.Length > 0)
             {
                 html.AppendFormat("<p>Note: {0}</p><hr/>", HttpUtility.HtmlEncode(note));
             }
@@ -182,7 +190,16 @@ namespace Telbeno.Lmo.Stubs
                     html.AppendFormat("<h1>{0}</h1><p>{1}</p>", HttpUtility.HtmlEncode((string)document.Attribute("Title")), HttpUtility.HtmlEncode((string)document.Attribute("Text")));
                 }
             }
-            return new Answer { ContentType = "text/html; charset=utf-8", Body = html.Append("</body></html>").ToString(), FileName = request.QueryString["jobid"] + ".htm" };
+            return new Answer { ContentType = "text/html; charset=utf-8", Body = html.Append("</body></html>").ToString(), FileName = job + ".htm" };
+        }
+
+        /// <summary>
+        /// The documents a delivery names
+        /// </summary>
+        private List<string> Named(string text)
+        {
+            string named = HttpUtility.UrlDecode(text);
+            return m_data.Documents.Select(d => (string)d.Attribute("Id")).Where(id => Regex.IsMatch(named, @"\b" + Regex.Escape(id) + @"\b")).ToList();
         }
 
         /// <summary>
@@ -233,14 +250,35 @@ namespace Telbeno.Lmo.Stubs
             var root = new XElement("ContextData", new XAttribute("Page", pageId));
             if (page != null)
             {
+                // the operation asked for (e.g. LpaFormsSearch), or the criteria of a precedent search (nvp=%name%;value~...)
+                string additional = form["additionalParameters"] ?? string.Empty;
                 Func<XElement, string> url = e => ((string)e.Attribute("Url"))
                     .Replace("{site}", Site(request))
                     .Replace("{q}", Uri.EscapeDataString(form["searchText"] ?? string.Empty))
-                    .Replace("{jurisdiction}", Uri.EscapeDataString(form["jurisdictionId"] ?? string.Empty));
+                    .Replace("{jurisdiction}", Uri.EscapeDataString(form["jurisdictionId"] ?? string.Empty))
+                    .Replace("{criteria}", Criteria(additional));
+                // a placeholder's value for the operation asked for, else its value for any operation
+                var data = page.Elements().Where(e => e.Attribute("Id") != null).GroupBy(e => (string)e.Attribute("Id"))
+                    .Select(g => g.FirstOrDefault(e => (string)e.Attribute("Operation") == additional) ?? g.FirstOrDefault(e => e.Attribute("Operation") == null))
+                    .Where(e => e != null);
                 root.Add(new XElement("Data", new XAttribute("Page", pageId),
-                    page.Elements().Where(e => e.Attribute("Id") != null).Select(e => new XElement(e.Name, new XAttribute("Id", (string)e.Attribute("Id")), url(e)))));
+                    data.Select(e => new XElement(e.Name, new XAttribute("Id", (string)e.Attribute("Id")), url(e)))));
             }
             return Xml(root);
+        }
+
+        /// <summary>
+        /// The criteria of a precedent search as the query of the site's search: &amp;name=value for each %name%;value of its nvp
+        /// </summary>
+        private static string Criteria(string additional)
+        {
+            string pairs = additional.StartsWith("nvp=", StringComparison.Ordinal) ? HttpUtility.ParseQueryString(additional)["nvp"] : null;
+            if (string.IsNullOrEmpty(pairs))
+            {
+                return string.Empty;
+            }
+            return string.Concat(pairs.Split('~').Select(pair => pair.Split(new[] { ';' }, 2)).Where(pair => pair.Length == 2 && pair[0].Trim('%').Length > 0)
+                .Select(pair => "&" + pair[0].Trim('%').ToLowerInvariant() + "=" + Uri.EscapeDataString(HttpUtility.UrlDecode(pair[1]))));
         }
 
         /// <summary>
@@ -264,7 +302,7 @@ namespace Telbeno.Lmo.Stubs
                     new XAttribute("Signal", (string)x.c.Attribute("Signal")),
                     new XAttribute("HrefMulti", (string)x.c.Attribute("Kind")),
                     new XAttribute("CiteUrl", DocumentUrl(site, x.c)),
-                    new XAttribute("ShepardReportUrl", site + "/shepards?id=" + (string)x.c.Attribute("DocumentId")),
+                    new XAttribute("ShepardReportUrl", site + "/getshepardreport?id=" + (string)x.c.Attribute("DocumentId") + "&doctitle=" + Uri.EscapeDataString((string)x.c.Attribute("CaseName"))),
                     new XAttribute("Offset", x.m.Index),
                     new XAttribute("Length", x.m.Length),
                     new XAttribute("Story", 1)));

@@ -1,5 +1,6 @@
 // Stand-in for the firm's local search service: a search over the firm's documents of Data/StandInData.xml,
-// with sorting, paging and filters, and the citations of each document counted by kind.
+// with sorting, paging and filters, the documents themselves, the citations of each document counted by kind,
+// and the state of the service.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,7 +27,8 @@ namespace Telbeno.Lmo.Stubs
         {
             routes[ServicePath + "search"] = Search;
             routes[ServicePath + "scorecard"] = Scorecard;
-            routes[ServicePath + "state"] = request => new Answer { ContentType = "text/plain", Body = "Enable" };
+            routes[ServicePath + "state"] = request => new Answer { ContentType = "text/plain", Body = (string)m_data.Root.Element("FirmDocuments").Attribute("State") };
+            routes[ServicePath + "document"] = Document;
         }
 
         private IEnumerable<XElement> Documents
@@ -64,10 +66,11 @@ namespace Telbeno.Lmo.Stubs
             int start = Math.Max(1, Number(request.QueryString["start"], 1));
             int count = Math.Max(1, Number(request.QueryString["count"], 10));
             List<XElement> found = Documents.Where(d => Matches(d, query)).ToList();
+            // every field filtered must match, with any of its values ("field:value|value;field:value")
             foreach (string filter in (request.QueryString["filters"] ?? string.Empty).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 string[] parts = filter.Split(new[] { ':' }, 2);
-                found = found.Where(d => parts.Length == 2 && string.Equals(Field(d, parts[0]), parts[1], StringComparison.OrdinalIgnoreCase)).ToList();
+                found = found.Where(d => parts.Length == 2 && parts[1].Split('|').Contains(Field(d, parts[0]), StringComparer.OrdinalIgnoreCase)).ToList();
             }
             string[] sort = (request.QueryString["sort"] ?? "relevance:d").Split(':');
             if (sort[0] == "date" || sort[0] == "title")
@@ -125,6 +128,23 @@ namespace Telbeno.Lmo.Stubs
                     postfilters = new { collections = new { pods } }
                 }
             });
+        }
+
+        /// <summary>
+        /// A firm document, as text or as HTML (format=html)
+        /// </summary>
+        private Answer Document(HttpListenerRequest request)
+        {
+            XElement document = Documents.FirstOrDefault(d => (string)d.Attribute("Id") == request.QueryString["id"]);
+            if (document == null)
+            {
+                return Answer.Error(404, "No such document.");
+            }
+            string title = (string)document.Attribute("Title");
+            string text = (string)document.Attribute("Text");
+            return request.QueryString["format"] == "html"
+                ? new Answer { ContentType = "text/html; charset=utf-8", Body = "<html><head><title>" + System.Web.HttpUtility.HtmlEncode(title) + "</title></head><body><h1>" + System.Web.HttpUtility.HtmlEncode(title) + "</h1><p>" + System.Web.HttpUtility.HtmlEncode(text) + "</p></body></html>" }
+                : new Answer { ContentType = "text/plain; charset=utf-8", Body = title + "\r\n\r\n" + text };
         }
 
         /// <summary>

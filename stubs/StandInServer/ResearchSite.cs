@@ -1,5 +1,6 @@
 // Stand-in for the research web site (setting LCADomainUrl): search results, documents with the meta data the
-// browser gadgets read, Shepard's reports, and the practical guidance modules, topics and landing pages.
+// browser gadgets read, their tables of contents, about and legal analytics pages, Shepard's reports, the user's
+// work folders, and the practical guidance modules, topics and landing pages.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,7 +27,13 @@ namespace Telbeno.Lmo.Stubs
         {
             routes[SitePath + "search"] = Search;
             routes[SitePath + "document"] = Document;
+            routes[SitePath + "getcontentview"] = Document;
             routes[SitePath + "shepards"] = Shepards;
+            routes[SitePath + "getshepardreport"] = Shepards;
+            routes[SitePath + "gettableofcontents"] = TableOfContents;
+            routes[SitePath + "aboutthisdocument"] = AboutThisDocument;
+            routes[SitePath + "legalanalytics"] = LegalAnalytics;
+            routes[SitePath + "workfolders"] = WorkFolders;
             routes[SitePath + "lpa/ModuleInfo"] = ModuleInfo;
             routes[SitePath + "lpa/DefaultModuleId"] = DefaultModuleId;
             routes[SitePath + "lpa/TopicTreeView"] = TopicTreeView;
@@ -47,10 +54,33 @@ namespace Telbeno.Lmo.Stubs
             return "<meta id=\"" + id + "\" name=\"" + id + "\" content=\"" + HttpUtility.HtmlAttributeEncode(content) + "\" />\n";
         }
 
-        private static string DocumentId(HttpListenerRequest request)
+        /// <summary>
+        /// The document asked for: by its id, its full path (ending in its urn), or a citation's text (that of a report or of the firm's documents)
+        /// </summary>
+        private string DocumentId(HttpListenerRequest request)
         {
-            string id = request.QueryString["id"] ?? request.QueryString["docfullpath"] ?? string.Empty;
-            return id.Substring(id.LastIndexOf(':') + 1);
+            string id = request.QueryString["id"] ?? request.QueryString["docfullpath"] ?? request.QueryString["q"] ?? string.Empty;
+            XElement citation = Citations.FirstOrDefault(c => id.Contains((string)c.Attribute("Text")));
+            return citation != null ? (string)citation.Attribute("DocumentId") : id.Substring(id.LastIndexOf(':') + 1);
+        }
+
+        private IEnumerable<XElement> Citations
+        {
+            get { return m_data.Root.Element("Citations").Elements("Citation"); }
+        }
+
+        /// <summary>
+        /// A page of the site about a document, which opens in a tab of its own titled after the document
+        /// </summary>
+        private static string PageUrl(string site, string page, string id, string title)
+        {
+            return site + page + "?id=" + id + "&doctitle=" + Uri.EscapeDataString(title);
+        }
+
+        private XElement FindDocument(HttpListenerRequest request)
+        {
+            string id = DocumentId(request);
+            return m_data.Documents.FirstOrDefault(d => (string)d.Attribute("Id") == id);
         }
 
         private Answer Search(HttpListenerRequest request)
@@ -60,37 +90,48 @@ namespace Telbeno.Lmo.Stubs
             var body = new StringBuilder("<h3>" + found.Count + " results for " + HttpUtility.HtmlEncode(query) + "</h3><ol>");
             foreach (XElement document in found)
             {
-                body.AppendFormat("<li><a href=\"{0}document?id={1}\">{2}</a><p>{3}</p></li>", SitePath, (string)document.Attribute("Id"),
+                body.AppendFormat("<li><a href=\"{0}\">{1}</a><p>{2}</p></li>", HttpUtility.HtmlAttributeEncode(PageUrl(SitePath, "getcontentview", (string)document.Attribute("Id"), (string)document.Attribute("Title"))),
                     HttpUtility.HtmlEncode((string)document.Attribute("Title")), HttpUtility.HtmlEncode(StandInData.Snippet(document, query)));
             }
             return Html("Search: " + query, string.Empty, body.Append("</ol>").ToString());
         }
 
         /// <summary>
-        /// A document, with the meta data of its citation that the browser gadgets read
+        /// A document, with the meta data of its citation that the browser gadgets read, and the site's own delivery
+        /// actions, which hand the job to the pane (window.external)
         /// </summary>
         private Answer Document(HttpListenerRequest request)
         {
-            string id = DocumentId(request);
-            XElement document = m_data.Documents.FirstOrDefault(d => (string)d.Attribute("Id") == id);
+            XElement document = FindDocument(request);
             if (document == null)
             {
                 return Answer.Error(404, "No such document.");
             }
-            XElement citation = m_data.Root.Element("Citations").Elements("Citation").FirstOrDefault(c => (string)c.Attribute("DocumentId") == id);
+            string id = (string)document.Attribute("Id");
+            string title = (string)document.Attribute("Title");
+            XElement citation = Citations.FirstOrDefault(c => (string)c.Attribute("DocumentId") == id);
             string site = request.Url.GetLeftPart(UriPartial.Authority) + SitePath;
             string head = Meta("lmofulldocmeta", id)
-                + Meta("titleId", (string)document.Attribute("Title"))
+                + Meta("titleId", title)
+                + Meta("title", title)
                 + Meta("publicUriId", site + "document?id=" + id)
                 + Meta("permaUriId", site + "document?id=" + id)
-                + Meta("deliveryUriId", site + "courier?docs=" + id);
+                + Meta("deliveryUriId", site + "courier?docs=" + id)
+                // the delivery address is the first pair of the query
+                + Meta("deliveryuri", site + "deliveryoptions?" + site + "courier;docs=" + id + "&title=" + Uri.EscapeDataString(title))
+                + Meta("tocUri", PageUrl(site, "gettableofcontents", id, title))
+                + Meta("aboutthisdocumentUriId", site + "aboutthisdocument?id=" + id)
+                + Meta("legalanalyticsUriId", site + "legalanalytics?id=" + id);
             if (citation != null)
             {
                 head += Meta("citationId", (string)citation.Attribute("Text"))
                     + Meta("shepUriId", site + "shepards?id=" + id)
+                    + Meta("shepUri", PageUrl(site, "getshepardreport", id, (string)citation.Attribute("CaseName")))
                     + Meta("shepsignaltype", (string)citation.Attribute("Signal"));
             }
-            return Html((string)document.Attribute("Title"), head, "<h1>" + HttpUtility.HtmlEncode((string)document.Attribute("Title")) + "</h1><p>" + HttpUtility.HtmlEncode((string)document.Attribute("Text")) + "</p>");
+            string actions = "<script>function deliver(mode) { window.external.GetJobIdfromLCA('" + site + "courier', '{\"mode\":\"' + mode + '\",\"docs\":\"" + id + "\"}'); }</script>"
+                + "<button onclick=\"deliver('Download')\">Download</button><button onclick=\"deliver('Email')\">Email</button><button onclick=\"deliver('Print')\">Print</button>";
+            return Html(title, head, "<form data-pagename=\"FullDocView\">" + actions + "</form><h1>" + HttpUtility.HtmlEncode(title) + "</h1><p>" + HttpUtility.HtmlEncode((string)document.Attribute("Text")) + "</p>");
         }
 
         /// <summary>
@@ -99,18 +140,100 @@ namespace Telbeno.Lmo.Stubs
         private Answer Shepards(HttpListenerRequest request)
         {
             string id = DocumentId(request);
-            XElement citation = m_data.Root.Element("Citations").Elements("Citation").FirstOrDefault(c => (string)c.Attribute("DocumentId") == id);
+            XElement citation = Citations.FirstOrDefault(c => (string)c.Attribute("DocumentId") == id);
             if (citation == null)
             {
                 return Answer.Error(404, "No report for this document.");
             }
+            string site = request.Url.GetLeftPart(UriPartial.Authority) + SitePath;
             var citing = m_data.Documents.Where(d => ((string)d.Attribute("Text")).Contains((string)citation.Attribute("Text")));
-            var body = new StringBuilder("<h1>Shepard's&reg; report: " + HttpUtility.HtmlEncode((string)citation.Attribute("CaseName")) + "</h1><p>Signal " + (string)citation.Attribute("Signal") + "</p><ul>");
+            var body = new StringBuilder("<form data-pagename=\"Shepards\"></form><h1>Shepard's&reg; report: " + HttpUtility.HtmlEncode((string)citation.Attribute("CaseName")) + "</h1><p>Signal " + (string)citation.Attribute("Signal") + "</p><ul>");
             foreach (XElement document in citing)
             {
-                body.AppendFormat("<li>{0}</li>", HttpUtility.HtmlEncode((string)document.Attribute("Title")));
+                body.AppendFormat("<li><a href=\"{0}\">{1}</a></li>", HttpUtility.HtmlAttributeEncode(PageUrl(site, "getcontentview", (string)document.Attribute("Id"), (string)document.Attribute("Title"))), HttpUtility.HtmlEncode((string)document.Attribute("Title")));
             }
-            return Html("Shepard's report", Meta("shepPageId", "shep"), body.Append("</ul>").ToString());
+            string head = Meta("shepPageId", "shep")
+                + Meta("title", (string)citation.Attribute("CaseName"))
+                + Meta("deliveryuri", site + "courier/shepards;docs=" + id)
+                + Meta("printpreviewuri", site + "getshepardreport?id=" + id);
+            return Html("Shepard's report", head, body.Append("</ul>").ToString());
+        }
+
+        /// <summary>
+        /// The table of contents of a document: a link to each of its sentences
+        /// </summary>
+        private Answer TableOfContents(HttpListenerRequest request)
+        {
+            XElement document = FindDocument(request);
+            if (document == null)
+            {
+                return Answer.Error(404, "No such document.");
+            }
+            string site = request.Url.GetLeftPart(UriPartial.Authority) + SitePath;
+            var body = new StringBuilder("<h3>" + HttpUtility.HtmlEncode((string)document.Attribute("Title")) + "</h3><ol>");
+            foreach (string sentence in System.Text.RegularExpressions.Regex.Split((string)document.Attribute("Text"), @"(?<=\.)\s+"))
+            {
+                body.AppendFormat("<li><a href=\"{0}\">{1}</a></li>", HttpUtility.HtmlAttributeEncode(PageUrl(site, "getcontentview", (string)document.Attribute("Id"), (string)document.Attribute("Title"))), HttpUtility.HtmlEncode(sentence));
+            }
+            return Html("Table of contents", string.Empty, body.Append("</ol>").ToString());
+        }
+
+        /// <summary>
+        /// About a document: its title, the citation, court and kind of what it cites
+        /// </summary>
+        private Answer AboutThisDocument(HttpListenerRequest request)
+        {
+            XElement document = FindDocument(request);
+            if (document == null)
+            {
+                return Answer.Error(404, "No such document.");
+            }
+            var body = new StringBuilder("<h3>" + HttpUtility.HtmlEncode((string)document.Attribute("Title")) + "</h3><ul>");
+            foreach (XElement citation in Citations.Where(c => ((string)document.Attribute("Text")).Contains((string)c.Attribute("Text"))))
+            {
+                body.AppendFormat("<li>{0}, {1} ({2}, {3})</li>", HttpUtility.HtmlEncode((string)citation.Attribute("CaseName")), HttpUtility.HtmlEncode((string)citation.Attribute("Text")),
+                    HttpUtility.HtmlEncode((string)citation.Attribute("Court")), (string)citation.Attribute("Kind"));
+            }
+            return Html("About this document", string.Empty, body.Append("</ul>").ToString());
+        }
+
+        /// <summary>
+        /// Legal analytics of a document: how many documents cite what it cites, by kind
+        /// </summary>
+        private Answer LegalAnalytics(HttpListenerRequest request)
+        {
+            XElement document = FindDocument(request);
+            if (document == null)
+            {
+                return Answer.Error(404, "No such document.");
+            }
+            var cited = Citations.Where(c => ((string)document.Attribute("Text")).Contains((string)c.Attribute("Text"))).ToList();
+            var body = new StringBuilder("<h3>Legal analytics</h3><ul>");
+            foreach (var kind in cited.GroupBy(c => (string)c.Attribute("Kind")))
+            {
+                int citing = m_data.Documents.Count(d => kind.Any(c => ((string)d.Attribute("Text")).Contains((string)c.Attribute("Text"))));
+                body.AppendFormat("<li>{0}: {1} cited, in {2} documents</li>", kind.Key, kind.Count(), citing);
+            }
+            return Html("Legal analytics", string.Empty, body.Append("</ul>").ToString());
+        }
+
+        /// <summary>
+        /// The user's work folders and the documents saved in each
+        /// </summary>
+        private Answer WorkFolders(HttpListenerRequest request)
+        {
+            string site = request.Url.GetLeftPart(UriPartial.Authority) + SitePath;
+            var body = new StringBuilder("<h3>Work Folders</h3><ul>");
+            foreach (XElement folder in m_data.Root.Element("WorkFolders").Elements("Folder"))
+            {
+                body.AppendFormat("<li>{0}<ul>", HttpUtility.HtmlEncode((string)folder.Attribute("Name")));
+                foreach (XElement document in m_data.Documents.Where(d => ((string)folder.Attribute("Documents")).Split(';').Contains((string)d.Attribute("Id"))))
+                {
+                    body.AppendFormat("<li><a href=\"{0}\">{1}</a></li>", HttpUtility.HtmlAttributeEncode(PageUrl(site, "getcontentview", (string)document.Attribute("Id"), (string)document.Attribute("Title"))), HttpUtility.HtmlEncode((string)document.Attribute("Title")));
+                }
+                body.Append("</ul></li>");
+            }
+            return Html("Work Folders", string.Empty, body.Append("</ul>").ToString());
         }
 
         private IEnumerable<XElement> Modules
@@ -168,7 +291,7 @@ namespace Telbeno.Lmo.Stubs
                 DisplayText = c[1],
                 SubTopicId = (string)subTopic.Attribute("Id"),
                 ModuleId = (string)topic.Parent.Attribute("Id"),
-                IsSelected = (chosen == null ? i == 0 : c[0] == chosen) ? "true" : "false"
+                IsSelected = (chosen == null ? i == 0 : c[0] == chosen) ? "True" : "False"
             }).ToList();
             string head = Meta("TopicTitle", (string)topic.Attribute("Title"))
                 + Meta("SubTopicTitle", (string)subTopic.Attribute("Title"))

@@ -132,7 +132,8 @@ namespace Telbeno.Lmo.Stubs
             Func<HttpListenerRequest, Answer> route;
             try
             {
-                answer = m_routes.TryGetValue(context.Request.Url.AbsolutePath.TrimEnd('/'), out route)
+                // a path may carry parameters after ';' or '&' (as the site's delivery addresses do)
+                answer = m_routes.TryGetValue(context.Request.Url.AbsolutePath.Split(';', '&')[0].TrimEnd('/'), out route)
                     ? route(context.Request)
                     : Stubs.Answer.Error(404, "No such resource: " + context.Request.Url.AbsolutePath);
             }

@@ -47,10 +47,13 @@ namespace Telbeno.Lmo.Gadgets.Tests
         [Fact]
         public void AFilterNarrowsTheDocumentsAndASearchWithoutDocumentsListsNone()
         {
+            // the values of one field are alternatives, and every field filtered must match
             var filters = new ObservableCollection<AndPostFilters>
             {
-                new AndPostFilters { FilterTitle = "Client", FilterTitleValue = "client", FilterDetailList = new List<FilterDetail> { new FilterDetail { FilterDetailDisplay = "Beta plc", FilterDetailValue = "Beta plc" } } }
+                new AndPostFilters { FilterTitle = "Author", FilterTitleValue = "author", FilterDetailList = new List<FilterDetail> { new FilterDetail { FilterDetailDisplay = "J. Brown", FilterDetailValue = "J. Brown" }, new FilterDetail { FilterDetailDisplay = "L. White", FilterDetailValue = "L. White" } } }
             };
+            Assert.Equal(new[] { "firm-1", "firm-4" }, Search("negligence", 10, filters).LsaSearchList.Select(d => d.DocId));
+            filters.Add(new AndPostFilters { FilterTitle = "Client", FilterTitleValue = "client", FilterDetailList = new List<FilterDetail> { new FilterDetail { FilterDetailDisplay = "Beta plc", FilterDetailValue = "Beta plc" } } });
             Assert.Equal(new[] { "firm-4" }, Search("negligence", 10, filters).LsaSearchList.Select(d => d.DocId));
 
             LsaSearchGadgetViewModel none = Search("trademark", 10);
