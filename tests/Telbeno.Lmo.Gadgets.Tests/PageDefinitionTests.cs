@@ -47,6 +47,14 @@ namespace Telbeno.Lmo.Gadgets.Tests
             HashSet<string> declared = DeclaredTypes();
             var sectionTypes = pages.Descendants("Section").Select(s => (string)s.Attribute("Type")).Distinct().ToList();
             Assert.Equal(new string[0], sectionTypes.Where(type => !declared.Contains(TelbenoConfiguration.TelbenoConfigurationInstance.GetTypeName(type == "Jurisdiction" ? "ContentType" : type) ?? "?")).ToArray());
+
+            // A links gadget loads a section shown by its link under the link's title; a browser's navigation bar is a boolean
+            var untitled = pages.Descendants("Link").Where(l => l.Parent.Attribute("Type").Value == "Links")
+                .SelectMany(l => l.Elements("Section").Where(s => !new[] { "Expander", "Links", "LPADropdown" }.Contains((string)s.Attribute("Type")))
+                    .Where(s => ((string)s.Attribute("Title") ?? string.Empty) != ((string)l.Attribute("Title") ?? string.Empty)))
+                .Select(s => (string)s.Attribute("Id"));
+            Assert.Equal(new string[0], untitled.ToArray());
+            Assert.All(pages.Descendants("Section").Attributes("NavigationBarVisibility"), a => Convert.ToBoolean(a.Value));
         }
     }
 }

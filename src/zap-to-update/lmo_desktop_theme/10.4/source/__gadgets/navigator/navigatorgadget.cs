@@ -346,7 +346,7 @@ namespace Telbeno.Lmo.Gadgets
                         foreach (IGadget child in ((PageControl)GadgetParent).ChildGadgets)
                         {
                             if (child.GadgetName.Equals("brwDelivery"))
-                                ((DeliveryGadget)child.FindGadget("brwDelivery")).changeVisibility_ForDeliveryGadget(cmbCiteView.SelectedItem.ToString());
+                                ((DeliveryGadget)child.FindGadget("brwDelivery")).changeVisibility_ForDeliveryGadget(cmbCiteView.SelectedValue.ToString());
                         }
                     }
                 }
