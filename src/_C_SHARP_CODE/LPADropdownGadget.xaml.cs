@@ -119,8 +119,8 @@ namespace Telbeno.Lmo.Gadgets
                         if (virtualModule.Attribute("value").Value != "LpaHome")
                         {
                             virtaulModules.Add(virtualModule);
+                            listOfModules.Add(podetail.Value.ToString());
                         }
-                        listOfModules.Add(podetail.Value.ToString());
                     }
                 }
 

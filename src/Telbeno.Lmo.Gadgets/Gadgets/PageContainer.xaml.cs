@@ -844,6 +844,12 @@ namespace Telbeno.Lmo.Gadgets
                         m_selectedItemImage = "/Telbeno.Lmo.Gadgets;component/Images/Icon-BPM.png";
                         this.SetSearchDetail("BPM", "4");
                     }
+                    else if (SearchMenuSource(args.Operation) != null)
+                    {
+                        // the host names a source of the search menu: that source is selected
+                        XElement source = SearchMenuSource(args.Operation);
+                        this.SetSearchOption((string)source.Attribute("Header"), (string)source.Attribute("Page"));
+                    }
                     else
                     {
                         Notifier.Operation = "PracticeAdvice";
@@ -1717,6 +1723,15 @@ namespace Telbeno.Lmo.Gadgets
 
             Notifier.Operation = string.Empty;
             SetSearchOption(selectedItemHeader, selectedOption);
+        }
+
+        /// <summary>
+        /// The source of the search menu that an operation of the host names (in its Operations), or null
+        /// </summary>
+        private static XElement SearchMenuSource(string operation)
+        {
+            return TelbenoVcmConfiguration.Current.LoadConfigFile().Descendants("search-option")
+                .FirstOrDefault(o => ((string)o.Attribute("Operations") ?? string.Empty).Split(';').Contains(operation));
         }
 
         private void SetSearchOption(string selectedItemHeader, string selectedOption)

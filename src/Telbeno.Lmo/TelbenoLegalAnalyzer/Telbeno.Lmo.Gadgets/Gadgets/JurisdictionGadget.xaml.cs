@@ -121,7 +121,10 @@ namespace Telbeno.Lmo.Gadgets
         { 
             InitializeComponent();
             SetBorder(parentGadget);
+            // the default content type is shown, not picked: its link is chosen when the gadget is loaded
+            cmbContentType.SelectionChanged -= cmbContentType_SelectionChanged;
             InitJurisdictionGadget();
+            cmbContentType.SelectionChanged += cmbContentType_SelectionChanged;
         }
 
         /// <summary>
@@ -250,6 +253,10 @@ namespace Telbeno.Lmo.Gadgets
             {
                 base.Load(gadgetNode, parameters);
                 GadgetParameters = parameters;
+                if (gadgetNode.Attribute("ReloadUrl") != null)
+                {
+                    _reloadQuery = gadgetNode.Attribute("ReloadUrl").Value;
+                }
                 JurisdictionChildGadgets = new System.Collections.ObjectModel.Collection<IGadget>();
                 foreach (XElement linkNode in gadgetNode.Elements("Link"))
                 {
@@ -258,6 +265,8 @@ namespace Telbeno.Lmo.Gadgets
                     stkButtons.Children.Add(btnElement);
                     m_lstButtons.Add(btnElement);
                 }
+                // the links before those of the content types, less the one (two with the firm's search) that the choice of a content type adds
+                numberOfResults = m_lstButtons.Count - cmbContentType.Items.Count - (Preferences.Current.LocalLsaState == LSAState.Enable ? 2 : 1);
                 ResetButtonStyles();
                 if (m_lstButtons.Count > 0)
                 {
@@ -1046,7 +1055,7 @@ namespace Telbeno.Lmo.Gadgets
                 _currentJurisdictionSelection = new JurisdictionSelection();
                 _currentJurisdictionSelection.IsAllJurisdictionSelected = IsAllJurisdictionSelected;
                 _currentJurisdictionSelection.IsFederalSelected = IsFederalSelected;
-                _currentJurisdictionSelection.IsStateSelected = isStateSelected;
+                _currentJurisdictionSelection.IsStateSelected = IsStatesSelected;
                 _currentJurisdictionSelection.SelectedItems.Clear();
                 foreach (Jurisdiction jurisdiction in listView1.SelectedItems)
                 {
