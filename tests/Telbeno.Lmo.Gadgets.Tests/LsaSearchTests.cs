@@ -42,6 +42,12 @@ namespace Telbeno.Lmo.Gadgets.Tests
             Assert.Equal(new[] { 1, 2 }, found.PaginationList.Select(p => p.PageNo));
             Assert.True(found.NextEnabled);
             Assert.Equal(new[] { "Client", "Matter", "Type", "Author" }, found.LSAPostfiltersList.Select(p => p.props.title));
+
+            // The printout of the list (its print dialog cannot open here): the documents found, sorted as chosen
+            found.SortByText = "Date (newest first)";
+            string printed = (string)typeof(Telbeno.Lmo.Gadgets.Helpers.DeliveryReportHelper).GetMethod("GetLSAReportBody", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { found });
+            Assert.Contains("<b>Sortby</b>:Date (newest first)", printed);
+            Assert.Contains("Advice on the negligence claim", printed);
         }
 
         [Fact]

@@ -1045,7 +1045,7 @@ namespace Telbeno.Lmo.Gadgets
         {
             try
             {
-                Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(InstrumentationFunctionality.Unknown.ToString(), InstrumentationCategory.ClickOn_PrintPreview.ToString(), m_BrowserGadget.AppType.ToString().Equals(OfficeAppType.Invalid.ToString()) ? OfficeAppType.Word.ToString() : m_BrowserGadget.AppType.ToString(), string.Empty));
+                Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(InstrumentationFunctionality.Unknown.ToString(), InstrumentationCategory.ClickOn_PrintPreview.ToString(), m_BrowserGadget != null && !m_BrowserGadget.AppType.ToString().Equals(OfficeAppType.Invalid.ToString()) ? m_BrowserGadget.AppType.ToString() : OfficeAppType.Word.ToString(), string.Empty));
 
                 string pageid = string.Empty;
                 if (Browser == null)
@@ -1577,6 +1577,10 @@ namespace Telbeno.Lmo.Gadgets
             TabGadgetEventArgs.BrowserDataType = BrowserUrlType.TabLink;
             TabGadgetEventArgs.TabLink = FullDocUrl;
             TabGadgetEventArgs.SearchText = DocTitle;
+            if (m_BrowserGadget == null)
+            {
+                m_BrowserGadget = new BrowserGadget(m_parentGadget, m_gadgetContainer, m_gadgetPage);
+            }
             if (!string.IsNullOrEmpty(TabGadgetEventArgs.TabLink))
             {
                 m_BrowserGadget.GadgetContainer.ContainerAddNewPageToContainer(TabGadgetEventArgs);

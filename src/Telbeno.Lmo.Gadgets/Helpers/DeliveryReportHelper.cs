@@ -178,7 +178,7 @@ namespace Telbeno.Lmo.Gadgets.Helpers
                 htmlDoc.Append("<tr style=\"padding-top:15px;padding-bottom:{0}\">"); //SearchResult Row tag starts
                 htmlDoc.Append("<td>"); //Search result column starts
                 htmlDoc.Append("<hr>");
-                htmlDoc.AppendFormat("<table width=\"100%\" style=\"font-family:Calibri;font-size:18px;color:#535353;\"><tr><td>{0}</td><td></td><td></td><td></td><td></td><td></td><td>&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;</td><td><b>Sortby</b>:{1}</td></tr></table>", _viewModel.SearchresultCount, viewmodel.SortByText);
+                htmlDoc.AppendFormat("<table width=\"100%\" style=\"font-family:Calibri;font-size:18px;color:#535353;\"><tr><td>{0}</td><td></td><td></td><td></td><td></td><td></td><td>&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;</td><td><b>Sortby</b>:{1}</td></tr></table>", _viewModel.SearchresultCount, _viewModel.SortByText);
 
                 htmlDoc.Append("<hr>");
 

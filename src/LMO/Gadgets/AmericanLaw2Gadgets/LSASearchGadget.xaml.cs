@@ -330,6 +330,7 @@ namespace Telbeno.Lmo.Gadgets
                     andFilter.FilterDetailList = new List<FilterDetail>();
                     andFilter.FilterDetailList.Add(filterDetail);
                     _viewModel.AndPostFiltersList.Add(andFilter);
+                    _viewModel.StartNumber = 1;
                     AddProgressControl();
                     InitializeBackgroundWorker();
                 }
@@ -392,7 +393,7 @@ namespace Telbeno.Lmo.Gadgets
         {
             try
             {
-                if (_viewModel.StartNumber + _viewModel.ItemsPerPage < _viewModel.DocTotalCount)
+                if (_viewModel.StartNumber + _viewModel.ItemsPerPage <= _viewModel.DocTotalCount)
                 {
                     _viewModel.StartNumber = _viewModel.StartNumber + _viewModel.ItemsPerPage;
                     AddProgressControl();
@@ -496,7 +497,7 @@ namespace Telbeno.Lmo.Gadgets
             try
             {
                 _viewModel.SortByText = cmbBoxSorting.SelectionBoxItem.ToString();
-                DeliveryReportHelper.ReportPrint(_viewModel, DocumentOperation.TrainingWorkBookPrint);
+                DeliveryReportHelper.ReportPrint(_viewModel, DocumentOperation.LsaPrint);
             }
             catch (Exception ex)
             {
@@ -639,6 +640,7 @@ namespace Telbeno.Lmo.Gadgets
             if (dataContext != null && andFilters != null)
             {
                 _viewModel.AndPostFiltersList.Remove(andFilters);
+                _viewModel.StartNumber = 1;
                 AddProgressControl();
                 InitializeBackgroundWorker();
             }
@@ -651,6 +653,7 @@ namespace Telbeno.Lmo.Gadgets
         private void btnPostFilterClearAll_Click(object sender, RoutedEventArgs e)
         {
             _viewModel.AndPostFiltersList.Clear();
+            _viewModel.StartNumber = 1;
             AddProgressControl();
             InitializeBackgroundWorker();
         }
@@ -693,6 +696,7 @@ namespace Telbeno.Lmo.Gadgets
                     lSAMultipleFilter.ShowDialog();
                     if(_viewModel.OrFilterSelected)
                     {
+                        _viewModel.StartNumber = 1;
                         AddProgressControl();
                         InitializeBackgroundWorker();
                     }
