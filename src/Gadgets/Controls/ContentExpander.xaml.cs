@@ -213,6 +213,7 @@ namespace Telbeno.Lmo.Gadgets
         {
             try
             {
+                expContentExpander.GetBindingExpression(Expander.IsExpandedProperty).UpdateSource();
                 AddProgressControl();
                 if (!ReferenceEquals(OnExpandedEventHandler, null))
                 {
@@ -230,6 +231,7 @@ namespace Telbeno.Lmo.Gadgets
         {
             try
             {
+                expContentExpander.GetBindingExpression(Expander.IsExpandedProperty).UpdateSource();
                 if (!ReferenceEquals(OnCollapsedEventHandler, null))
                 {
                     OnCollapsedEventHandler();

@@ -27,7 +27,7 @@ namespace Telbeno.Lmo.Gadgets.ViewModels
         public bool IsExpanded
         {
             get { return m_isExpanded; }
-            private set { m_isExpanded = value; OnPropertyChanged("IsExpanded"); }
+            set { m_isExpanded = value; OnPropertyChanged("IsExpanded"); }
         }
 
         /// <summary>
