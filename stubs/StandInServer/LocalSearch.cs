@@ -143,7 +143,7 @@ namespace Telbeno.Lmo.Stubs
             string title = (string)document.Attribute("Title");
             string text = (string)document.Attribute("Text");
             return request.QueryString["format"] == "html"
-                ? new Answer { ContentType = "text/html; charset=utf-8", Body = "<html><head><title>" + System.Web.HttpUtility.HtmlEncode(title) + "</title></head><body><h1>" + System.Web.HttpUtility.HtmlEncode(title) + "</h1><p>" + System.Web.HttpUtility.HtmlEncode(text) + "</p></body></html>" }
+                ? ResearchSite.Html(title, string.Empty, "<h1>" + System.Web.HttpUtility.HtmlEncode(title) + "</h1><p>" + System.Web.HttpUtility.HtmlEncode(text) + "</p>")
                 : new Answer { ContentType = "text/plain; charset=utf-8", Body = title + "\r\n\r\n" + text };
         }
 
@@ -153,11 +153,10 @@ namespace Telbeno.Lmo.Stubs
         private Answer Scorecard(HttpListenerRequest request)
         {
             var ids = (request.QueryString["docids"] ?? string.Empty).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
-            var citations = m_data.Root.Element("Citations").Elements("Citation").ToList();
             var list = Documents.Where(d => ids.Contains((string)d.Attribute("Id"))).Select(d =>
             {
                 string text = (string)d.Attribute("Text");
-                var cited = citations.Where(c => text.Contains((string)c.Attribute("Text"))).ToList();
+                var cited = m_data.CitedIn(text);
                 return new
                 {
                     DocId = (string)d.Attribute("Id"),

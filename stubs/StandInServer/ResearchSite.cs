@@ -40,7 +40,15 @@ namespace Telbeno.Lmo.Stubs
             routes[SitePath + "lpa/TopicsLandingPage"] = TopicsLandingPage;
         }
 
-        private static Answer Html(string title, string head, string body)
+        /// <summary>
+        /// The site's address as the client sees it, ending in '/'
+        /// </summary>
+        private static string Site(HttpListenerRequest request)
+        {
+            return BackEnd.Site(request) + "/";
+        }
+
+        internal static Answer Html(string title, string head, string body)
         {
             return new Answer
             {
@@ -110,7 +118,7 @@ namespace Telbeno.Lmo.Stubs
             string id = (string)document.Attribute("Id");
             string title = (string)document.Attribute("Title");
             XElement citation = Citations.FirstOrDefault(c => (string)c.Attribute("DocumentId") == id);
-            string site = request.Url.GetLeftPart(UriPartial.Authority) + SitePath;
+            string site = Site(request);
             string head = Meta("lmofulldocmeta", id)
                 + Meta("titleId", title)
                 + Meta("title", title)
@@ -145,7 +153,7 @@ namespace Telbeno.Lmo.Stubs
             {
                 return Answer.Error(404, "No report for this document.");
             }
-            string site = request.Url.GetLeftPart(UriPartial.Authority) + SitePath;
+            string site = Site(request);
             var citing = m_data.Documents.Where(d => ((string)d.Attribute("Text")).Contains((string)citation.Attribute("Text")));
             var body = new StringBuilder("<form data-pagename=\"Shepards\"></form><h1>Shepard's&reg; report: " + HttpUtility.HtmlEncode((string)citation.Attribute("CaseName")) + "</h1><p>Signal " + (string)citation.Attribute("Signal") + "</p><ul>");
             foreach (XElement document in citing)
@@ -169,9 +177,9 @@ namespace Telbeno.Lmo.Stubs
             {
                 return Answer.Error(404, "No such document.");
             }
-            string site = request.Url.GetLeftPart(UriPartial.Authority) + SitePath;
+            string site = Site(request);
             var body = new StringBuilder("<h3>" + HttpUtility.HtmlEncode((string)document.Attribute("Title")) + "</h3><ol>");
-            foreach (string sentence in System.Text.RegularExpressions.Regex.Split((string)document.Attribute("Text"), @"(?<=\.)\s+"))
+            foreach (string sentence in StandInData.Sentences((string)document.Attribute("Text")))
             {
                 body.AppendFormat("<li><a href=\"{0}\">{1}</a></li>", HttpUtility.HtmlAttributeEncode(PageUrl(site, "getcontentview", (string)document.Attribute("Id"), (string)document.Attribute("Title"))), HttpUtility.HtmlEncode(sentence));
             }
@@ -189,7 +197,7 @@ namespace Telbeno.Lmo.Stubs
                 return Answer.Error(404, "No such document.");
             }
             var body = new StringBuilder("<h3>" + HttpUtility.HtmlEncode((string)document.Attribute("Title")) + "</h3><ul>");
-            foreach (XElement citation in Citations.Where(c => ((string)document.Attribute("Text")).Contains((string)c.Attribute("Text"))))
+            foreach (XElement citation in m_data.CitedIn((string)document.Attribute("Text")))
             {
                 body.AppendFormat("<li>{0}, {1} ({2}, {3})</li>", HttpUtility.HtmlEncode((string)citation.Attribute("CaseName")), HttpUtility.HtmlEncode((string)citation.Attribute("Text")),
                     HttpUtility.HtmlEncode((string)citation.Attribute("Court")), (string)citation.Attribute("Kind"));
@@ -207,7 +215,7 @@ namespace Telbeno.Lmo.Stubs
             {
                 return Answer.Error(404, "No such document.");
             }
-            var cited = Citations.Where(c => ((string)document.Attribute("Text")).Contains((string)c.Attribute("Text"))).ToList();
+            var cited = m_data.CitedIn((string)document.Attribute("Text"));
             var body = new StringBuilder("<h3>Legal analytics</h3><ul>");
             foreach (var kind in cited.GroupBy(c => (string)c.Attribute("Kind")))
             {
@@ -222,7 +230,7 @@ namespace Telbeno.Lmo.Stubs
         /// </summary>
         private Answer WorkFolders(HttpListenerRequest request)
         {
-            string site = request.Url.GetLeftPart(UriPartial.Authority) + SitePath;
+            string site = Site(request);
             var body = new StringBuilder("<h3>Work Folders</h3><ul>");
             foreach (XElement folder in m_data.Root.Element("WorkFolders").Elements("Folder"))
             {

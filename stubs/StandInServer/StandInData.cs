@@ -58,7 +58,20 @@ namespace Telbeno.Lmo.Stubs
         {
             string text = (string)document.Attribute("Text");
             string first = Words(query).FirstOrDefault() ?? string.Empty;
-            return Regex.Split(text, @"(?<=\.)\s+").FirstOrDefault(s => Words(s).Contains(first)) ?? text;
+            return Sentences(text).FirstOrDefault(s => Words(s).Contains(first)) ?? text;
+        }
+
+        public static string[] Sentences(string text)
+        {
+            return Regex.Split(text, @"(?<=\.)\s+");
+        }
+
+        /// <summary>
+        /// The citations the service recognises in a text
+        /// </summary>
+        public List<XElement> CitedIn(string text)
+        {
+            return Root.Element("Citations").Elements("Citation").Where(c => text.Contains((string)c.Attribute("Text"))).ToList();
         }
     }
 }

@@ -844,10 +844,9 @@ namespace Telbeno.Lmo.Gadgets
                         m_selectedItemImage = "/Telbeno.Lmo.Gadgets;component/Images/Icon-BPM.png";
                         this.SetSearchDetail("BPM", "4");
                     }
-                    else if (SearchMenuSource(args.Operation) != null)
+                    else if (SearchMenuSource(args.Operation) is XElement source)
                     {
                         // the host names a source of the search menu: that source is selected
-                        XElement source = SearchMenuSource(args.Operation);
                         this.SetSearchOption((string)source.Attribute("Header"), (string)source.Attribute("Page"));
                     }
                     else
