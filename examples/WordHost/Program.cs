@@ -122,7 +122,7 @@ namespace WordHost
         /// <summary>
         /// The context of the document, as the add-in builds it from the citation service's answer
         /// </summary>
-        private static Context ContextOf(string citations)
+        public static Context ContextOf(string citations)
         {
             var context = new Context();
             foreach (XElement c in XDocument.Parse(citations ?? "<Citations/>").Root.Elements("Citation"))

@@ -47,32 +47,6 @@ namespace Telbeno.Lmo.Gadgets.Tests
             Assert.Equal("http://127.0.0.1:18080/lca/search?q=duty%20of%20care&source=all&jurisdiction=", (string)browser.Attribute("Url"));
         }
 
-        // The add-in's part: the context of the document from the citation service's answer
-        private static Context ContextOf(string citations)
-        {
-            var context = new Context();
-            foreach (XElement c in XDocument.Parse(citations).Root.Elements("Citation"))
-            {
-                var citation = new CitationBE
-                {
-                    Start = (int)c.Attribute("Start"),
-                    Display = (string)c.Attribute("Display"),
-                    CaseNameForDelivery = (string)c.Attribute("CaseNameForDelivery"),
-                    DocumentId = (string)c.Attribute("DocumentId"),
-                    ContentComponentId = (string)c.Attribute("ContentComponentId"),
-                    ShepardId = (string)c.Attribute("ShepardId"),
-                    Signal = (int)c.Attribute("Signal"),
-                    HrefMulti = (string)c.Attribute("HrefMulti"),
-                    CiteUrl = (string)c.Attribute("CiteUrl"),
-                    ShepardReportUrl = (string)c.Attribute("ShepardReportUrl"),
-                    Link = (string)c.Attribute("CiteUrl")
-                };
-                citation.MultiSignalList.Add(new SignalListData { ShepardsSignal = citation.Signal, ShepardSignalReportUrl = citation.ShepardReportUrl });
-                context.Citations.Add(citation);
-            }
-            return context;
-        }
-
         [Fact]
         public void TheCitationsOfADocumentAreFoundAndShownInContextWithTheirSignals()
         {
@@ -82,7 +56,8 @@ namespace Telbeno.Lmo.Gadgets.Tests
             {
                 found = notifier.ExecuteGetCitations("The duty in Donoghue v Stevenson, [1932] AC 562 was limited by Hadley v Baxendale, (1854) 9 Exch 341.", DocumentOperation.Validate, null);
             }
-            Context context = ContextOf(found);
+            // the add-in's part, as the host example does it: the document's context from the service's answer
+            Context context = WordHost.Program.ContextOf(found);
             Assert.Equal(new[] { "Donoghue v Stevenson, [1932] AC 562", "Hadley v Baxendale, (1854) 9 Exch 341" }, context.Citations.Select(c => c.Display));
             notifier.ExecuteContextChanged(context);
 
@@ -114,7 +89,7 @@ namespace Telbeno.Lmo.Gadgets.Tests
             {
                 found = SignedInNotifier().ExecuteGetCitations("A letter about nothing in particular.", DocumentOperation.Validate, null);
             }
-            Assert.Empty(ContextOf(found).Citations);
+            Assert.Empty(WordHost.Program.ContextOf(found).Citations);
         }
 
         [Fact]
