@@ -21,7 +21,7 @@ namespace Telbeno.LMO.Manager.Client
         {
             get
             {
-                string folder = Path.GetDirectoryName(new Uri(typeof(PaneNotifierManager).Assembly.CodeBase).LocalPath);
+                string folder = TelbenoConfiguration.TelbenoConfigurationInstance.AddInFolderPath;
                 return XDocument.Load(Path.Combine(folder, PagesFileName));
             }
         }

@@ -25,7 +25,7 @@ namespace Telbeno.Lmo.Common
         /// </summary>
         public static XDocument LoadConfiguration()
         {
-            string folder = Path.GetDirectoryName(new Uri(typeof(JurisdictionCollection).Assembly.CodeBase).LocalPath);
+            string folder = TelbenoConfiguration.TelbenoConfigurationInstance.AddInFolderPath;
             return XDocument.Load(Path.Combine(folder, ConfigurationFileName));
         }
 

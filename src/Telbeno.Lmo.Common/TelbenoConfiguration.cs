@@ -21,6 +21,7 @@ namespace Telbeno.Lmo.Common
         private TelbenoConfiguration()
         {
             string folder = Path.GetDirectoryName(new Uri(typeof(TelbenoConfiguration).Assembly.CodeBase).LocalPath);
+            AddInFolderPath = folder;
             m_root = XDocument.Load(Path.Combine(folder, ConfigurationFileName)).Root;
             TelbenoFolderPath = Path.Combine(folder, "Content") + Path.DirectorySeparatorChar;
             TelbenoUserFolderPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Telbeno", "LMO") + Path.DirectorySeparatorChar;
@@ -36,6 +37,11 @@ namespace Telbeno.Lmo.Common
         }
 
         public TelbenoAdaptation Adaptation { get; private set; }
+
+        /// <summary>
+        /// The folder of the add-in's assembly, where its configuration files are
+        /// </summary>
+        public string AddInFolderPath { get; private set; }
 
         /// <summary>
         /// The folder of the HTML templates and images the pane shows, ending with a separator

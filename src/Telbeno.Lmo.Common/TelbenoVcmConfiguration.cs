@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Xml.Linq;
 
@@ -23,7 +22,7 @@ namespace Telbeno.Lmo.Common
         /// </summary>
         public XDocument LoadConfigFile()
         {
-            string folder = Path.GetDirectoryName(new Uri(typeof(TelbenoVcmConfiguration).Assembly.CodeBase).LocalPath);
+            string folder = TelbenoConfiguration.TelbenoConfigurationInstance.AddInFolderPath;
             return XDocument.Load(Path.Combine(folder, FileName));
         }
     }

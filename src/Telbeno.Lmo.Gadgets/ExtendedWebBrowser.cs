@@ -62,12 +62,18 @@ namespace Telbeno.Lmo.Gadgets
 
         internal void OnNewWindow2(NewWindow2EventArgs e)
         {
-            NewWindow2?.Invoke(this, e);
+            if (NewWindow2 != null)
+            {
+                NewWindow2(this, e);
+            }
         }
 
         internal void OnDocumentComplete(DocumentCompleteEventArgs e)
         {
-            DocumentComplete?.Invoke(this, e);
+            if (DocumentComplete != null)
+            {
+                DocumentComplete(this, e);
+            }
         }
 
         /// <summary>

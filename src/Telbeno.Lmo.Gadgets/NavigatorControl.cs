@@ -18,8 +18,20 @@ namespace Telbeno.Lmo.Gadgets
 
         public NavigatorControl()
         {
-            m_previous.Click += (s, e) => PreviousButtonClicked?.Invoke(this, e);
-            m_next.Click += (s, e) => NextButtonClicked?.Invoke(this, e);
+            m_previous.Click += (s, e) =>
+            {
+                if (PreviousButtonClicked != null)
+                {
+                    PreviousButtonClicked(this, e);
+                }
+            };
+            m_next.Click += (s, e) =>
+            {
+                if (NextButtonClicked != null)
+                {
+                    NextButtonClicked(this, e);
+                }
+            };
             var panel = new StackPanel { Orientation = Orientation.Horizontal };
             panel.Children.Add(m_previous);
             panel.Children.Add(m_range);

@@ -23,7 +23,7 @@ namespace Telbeno.Lmo.Helper
             string path = TelbenoConfiguration.TelbenoConfigurationInstance.TelbenoUserFolderPath + FileName;
             if (!File.Exists(path))
             {
-                string folder = Path.GetDirectoryName(new Uri(typeof(Preferences).Assembly.CodeBase).LocalPath);
+                string folder = TelbenoConfiguration.TelbenoConfigurationInstance.AddInFolderPath;
                 File.Copy(Path.Combine(folder, "Telbeno.Lmo.DefaultPreferences.xml"), path);
             }
             UserPreferencesElement = XDocument.Load(path).Root;

@@ -38,13 +38,21 @@ namespace Microsoft.Office.Interop.Outlook
     public class ApplicationClass : Application
     {
         private static readonly Dictionary<string, MailItem> _items = new Dictionary<string, MailItem>(StringComparer.OrdinalIgnoreCase);
+        private static readonly List<MailItem> _displayed = new List<MailItem>();
+        private readonly NameSpace m_session = new NameSpace();
 
         /// <summary>
         /// The mail items shown to the user, in the order they were shown
         /// </summary>
-        public static List<MailItem> Displayed { get; } = new List<MailItem>();
+        public static List<MailItem> Displayed
+        {
+            get { return _displayed; }
+        }
 
-        public NameSpace Session { get; } = new NameSpace();
+        public NameSpace Session
+        {
+            get { return m_session; }
+        }
 
         public object CreateItem(OlItemType ItemType)
         {

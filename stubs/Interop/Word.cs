@@ -400,7 +400,12 @@ namespace Microsoft.Office.Interop.Word
 
     public class FillFormat
     {
-        public ColorFormat ForeColor { get; } = new ColorFormat();
+        private readonly ColorFormat m_foreColor = new ColorFormat();
+
+        public ColorFormat ForeColor
+        {
+            get { return m_foreColor; }
+        }
         public void Solid()
         {
         }

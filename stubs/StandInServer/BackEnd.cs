@@ -56,10 +56,23 @@ namespace Telbeno.Lmo.Stubs
 
         internal static System.Collections.Specialized.NameValueCollection Form(HttpListenerRequest request)
         {
+            return HttpUtility.ParseQueryString(Body(request));
+        }
+
+        private static string Body(HttpListenerRequest request)
+        {
             using (var reader = new StreamReader(request.InputStream, request.ContentEncoding))
             {
-                return HttpUtility.ParseQueryString(reader.ReadToEnd());
+                return reader.ReadToEnd();
             }
+        }
+
+        /// <summary>
+        /// The stand-in server's address as the client sees it
+        /// </summary>
+        internal static string Server(HttpListenerRequest request)
+        {
+            return request.Url.GetLeftPart(UriPartial.Authority);
         }
 
         /// <summary>
@@ -67,7 +80,7 @@ namespace Telbeno.Lmo.Stubs
         /// </summary>
         internal static string Site(HttpListenerRequest request)
         {
-            return request.Url.GetLeftPart(UriPartial.Authority) + "/lca";
+            return Server(request) + "/lca";
         }
 
         private static Answer Xml(XElement root)
@@ -116,7 +129,7 @@ namespace Telbeno.Lmo.Stubs
                 {
                     continue;
                 }
-                XElement citation = m_data.Root.Element("Citations").Elements("Citation").FirstOrDefault(c => (string)c.Attribute("DocumentId") == documentId);
+                XElement citation = m_data.Citations.FirstOrDefault(c => (string)c.Attribute("DocumentId") == documentId);
                 feed.Add(new XElement(_atom + "entry",
                     new XElement(_atom + "id", id),
                     new XElement(_atom + "title", (string)document.Attribute("Title")),
@@ -147,11 +160,7 @@ namespace Telbeno.Lmo.Stubs
         {
             if (request.HttpMethod == "POST")
             {
-                string posted;
-                using (var reader = new StreamReader(request.InputStream, request.ContentEncoding))
-                {
-                    posted = reader.ReadToEnd();
-                }
+                string posted = Body(request);
                 var ids = Named(request.Url.Query + "&" + posted);
                 if (ids.Count == 0)
                 {
@@ -223,7 +232,7 @@ namespace Telbeno.Lmo.Stubs
         private Answer CitationObject(HttpListenerRequest request)
         {
             var form = Form(request);
-            XElement citation = m_data.Root.Element("Citations").Elements("Citation").FirstOrDefault(c =>
+            XElement citation = m_data.Citations.FirstOrDefault(c =>
                 (string)c.Attribute("DocumentId") == form["documentId"] || (string)c.Attribute("Text") == form["citation"]);
             return citation == null
                 ? Answer.Error(404, "No such citation.")
@@ -289,7 +298,7 @@ namespace Telbeno.Lmo.Stubs
             var form = Form(request);
             string text = form["document"] ?? string.Empty;
             string site = Site(request);
-            var found = m_data.Root.Element("Citations").Elements("Citation")
+            var found = m_data.Citations
                 .SelectMany(c => Regex.Matches(text, Regex.Escape((string)c.Attribute("Text"))).Cast<Match>().Select(m => new { c, m }))
                 .OrderBy(x => x.m.Index)
                 .Select((x, i) => new XElement("Citation",

@@ -63,8 +63,8 @@ namespace Telbeno.Lmo.Stubs
             {
                 return Answer.Error(400, "No query.");
             }
-            int start = Math.Max(1, Number(request.QueryString["start"], 1));
-            int count = Math.Max(1, Number(request.QueryString["count"], 10));
+            int start = Math.Max(1, StandInData.Number(request.QueryString["start"], 1));
+            int count = Math.Max(1, StandInData.Number(request.QueryString["count"], 10));
             List<XElement> found = Documents.Where(d => Matches(d, query)).ToList();
             // every field filtered must match, with any of its values ("field:value|value;field:value")
             foreach (string filter in (request.QueryString["filters"] ?? string.Empty).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
@@ -86,8 +86,8 @@ namespace Telbeno.Lmo.Stubs
                     {
                         titletext = (string)d.Attribute("Title"),
                         docid = (string)d.Attribute("Id"),
-                        vinaurl = "http://127.0.0.1:" + StandInServer.HttpPort + ServicePath + "document?id=" + (string)d.Attribute("Id"),
-                        htmlurl = "http://127.0.0.1:" + StandInServer.HttpPort + ServicePath + "document?format=html&id=" + (string)d.Attribute("Id")
+                        vinaurl = BackEnd.Server(request) + ServicePath + "document?id=" + (string)d.Attribute("Id"),
+                        htmlurl = BackEnd.Server(request) + ServicePath + "document?format=html&id=" + (string)d.Attribute("Id")
                     },
                     teaser = StandInData.Snippet(d, query),
                     client = Field(d, "client"),
@@ -171,12 +171,6 @@ namespace Telbeno.Lmo.Stubs
                 };
             }).ToList();
             return Answer.Json(new { CiteScoreList = list });
-        }
-
-        private static int Number(string value, int fallback)
-        {
-            int number;
-            return int.TryParse(value, out number) ? number : fallback;
         }
     }
 }

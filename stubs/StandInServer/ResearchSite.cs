@@ -40,14 +40,6 @@ namespace Telbeno.Lmo.Stubs
             routes[SitePath + "lpa/TopicsLandingPage"] = TopicsLandingPage;
         }
 
-        /// <summary>
-        /// The site's address as the client sees it, ending in '/'
-        /// </summary>
-        private static string Site(HttpListenerRequest request)
-        {
-            return BackEnd.Site(request) + "/";
-        }
-
         internal static Answer Html(string title, string head, string body)
         {
             return new Answer
@@ -68,13 +60,8 @@ namespace Telbeno.Lmo.Stubs
         private string DocumentId(HttpListenerRequest request)
         {
             string id = request.QueryString["id"] ?? request.QueryString["docfullpath"] ?? request.QueryString["q"] ?? string.Empty;
-            XElement citation = Citations.FirstOrDefault(c => id.Contains((string)c.Attribute("Text")));
+            XElement citation = m_data.Citations.FirstOrDefault(c => id.Contains((string)c.Attribute("Text")));
             return citation != null ? (string)citation.Attribute("DocumentId") : id.Substring(id.LastIndexOf(':') + 1);
-        }
-
-        private IEnumerable<XElement> Citations
-        {
-            get { return m_data.Root.Element("Citations").Elements("Citation"); }
         }
 
         /// <summary>
@@ -117,8 +104,8 @@ namespace Telbeno.Lmo.Stubs
             }
             string id = (string)document.Attribute("Id");
             string title = (string)document.Attribute("Title");
-            XElement citation = Citations.FirstOrDefault(c => (string)c.Attribute("DocumentId") == id);
-            string site = Site(request);
+            XElement citation = m_data.Citations.FirstOrDefault(c => (string)c.Attribute("DocumentId") == id);
+            string site = BackEnd.Site(request) + "/";
             string head = Meta("lmofulldocmeta", id)
                 + Meta("titleId", title)
                 + Meta("title", title)
@@ -148,12 +135,12 @@ namespace Telbeno.Lmo.Stubs
         private Answer Shepards(HttpListenerRequest request)
         {
             string id = DocumentId(request);
-            XElement citation = Citations.FirstOrDefault(c => (string)c.Attribute("DocumentId") == id);
+            XElement citation = m_data.Citations.FirstOrDefault(c => (string)c.Attribute("DocumentId") == id);
             if (citation == null)
             {
                 return Answer.Error(404, "No report for this document.");
             }
-            string site = Site(request);
+            string site = BackEnd.Site(request) + "/";
             var citing = m_data.Documents.Where(d => ((string)d.Attribute("Text")).Contains((string)citation.Attribute("Text")));
             var body = new StringBuilder("<form data-pagename=\"Shepards\"></form><h1>Shepard's&reg; report: " + HttpUtility.HtmlEncode((string)citation.Attribute("CaseName")) + "</h1><p>Signal " + (string)citation.Attribute("Signal") + "</p><ul>");
             foreach (XElement document in citing)
@@ -177,7 +164,7 @@ namespace Telbeno.Lmo.Stubs
             {
                 return Answer.Error(404, "No such document.");
             }
-            string site = Site(request);
+            string site = BackEnd.Site(request) + "/";
             var body = new StringBuilder("<h3>" + HttpUtility.HtmlEncode((string)document.Attribute("Title")) + "</h3><ol>");
             foreach (string sentence in StandInData.Sentences((string)document.Attribute("Text")))
             {
@@ -230,7 +217,7 @@ namespace Telbeno.Lmo.Stubs
         /// </summary>
         private Answer WorkFolders(HttpListenerRequest request)
         {
-            string site = Site(request);
+            string site = BackEnd.Site(request) + "/";
             var body = new StringBuilder("<h3>Work Folders</h3><ul>");
             foreach (XElement folder in m_data.Root.Element("WorkFolders").Elements("Folder"))
             {

@@ -26,12 +26,6 @@ namespace Telbeno.Lmo.Stubs
             routes[GooglePath] = Google;
         }
 
-        private static int Number(string value, int fallback)
-        {
-            int number;
-            return int.TryParse(value, out number) ? number : fallback;
-        }
-
         private Answer Bing(HttpListenerRequest request)
         {
             if (request.Headers["Ocp-Apim-Subscription-Key"] != m_data.Key("Bing"))
@@ -44,8 +38,8 @@ namespace Telbeno.Lmo.Stubs
                 return Answer.Error(400, "Parameter q is missing.");
             }
             List<XElement> found = m_data.Search(query);
-            int offset = Math.Max(0, Number(request.QueryString["offset"], 0));
-            int count = Math.Max(1, Number(request.QueryString["count"], 10));
+            int offset = Math.Max(0, StandInData.Number(request.QueryString["offset"], 0));
+            int count = Math.Max(1, StandInData.Number(request.QueryString["count"], 10));
             var value = found.Skip(offset).Take(count).Select(d => new Dictionary<string, object>
             {
                 { "id", (string)d.Attribute("Id") },
@@ -59,7 +53,7 @@ namespace Telbeno.Lmo.Stubs
             {
                 answer["webPages"] = new Dictionary<string, object>
                 {
-                    { "webSearchUrl", "http://127.0.0.1:" + StandInServer.HttpPort + BingPath + "?q=" + Uri.EscapeDataString(query) },
+                    { "webSearchUrl", BackEnd.Server(request) + BingPath + "?q=" + Uri.EscapeDataString(query) },
                     { "totalEstimatedMatches", found.Count },
                     { "value", value }
                 };
@@ -83,8 +77,8 @@ namespace Telbeno.Lmo.Stubs
                 return Answer.Error(400, "Missing query q.");
             }
             List<XElement> found = m_data.Search(query);
-            int start = Math.Max(1, Number(request.QueryString["start"], 1));
-            int num = Math.Min(10, Math.Max(1, Number(request.QueryString["num"], 10)));
+            int start = Math.Max(1, StandInData.Number(request.QueryString["start"], 1));
+            int num = Math.Min(10, Math.Max(1, StandInData.Number(request.QueryString["num"], 10)));
             var items = found.Skip(start - 1).Take(num).Select(d => new Dictionary<string, object>
             {
                 { "kind", "customsearch#result" },

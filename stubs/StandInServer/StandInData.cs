@@ -26,6 +26,11 @@ namespace Telbeno.Lmo.Stubs
             get { return Root.Element("Documents").Elements("Document"); }
         }
 
+        public IEnumerable<XElement> Citations
+        {
+            get { return Root.Element("Citations").Elements("Citation"); }
+        }
+
         /// <summary>
         /// The words of a query, in lower case
         /// </summary>
@@ -66,12 +71,18 @@ namespace Telbeno.Lmo.Stubs
             return Regex.Split(text, @"(?<=\.)\s+");
         }
 
+        public static int Number(string value, int fallback)
+        {
+            int number;
+            return int.TryParse(value, out number) ? number : fallback;
+        }
+
         /// <summary>
         /// The citations the service recognises in a text
         /// </summary>
         public List<XElement> CitedIn(string text)
         {
-            return Root.Element("Citations").Elements("Citation").Where(c => text.Contains((string)c.Attribute("Text"))).ToList();
+            return Citations.Where(c => text.Contains((string)c.Attribute("Text"))).ToList();
         }
     }
 }

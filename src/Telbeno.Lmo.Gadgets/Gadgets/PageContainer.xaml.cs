@@ -816,6 +816,7 @@ namespace Telbeno.Lmo.Gadgets
             {
                 if (args != null && !string.IsNullOrEmpty(args.Operation))
                 {
+                    XElement source = SearchMenuSource(args.Operation);
                     if (args.Operation.Equals("PracticeAdvice", StringComparison.CurrentCultureIgnoreCase))
                     {
                         Notifier.Operation = args.Operation;
@@ -844,7 +845,7 @@ namespace Telbeno.Lmo.Gadgets
                         m_selectedItemImage = "/Telbeno.Lmo.Gadgets;component/Images/Icon-BPM.png";
                         this.SetSearchDetail("BPM", "4");
                     }
-                    else if (SearchMenuSource(args.Operation) is XElement source)
+                    else if (source != null)
                     {
                         // the host names a source of the search menu: that source is selected
                         this.SetSearchOption((string)source.Attribute("Header"), (string)source.Attribute("Page"));
