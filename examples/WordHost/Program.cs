@@ -9,6 +9,7 @@ using ApplicationClass = Microsoft.Office.Interop.Word.ApplicationClass;
 using Telbeno.Lmo.Common;
 using Telbeno.Lmo.CommunicationModel;
 using Telbeno.Lmo.Gadgets;
+using Telbeno.Lmo.Preferences;
 using Telbeno.Lmo.Stubs;
 
 namespace WordHost
@@ -24,7 +25,7 @@ namespace WordHost
   search PAGE TEXT      search TEXT on a page of the search menu (2-searchall, 2-telbeno, 3, 4, 2-telbeno-practice-advice, 2-telbeno-forms, 2-web, 2-my-computer, workfolders)
   cite                  check the citations of the document and show the cited cases
   report N              the Shepard's report of citation N of the last check
-  entity TYPE NAME      the page of an entity (Company, Organization, Judge, Firm, Attorney, Person, TermOfArt)
+  entity TYPE NAME      the page of an entity (Company, Organization, Judge, Firm, Attorney, TermOfArt)
   link URL              open a link in the pane
   guidance              browse practical guidance
   workfolders           open the work folders";
@@ -39,6 +40,8 @@ namespace WordHost
             {
                 server.Start();
                 server.TrustCertificate();
+                // the add-in signs the user in before its first call to the pane
+                PreferencesDialogHelper.Current.ExecuteValidateAndOpenForms(false);
 
                 var app = new System.Windows.Application();
                 Document document = new ApplicationClass().Documents.Add();
@@ -50,7 +53,7 @@ namespace WordHost
                 var host = new HostApi(window);
 
                 OfficePaneService.Current.OnExecuteLeftHandler += (doc, methodName, source, args) =>
-                    Console.WriteLine("ExecuteLeft {0}({1})", methodName, string.Join(", ", args ?? new object[0]));
+                    Console.WriteLine("ExecuteLeft {0}({1})", methodName, string.Join(", ", (args ?? new object[0]).Select(Describe)));
 
                 window.Content = new PaneManager().CreateWindow(document, ApplicationType.Word, host);
 
@@ -67,6 +70,15 @@ namespace WordHost
                 console.Start();
                 app.Run(window);
             }
+        }
+
+        /// <summary>
+        /// An argument of the pane's call as the user reads it: a citation by its place in the document's list and its text
+        /// </summary>
+        private static string Describe(object argument)
+        {
+            var citation = argument as ICitation;
+            return citation != null ? "citation " + citation.Start + ": " + citation.Display : Convert.ToString(argument);
         }
 
         /// <summary>
