@@ -869,7 +869,7 @@ namespace Telbeno.Lmo.Gadgets
                 }
                 if (e.RightButton == MouseButtonState.Pressed)
                 {
-                    if ((((this.Parent as TelbenoTabControl).Parent as DockPanel).Parent as PageContainer).ViewerType == Lmo.Common.ApplicationType.OutlookWindow)
+                    if (((((this.Parent as TelbenoTabControl).Parent as Grid).Parent as Grid).Parent as PageContainer).ViewerType == Lmo.Common.ApplicationType.OutlookWindow)
                     {
                         Border tabBorder = this.Template.FindName("tabBorder", this) as Border;
                         if (tabBorder != null)

@@ -37,7 +37,7 @@ namespace Telbeno.LMO.Manager.Client
             {
                 return null;
             }
-            foreach (XAttribute image in page.DescendantsAndSelf().Attributes("Image"))
+            foreach (XAttribute image in page.Descendants().Attributes("Image"))
             {
                 image.Value = manager.GetStringEncodedImage(image.Value);
             }

@@ -22,7 +22,13 @@ namespace Telbeno.LMO.Manager.Client
             get
             {
                 string folder = TelbenoConfiguration.TelbenoConfigurationInstance.AddInFolderPath;
-                return XDocument.Load(Path.Combine(folder, PagesFileName));
+                XDocument pages = XDocument.Load(Path.Combine(folder, PagesFileName));
+                // a page's own icon reaches its tab encoded; the icons of its sections are encoded where the page is read
+                foreach (XAttribute image in pages.Root.Elements("Page").Attributes("Image"))
+                {
+                    image.Value = GetStringEncodedImage(image.Value);
+                }
+                return pages;
             }
         }
 

@@ -43,6 +43,7 @@ namespace Telbeno.Lmo.Gadgets.Tests
 
             XElement pageNode = notifier.ReadConfigNodes(raised.SearchText, page).Root;
             Assert.Equal("2-searchall", (string)pageNode.Attribute("Id"));
+            Assert.NotEmpty(Convert.FromBase64String((string)pageNode.Attribute("Image")));
             var browser = pageNode.Descendants("Section").First(s => (string)s.Attribute("Id") == "brwSearchAll");
             Assert.Equal("http://127.0.0.1:18080/lca/search?q=duty%20of%20care&source=all&jurisdiction=", (string)browser.Attribute("Url"));
         }
