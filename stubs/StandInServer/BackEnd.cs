@@ -100,13 +100,21 @@ namespace Telbeno.Lmo.Stubs
         private static readonly XNamespace _data = "urn:telbeno:atom";
 
         /// <summary>
-        /// The address of the cited document on the research site: its full path names the kind and the document's urn;
-        /// it opens in a tab titled after the case
+        /// The address of the cited document on the research site; it opens in a tab titled after the case
         /// </summary>
         private static string DocumentUrl(string site, XElement citation)
         {
-            return site + "/getcontentview?docfullpath=" + Uri.EscapeDataString("/shared/document/" + (string)citation.Attribute("Kind") + "/urn:contentItem:" + (string)citation.Attribute("DocumentId"))
-                + "&doctitle=" + Uri.EscapeDataString((string)citation.Attribute("CaseName"));
+            return site + "/getcontentview?docfullpath=" + Uri.EscapeDataString(DocumentPath(citation)) + "&doctitle=" + Uri.EscapeDataString((string)citation.Attribute("CaseName"));
+        }
+
+        /// <summary>
+        /// The cited document's full path, as the service of this adaptation (USA) names it: the site's content type
+        /// (legislation under statutes-legislation) and the document's urn
+        /// </summary>
+        private static string DocumentPath(XElement citation)
+        {
+            string kind = (string)citation.Attribute("Kind");
+            return "/shared/document/" + (kind == "legislation" ? "statutes-legislation" : kind) + "/urn:contentItem:" + (string)citation.Attribute("DocumentId");
         }
 
         /// <summary>
@@ -309,7 +317,7 @@ namespace Telbeno.Lmo.Stubs
                     new XAttribute("ContentComponentId", "cc-" + (string)x.c.Attribute("DocumentId")),
                     new XAttribute("ShepardId", "shep-" + (string)x.c.Attribute("DocumentId")),
                     new XAttribute("Signal", (string)x.c.Attribute("Signal")),
-                    new XAttribute("HrefMulti", (string)x.c.Attribute("Kind")),
+                    new XAttribute("HrefMulti", DocumentPath(x.c)),
                     new XAttribute("CiteUrl", DocumentUrl(site, x.c)),
                     new XAttribute("ShepardReportUrl", site + "/getshepardreport?id=" + (string)x.c.Attribute("DocumentId") + "&doctitle=" + Uri.EscapeDataString((string)x.c.Attribute("CaseName"))),
                     new XAttribute("Offset", x.m.Index),

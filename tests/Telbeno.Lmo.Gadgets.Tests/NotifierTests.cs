@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Threading;
 using System.Xml.Linq;
 using Telbeno.Lmo.Common;
+using Telbeno.Lmo.CommunicationModel;
 using Telbeno.Lmo.Gadgets.Helpers;
 using Telbeno.Lmo.Preferences;
 using Xunit;
@@ -80,6 +82,26 @@ namespace Telbeno.Lmo.Gadgets.Tests
             // The list view's page (its notifier path loads the WPF delivery bar, which cannot load here)
             string list = HtmlConverter.ConvertCitationsToHtml(context.Citations.ToArray(), 0, shown.SignalId, shown.CurrentAnalysisIndex, shown.StoryType, shown.CurrentNarrowByIndex, shown.isAlphabetical);
             Assert.Contains("id='CurrentCitationNumber:2:-2:0:0:1:0:0'", list);
+
+            // A memo citing the Limitation Act before two cases: a click on the first row of the list narrowed to cases,
+            // then to legislation, indicates that row's citation in the document
+            using (Ticking())
+            {
+                context = WordHost.Program.ContextOf(notifier.ExecuteGetCitations("Out of time under the Limitation Act 1980, s 5, unlike Carlill v Carbolic Smoke Ball Co, [1893] 1 QB 256 and Donoghue v Stevenson, [1932] AC 562.", DocumentOperation.Validate, null));
+            }
+            notifier.ExecuteContextChanged(context);
+            var indicated = new List<string>();
+            Action<object, string, object, object[]> left = (document, method, source, args) => indicated.Add(method + " " + ((ICitation)args[0]).Display);
+            OfficePaneService.Current.OnExecuteLeftHandler += left;
+            foreach (int narrowBy in new[] { 1, 2 })
+            {
+                // the list the notifier shows for the narrowing: the citations whose address names the kind
+                var shownRows = context.Citations.Where(c => c.HrefMulti.Contains(narrowBy == 1 ? "cases" : "statutes")).ToArray();
+                string[] ids = Regex.Match(HtmlConverter.ConvertCitationsToHtml(shownRows, 0, -2, 0, 0, narrowBy, false), "CurrentCitationNumber:[^']*").Value.Split(':');
+                notifier.HighlightClickedCitation(int.Parse(ids[4]), int.Parse(ids[1]), int.Parse(ids[2]), int.Parse(ids[6]), int.Parse(ids[7]));
+            }
+            OfficePaneService.Current.OnExecuteLeftHandler -= left;
+            Assert.Equal(new[] { "ExecuteIndicateCitation Carlill v Carbolic Smoke Ball Co, [1893] 1 QB 256", "ExecuteIndicateCitation Limitation Act 1980, Limitation Act 1980, s 5" }, indicated);
         }
 
         [Fact]

@@ -1650,7 +1650,7 @@ namespace Telbeno.Lmo.Gadgets.Helpers
 					if (signalId == -2)
 					{
 						ICitation[] citeArray = this.Context.Citations.ToArray();
-						if ((int)(TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation) == (int)(TelbenoAdaptation.TelbenoUpAU) || (int)(TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation) == (int)(TelbenoAdaptation.TelbenoUpNZ) || (int)(TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation) == (int)(TelbenoAdaptation.TelbenoUpCA))
+						if ((int)(TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation) == (int)(TelbenoAdaptation.TelbenoUpAU) || (int)(TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation) == (int)(TelbenoAdaptation.TelbenoUpNZ) || (int)(TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation) == (int)(TelbenoAdaptation.TelbenoUpCA) || TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == TelbenoAdaptation.USA)
 						{
 							if (narrowbyIndex.Equals(1) || narrowbyIndex.Equals(2))
 							{
@@ -2698,7 +2698,7 @@ namespace Telbeno.Lmo.Gadgets.Helpers
 					}
 					else if (dtoNavigator.isAlphabetical)
 					{
-						if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation.Equals(TelbenoAdaptation.TelbenoUp))
+						if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation.Equals(TelbenoAdaptation.TelbenoUp) || TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation.Equals(TelbenoAdaptation.USA))
 						{
 							citationViewArray = (from s in this.Context.Citations
 												 orderby GetTrimStart(s.GetCitedDocsFullText)
