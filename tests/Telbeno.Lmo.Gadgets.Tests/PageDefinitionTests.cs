@@ -55,6 +55,10 @@ namespace Telbeno.Lmo.Gadgets.Tests
                 .Select(s => (string)s.Attribute("Id"));
             Assert.Equal(new string[0], untitled.ToArray());
             Assert.All(pages.Descendants("Section").Attributes("NavigationBarVisibility"), a => Convert.ToBoolean(a.Value));
+
+            // The content type gadget reads its links by index: two leading links, then one for each content type of its combo, in its order
+            XElement contentType = pages.Descendants("Section").Single(s => (string)s.Attribute("Type") == "ContentType");
+            Assert.Equal(JurisdictionCollection.LoadConfiguration().Descendants("contenttype").Select(c => (string)c.Attribute("title")), contentType.Elements("Link").Skip(2).Select(l => (string)l.Attribute("Title")));
         }
     }
 }

@@ -4,7 +4,7 @@ using System.Windows;
 namespace Telbeno.Lmo.Gadgets.ViewModels
 {
     /// <summary>
-    /// A pane that opens to show a page: shown when it has a page and is allowed, open when it has room
+    /// A pane that opens to show a page: shown when its document gives the page, open when it has room
     /// </summary>
     public class ContentExpanderViewModel : BaseViewModel
     {
@@ -31,14 +31,10 @@ namespace Telbeno.Lmo.Gadgets.ViewModels
         }
 
         /// <summary>
-        /// Hides the pane that has no page to show, and opens the one that has room
+        /// Opens the pane that is shown and has room; a pane is shown when its document gives its page
         /// </summary>
         public void SetExpanderState()
         {
-            if (BrowseUrl == null)
-            {
-                ExpanderVisibility = Visibility.Collapsed;
-            }
             IsExpanded = ExpanderVisibility == Visibility.Visible && ExpanderHeight > 0;
         }
     }
