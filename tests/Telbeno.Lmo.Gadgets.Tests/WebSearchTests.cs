@@ -34,11 +34,14 @@ namespace Telbeno.Lmo.Gadgets.Tests
         [Fact]
         public void BingFindsThePagesThatHoldEveryWordAndPagesThem()
         {
-            BingApiResponse all = Bing("negligence", 10, 0);
-            Assert.Equal(3, all.webPages.totalEstimatedMatches);
-            Assert.Equal(new[] { "Negligence and the duty of care", "Contract formation: offer and acceptance", "Limitation periods" }, all.webPages.value.Select(v => v.name));
-            Assert.Contains("negligence", all.webPages.value[0].snippet);
-            Assert.Equal("research.example/documents/doc-1", all.webPages.value[0].displayUrl);
+            // more than a page of results: the browser shows Next
+            BingApiResponse first = Bing("negligence", 10, 0);
+            Assert.Equal(13, first.webPages.totalEstimatedMatches);
+            Assert.Equal(new[] { "Negligence and the duty of care", "Contract formation: offer and acceptance", "Limitation periods" }, first.webPages.value.Take(3).Select(v => v.name));
+            Assert.Equal(10, first.webPages.value.Count);
+            Assert.Contains("negligence", first.webPages.value[0].snippet);
+            Assert.Equal("research.example/documents/doc-1", first.webPages.value[0].displayUrl);
+            Assert.Equal(new[] { "Psychiatric injury", "Pure economic loss", "Vicarious liability of employers" }, Bing("negligence", 10, 10).webPages.value.Select(v => v.name));
 
             BingApiResponse second = Bing("breach contract", 1, 1);
             Assert.Equal(2, second.webPages.totalEstimatedMatches);
@@ -69,6 +72,10 @@ namespace Telbeno.Lmo.Gadgets.Tests
 
             SearchEventArgs next = Google("contract", 3, 10);
             Assert.Equal("Limitation periods", next.Response.Items.Single().Title);
+
+            // more than a page of results: the browser shows Next
+            Assert.Equal(13, Google("negligence", 1, 10).Response.Queries.Request[0].TotalResults);
+            Assert.Equal(new[] { "http://research.example/documents/doc-12", "http://research.example/documents/doc-13", "http://research.example/documents/doc-14" }, Google("negligence", 11, 10).Response.Items.Select(i => i.Link));
         }
 
         [Fact]

@@ -247,6 +247,20 @@ namespace Telbeno.Lmo.Gadgets
                 Telbeno.Lmo.Logger.AddInTrace.WriteException(ex);
             }
                 }
+
+        /// <summary>
+        /// Informs the gadgets of the links opened; a new query from the search box is also searched by the links opened afterwards
+        /// </summary>
+        public override void InvokeGadget(object sender, object parameters)
+        {
+            var search = parameters as SearchGadgetEventArgs;
+            var given = GadgetParameters as GadgetEventArgs;
+            if (search != null && given != null)
+            {
+                given.SearchText = search.SearchText;
+            }
+            base.InvokeGadget(sender, parameters);
+        }
         #endregion
 
         #region LoadLinkSections

@@ -637,6 +637,15 @@ namespace Telbeno.Lmo.Gadgets
                     {
                         string matchValue = node.Attribute("Id") != null ? node.Attribute("Id").Value : node.Attribute("Type").Value;
                         IGadget childGadget = this.FindGadget(matchValue);
+                        if (childGadget == null)
+                        {
+                            // a section whose link is not opened yet takes the new values, and loads with them when it is opened
+                            foreach (XAttribute attrib in node.Attributes().Where(attrib => dictionary[matchValue].Attribute(attrib.Name) != null))
+                            {
+                                attrib.Value = dictionary[matchValue].Attribute(attrib.Name).Value;
+                            }
+                            continue;
+                        }
                         ((BaseGadget)childGadget).Reload(dictionary[matchValue]);
                     }
                 }
