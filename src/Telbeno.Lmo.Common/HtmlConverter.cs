@@ -27,7 +27,8 @@ namespace Telbeno.Lmo.Common
         /// <param name="current">the citation to mark as selected</param>
         public static string ConvertCitationsToHtml(Array citations, int start, int signalId, int analysisIndex, int storyType, int narrowBy, bool alphabetical, ICitation current = null)
         {
-            var html = new StringBuilder(PageStart);
+            // the page's form tells the browser that a list is no document: its bar shows no table of contents or report
+            var html = new StringBuilder(PageStart + "<form data-pagename='Search'></form>");
             string heading = signalId == 0 ? "All Citations" : SignalList.GetTitle(signalId);
             html.AppendFormat("<h4>{0} ({1}){2}</h4><table>", HttpUtility.HtmlEncode(heading), citations == null ? 0 : citations.Length, alphabetical ? " - sorted by name" : string.Empty);
             int number = start;

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
 using System.Web;
+using System.Web.Script.Serialization;
 using System.Xml.Linq;
 
 namespace Telbeno.Lmo.Stubs
@@ -73,6 +74,14 @@ namespace Telbeno.Lmo.Stubs
         internal static string Server(HttpListenerRequest request)
         {
             return request.Url.GetLeftPart(UriPartial.Authority);
+        }
+
+        /// <summary>
+        /// The Shepard's report of a document: a page of the back-end service (Shepards/GetShepardReport), titled after the case
+        /// </summary>
+        internal static string ReportUrl(HttpListenerRequest request, string id, string title)
+        {
+            return Server(request) + ServicePath + "Shepards/GetShepardReport?id=" + id + "&doctitle=" + Uri.EscapeDataString(title);
         }
 
         /// <summary>
@@ -162,13 +171,17 @@ namespace Telbeno.Lmo.Stubs
         /// <summary>
         /// The courier: a POST naming documents to deliver (in its address or any of its fields) makes a job and answers its id,
         /// or, asked for XML, the address where to ask for the job (a note posted goes on top of the documents);
-        /// a GET with the job id answers the delivered documents
+        /// a GET with the job id answers the delivered documents. A browser (the pane's delivery window) gets the delivery page.
         /// </summary>
         private Answer Courier(HttpListenerRequest request)
         {
+            string posted = request.HttpMethod == "POST" ? Body(request) : string.Empty;
+            if (request.AcceptTypes != null && !request.AcceptTypes.Contains("application/xml"))
+            {
+                return DeliveryPage(request, request.Url.AbsolutePath + request.Url.Query + "&" + posted);
+            }
             if (request.HttpMethod == "POST")
             {
-                string posted = Body(request);
                 var ids = Named(request.Url.Query + "&" + posted);
                 if (ids.Count == 0)
                 {
@@ -177,7 +190,7 @@ namespace Telbeno.Lmo.Stubs
                 string newJob = "job-" + Guid.NewGuid().ToString("N").Substring(0, 12);
                 m_jobs[newJob] = ids;
                 m_notes[newJob] = HttpUtility.ParseQueryString(posted)["notes"] ?? string.Empty;
-                return (request.AcceptTypes ?? new string[0]).Any(t => t.Contains("xml"))
+                return request.AcceptTypes != null
                     ? Xml(new XElement("refreshURL", Site(request) + "/courier/status?jobid=" + newJob))
                     : new Answer { ContentType = "text/plain", Body = newJob };
             }
@@ -208,6 +221,25 @@ namespace Telbeno.Lmo.Stubs
                 }
             }
             return new Answer { ContentType = "text/html; charset=utf-8", Body = html.Append("</body></html>").ToString(), FileName = job + ".htm" };
+        }
+
+        /// <summary>
+        /// The site's delivery page for the documents and the mode asked for: it hands them to the pane (window.external),
+        /// which asks the courier for the job and delivers it
+        /// </summary>
+        private Answer DeliveryPage(HttpListenerRequest request, string asked)
+        {
+            List<string> ids = Named(asked);
+            if (ids.Count == 0)
+            {
+                return Answer.Error(400, "Nothing to deliver.");
+            }
+            string mode = Regex.Match(HttpUtility.UrlDecode(asked), @"\bmode=(\w+)").Groups[1].Value;
+            string job = new JavaScriptSerializer().Serialize(new Dictionary<string, string> { { "mode", mode }, { "docs", string.Join(";", ids) } });
+            string courier = Server(request) + request.Url.AbsolutePath.Split(';', '&')[0];
+            var titles = m_data.Documents.Where(d => ids.Contains((string)d.Attribute("Id"))).Select(d => (string)d.Attribute("Title"));
+            return ResearchSite.Html("Delivery", string.Empty, "<p>" + mode + ": " + HttpUtility.HtmlEncode(string.Join("; ", titles)) + "</p><script>window.external.GetJobIdfromLCA('"
+                + HttpUtility.JavaScriptStringEncode(courier) + "', '" + HttpUtility.JavaScriptStringEncode(job) + "');</script>");
         }
 
         /// <summary>
@@ -319,7 +351,7 @@ namespace Telbeno.Lmo.Stubs
                     new XAttribute("Signal", (string)x.c.Attribute("Signal")),
                     new XAttribute("HrefMulti", DocumentPath(x.c)),
                     new XAttribute("CiteUrl", DocumentUrl(site, x.c)),
-                    new XAttribute("ShepardReportUrl", site + "/getshepardreport?id=" + (string)x.c.Attribute("DocumentId") + "&doctitle=" + Uri.EscapeDataString((string)x.c.Attribute("CaseName"))),
+                    new XAttribute("ShepardReportUrl", ReportUrl(request, (string)x.c.Attribute("DocumentId"), (string)x.c.Attribute("CaseName"))),
                     new XAttribute("Offset", x.m.Index),
                     new XAttribute("Length", x.m.Length),
                     new XAttribute("Story", 1)));

@@ -29,7 +29,7 @@ namespace Telbeno.Lmo.Stubs
             routes[SitePath + "document"] = Document;
             routes[SitePath + "getcontentview"] = Document;
             routes[SitePath + "shepards"] = Shepards;
-            routes[SitePath + "getshepardreport"] = Shepards;
+            routes[BackEnd.ServicePath + "Shepards/GetShepardReport"] = Shepards;
             routes[SitePath + "gettableofcontents"] = TableOfContents;
             routes[SitePath + "aboutthisdocument"] = AboutThisDocument;
             routes[SitePath + "legalanalytics"] = LegalAnalytics;
@@ -121,7 +121,7 @@ namespace Telbeno.Lmo.Stubs
             {
                 head += Meta("citationId", (string)citation.Attribute("Text"))
                     + Meta("shepUriId", site + "shepards?id=" + id)
-                    + Meta("shepUri", PageUrl(site, "getshepardreport", id, (string)citation.Attribute("CaseName")))
+                    + Meta("shepUri", BackEnd.ReportUrl(request, id, (string)citation.Attribute("CaseName")))
                     + Meta("shepsignaltype", (string)citation.Attribute("Signal"));
             }
             string actions = "<script>function deliver(mode) { window.external.GetJobIdfromLCA('" + site + "courier', '{\"mode\":\"' + mode + '\",\"docs\":\"" + id + "\"}'); }</script>"
@@ -150,7 +150,7 @@ namespace Telbeno.Lmo.Stubs
             string head = Meta("shepPageId", "shep")
                 + Meta("title", (string)citation.Attribute("CaseName"))
                 + Meta("deliveryuri", site + "courier/shepards;docs=" + id)
-                + Meta("printpreviewuri", site + "getshepardreport?id=" + id);
+                + Meta("printpreviewuri", BackEnd.ReportUrl(request, id, (string)citation.Attribute("CaseName")));
             return Html("Shepard's report", head, body.Append("</ul>").ToString());
         }
 

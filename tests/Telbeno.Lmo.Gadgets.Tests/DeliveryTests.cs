@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using Telbeno.Lmo.ClientProxy;
 using Telbeno.Lmo.Common;
 using Telbeno.Lmo.Gadgets.Helpers;
@@ -31,21 +32,29 @@ namespace Telbeno.Lmo.Gadgets.Tests
             Assert.Contains("Donoghue v Stevenson, [1932] AC 562", mail.HTMLBody);
         }
 
-        // The courier job that the research page asks for (BrowserControlScripting.GetJobId), then its delivery
+        // The delivery window (a browser) opens a report's delivery address for an e-mail; the site's page hands the job to the
+        // pane's bridge, which asks the courier for the job (BrowserControlScripting.GetJobId), then its delivery
         [Fact]
         public void ADocumentOfACourierJobIsFetchedAndMailed()
         {
             Assert.True(PreferencesDialogHelper.Current.ExecuteValidateAndOpenForms(false));
             int before = Outlook.ApplicationClass.Displayed.Count;
             string jobId;
+            string mode;
             using (var client = new WebClient())
             {
                 client.Headers.Add("X-LN-Session", CommonFunctions.GetTokens(CommonFunctions.GetRememberCookie(CookieHelper.GetUriCookieContainer(new Uri("http://127.0.0.1:18080/"))))[2]);
+                client.Headers.Add(HttpRequestHeader.Accept, "text/html, */*");
+                Match call = Regex.Match(client.DownloadString("http://127.0.0.1:18080/lca/courier/shepards;docs=doc-3&mode=Email"), @"GetJobIdfromLCA\('([^']*)', '([^']*)'\)");
+                // the bridge posts each value of the page's JSON as a field
+                var job = Regex.Matches(Regex.Unescape(call.Groups[2].Value), "\"(\\w+)\":\"([^\"]*)\"").Cast<Match>().ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value);
+                mode = job["mode"];
+                client.Headers.Remove(HttpRequestHeader.Accept);
                 client.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
-                jobId = client.UploadString("http://127.0.0.1:18080/lca/courier", "mode=Email&docs=doc-3");
+                jobId = client.UploadString(call.Groups[1].Value, string.Join("&", job.Select(p => p.Key + "=" + Uri.EscapeDataString(p.Value))));
             }
 
-            new DeliveryServiceClient().GetDelivery(jobId, string.Empty, "Email", false);
+            new DeliveryServiceClient().GetDelivery(jobId, string.Empty, mode, false);
 
             Outlook.MailItem mail = Outlook.ApplicationClass.Displayed.Skip(before).Single();
             Outlook.Attachment attachment = mail.Attachments.Cast<Outlook.Attachment>().Single();
