@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Telbeno.Lmo.Common;
-using Telbeno.Lmo.Logger;
 
 namespace Telbeno.Lmo.Helper
 {

@@ -44,15 +44,9 @@ namespace Microsoft.Office.Interop.Outlook
         /// <summary>
         /// The mail items shown to the user, in the order they were shown
         /// </summary>
-        public static List<MailItem> Displayed
-        {
-            get { return _displayed; }
-        }
+        public static List<MailItem> Displayed { get { return _displayed; } }
 
-        public NameSpace Session
-        {
-            get { return m_session; }
-        }
+        public NameSpace Session { get { return m_session; } }
 
         public object CreateItem(OlItemType ItemType)
         {

@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
 
@@ -402,10 +401,8 @@ namespace Microsoft.Office.Interop.Word
     {
         private readonly ColorFormat m_foreColor = new ColorFormat();
 
-        public ColorFormat ForeColor
-        {
-            get { return m_foreColor; }
-        }
+        public ColorFormat ForeColor { get { return m_foreColor; } }
+
         public void Solid()
         {
         }

@@ -26,13 +26,13 @@ namespace Telbeno.Lmo.Stubs
         public void Register(IDictionary<string, Func<HttpListenerRequest, Answer>> routes)
         {
             routes[SitePath + "search"] = Search;
-            routes[SitePath + "document"] = Document;
-            routes[SitePath + "getcontentview"] = Document;
+            routes[SitePath + "document"] = OfDocument(Document);
+            routes[SitePath + "getcontentview"] = OfDocument(Document);
             routes[SitePath + "shepards"] = Shepards;
             routes[BackEnd.ServicePath + "Shepards/GetShepardReport"] = Shepards;
-            routes[SitePath + "gettableofcontents"] = TableOfContents;
-            routes[SitePath + "aboutthisdocument"] = AboutThisDocument;
-            routes[SitePath + "legalanalytics"] = LegalAnalytics;
+            routes[SitePath + "gettableofcontents"] = OfDocument(TableOfContents);
+            routes[SitePath + "aboutthisdocument"] = OfDocument(AboutThisDocument);
+            routes[SitePath + "legalanalytics"] = OfDocument(LegalAnalytics);
             routes[SitePath + "workfolders"] = WorkFolders;
             routes[SitePath + "lpa/ModuleInfo"] = ModuleInfo;
             routes[SitePath + "lpa/DefaultModuleId"] = DefaultModuleId;
@@ -72,10 +72,25 @@ namespace Telbeno.Lmo.Stubs
             return site + page + "?id=" + id + "&doctitle=" + Uri.EscapeDataString(title);
         }
 
-        private XElement FindDocument(HttpListenerRequest request)
+        /// <summary>
+        /// A link to the page of a document
+        /// </summary>
+        private static string DocumentLink(string site, XElement document, string text)
         {
-            string id = DocumentId(request);
-            return m_data.Documents.FirstOrDefault(d => (string)d.Attribute("Id") == id);
+            return "<a href=\"" + HttpUtility.HtmlAttributeEncode(PageUrl(site, "getcontentview", (string)document.Attribute("Id"), (string)document.Attribute("Title"))) + "\">" + HttpUtility.HtmlEncode(text) + "</a>";
+        }
+
+        /// <summary>
+        /// A page about the document asked for; a document that is not there is answered 404
+        /// </summary>
+        private Func<HttpListenerRequest, Answer> OfDocument(Func<HttpListenerRequest, XElement, Answer> page)
+        {
+            return request =>
+            {
+                string id = DocumentId(request);
+                XElement document = m_data.Documents.FirstOrDefault(d => (string)d.Attribute("Id") == id);
+                return document == null ? Answer.Error(404, "No such document.") : page(request, document);
+            };
         }
 
         private Answer Search(HttpListenerRequest request)
@@ -85,8 +100,7 @@ namespace Telbeno.Lmo.Stubs
             var body = new StringBuilder("<h3>" + found.Count + " results for " + HttpUtility.HtmlEncode(query) + "</h3><ol>");
             foreach (XElement document in found)
             {
-                body.AppendFormat("<li><a href=\"{0}\">{1}</a><p>{2}</p></li>", HttpUtility.HtmlAttributeEncode(PageUrl(SitePath, "getcontentview", (string)document.Attribute("Id"), (string)document.Attribute("Title"))),
-                    HttpUtility.HtmlEncode((string)document.Attribute("Title")), HttpUtility.HtmlEncode(StandInData.Snippet(document, query)));
+                body.AppendFormat("<li>{0}<p>{1}</p></li>", DocumentLink(SitePath, document, (string)document.Attribute("Title")), HttpUtility.HtmlEncode(StandInData.Snippet(document, query)));
             }
             return Html("Search: " + query, string.Empty, body.Append("</ol>").ToString());
         }
@@ -95,13 +109,8 @@ namespace Telbeno.Lmo.Stubs
         /// A document, with the meta data of its citation that the browser gadgets read, and the site's own delivery
         /// actions, which hand the job to the pane (window.external)
         /// </summary>
-        private Answer Document(HttpListenerRequest request)
+        private Answer Document(HttpListenerRequest request, XElement document)
         {
-            XElement document = FindDocument(request);
-            if (document == null)
-            {
-                return Answer.Error(404, "No such document.");
-            }
             string id = (string)document.Attribute("Id");
             string title = (string)document.Attribute("Title");
             XElement citation = m_data.Citations.FirstOrDefault(c => (string)c.Attribute("DocumentId") == id);
@@ -145,7 +154,7 @@ namespace Telbeno.Lmo.Stubs
             var body = new StringBuilder("<form data-pagename=\"Shepards\"></form><h1>Shepard's&reg; report: " + HttpUtility.HtmlEncode((string)citation.Attribute("CaseName")) + "</h1><p>Signal " + (string)citation.Attribute("Signal") + "</p><ul>");
             foreach (XElement document in citing)
             {
-                body.AppendFormat("<li><a href=\"{0}\">{1}</a></li>", HttpUtility.HtmlAttributeEncode(PageUrl(site, "getcontentview", (string)document.Attribute("Id"), (string)document.Attribute("Title"))), HttpUtility.HtmlEncode((string)document.Attribute("Title")));
+                body.AppendFormat("<li>{0}</li>", DocumentLink(site, document, (string)document.Attribute("Title")));
             }
             string head = Meta("shepPageId", "shep")
                 + Meta("title", (string)citation.Attribute("CaseName"))
@@ -157,18 +166,13 @@ namespace Telbeno.Lmo.Stubs
         /// <summary>
         /// The table of contents of a document: a link to each of its sentences
         /// </summary>
-        private Answer TableOfContents(HttpListenerRequest request)
+        private Answer TableOfContents(HttpListenerRequest request, XElement document)
         {
-            XElement document = FindDocument(request);
-            if (document == null)
-            {
-                return Answer.Error(404, "No such document.");
-            }
             string site = BackEnd.Site(request) + "/";
             var body = new StringBuilder("<h3>" + HttpUtility.HtmlEncode((string)document.Attribute("Title")) + "</h3><ol>");
             foreach (string sentence in StandInData.Sentences((string)document.Attribute("Text")))
             {
-                body.AppendFormat("<li><a href=\"{0}\">{1}</a></li>", HttpUtility.HtmlAttributeEncode(PageUrl(site, "getcontentview", (string)document.Attribute("Id"), (string)document.Attribute("Title"))), HttpUtility.HtmlEncode(sentence));
+                body.AppendFormat("<li>{0}</li>", DocumentLink(site, document, sentence));
             }
             return Html("Table of contents", string.Empty, body.Append("</ol>").ToString());
         }
@@ -176,13 +180,8 @@ namespace Telbeno.Lmo.Stubs
         /// <summary>
         /// About a document: its title, the citation, court and kind of what it cites
         /// </summary>
-        private Answer AboutThisDocument(HttpListenerRequest request)
+        private Answer AboutThisDocument(HttpListenerRequest request, XElement document)
         {
-            XElement document = FindDocument(request);
-            if (document == null)
-            {
-                return Answer.Error(404, "No such document.");
-            }
             var body = new StringBuilder("<h3>" + HttpUtility.HtmlEncode((string)document.Attribute("Title")) + "</h3><ul>");
             foreach (XElement citation in m_data.CitedIn((string)document.Attribute("Text")))
             {
@@ -195,13 +194,8 @@ namespace Telbeno.Lmo.Stubs
         /// <summary>
         /// Legal analytics of a document: how many documents cite what it cites, by kind
         /// </summary>
-        private Answer LegalAnalytics(HttpListenerRequest request)
+        private Answer LegalAnalytics(HttpListenerRequest request, XElement document)
         {
-            XElement document = FindDocument(request);
-            if (document == null)
-            {
-                return Answer.Error(404, "No such document.");
-            }
             var cited = m_data.CitedIn((string)document.Attribute("Text"));
             var body = new StringBuilder("<h3>Legal analytics</h3><ul>");
             foreach (var kind in cited.GroupBy(c => (string)c.Attribute("Kind")))
@@ -224,7 +218,7 @@ namespace Telbeno.Lmo.Stubs
                 body.AppendFormat("<li>{0}<ul>", HttpUtility.HtmlEncode((string)folder.Attribute("Name")));
                 foreach (XElement document in m_data.Documents.Where(d => ((string)folder.Attribute("Documents")).Split(';').Contains((string)d.Attribute("Id"))))
                 {
-                    body.AppendFormat("<li><a href=\"{0}\">{1}</a></li>", HttpUtility.HtmlAttributeEncode(PageUrl(site, "getcontentview", (string)document.Attribute("Id"), (string)document.Attribute("Title"))), HttpUtility.HtmlEncode((string)document.Attribute("Title")));
+                    body.AppendFormat("<li>{0}</li>", DocumentLink(site, document, (string)document.Attribute("Title")));
                 }
                 body.Append("</ul></li>");
             }

@@ -1,5 +1,4 @@
 // Stand-in server: the data file it answers from (Data/StandInData.xml).
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;

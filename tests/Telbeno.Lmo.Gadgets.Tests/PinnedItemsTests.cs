@@ -5,7 +5,6 @@ using System.Linq;
 using System.Xml.Linq;
 using Telbeno.Lmo.Common;
 using Telbeno.Lmo.Helper;
-using Telbeno.Lmo.Preferences;
 using Telbeno.Lmo.Server;
 using Telbeno.Lmo.Services;
 using Xunit;
