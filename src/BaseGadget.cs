@@ -194,6 +194,17 @@ namespace Telbeno.Lmo.Gadgets
         }
 
         /// <summary>
+        /// Gives the section the values that the new definition has for its attributes
+        /// </summary>
+        protected static void TakeValues(XElement section, XElement newNode)
+        {
+            foreach (var attrib in section.Attributes().Where(attrib => newNode.Attribute(attrib.Name) != null))
+            {
+                attrib.Value = newNode.Attribute(attrib.Name).Value;
+            }
+        }
+
+        /// <summary>
         /// Reload
         /// </summary>
         /// <param name="newNode">newNode</param>
@@ -205,10 +216,7 @@ namespace Telbeno.Lmo.Gadgets
                 {
                     return;
                 }
-                foreach (var attrib in this.GadgetElement.Attributes().Where(attrib => newNode.Attribute(attrib.Name) != null))
-                {
-                    attrib.Value = newNode.Attribute(attrib.Name).Value;
-                }
+                TakeValues(this.GadgetElement, newNode);
                 
                 this.GadgetName = this.GadgetElement.Attribute("Id") == null ? this.GadgetElement.Attribute("Type").Value : this.GadgetElement.Attribute("Id").Value;
             }

@@ -77,14 +77,6 @@ namespace Telbeno.Lmo.Stubs
         }
 
         /// <summary>
-        /// The Shepard's report of a document: a page of the back-end service (Shepards/GetShepardReport), titled after the case
-        /// </summary>
-        internal static string ReportUrl(HttpListenerRequest request, string id, string title)
-        {
-            return Server(request) + ServicePath + "Shepards/GetShepardReport?id=" + id + "&doctitle=" + Uri.EscapeDataString(title);
-        }
-
-        /// <summary>
         /// The research site's address as the client sees it
         /// </summary>
         internal static string Site(HttpListenerRequest request)
@@ -351,7 +343,7 @@ namespace Telbeno.Lmo.Stubs
                     new XAttribute("Signal", (string)x.c.Attribute("Signal")),
                     new XAttribute("HrefMulti", DocumentPath(x.c)),
                     new XAttribute("CiteUrl", DocumentUrl(site, x.c)),
-                    new XAttribute("ShepardReportUrl", ReportUrl(request, (string)x.c.Attribute("DocumentId"), (string)x.c.Attribute("CaseName"))),
+                    new XAttribute("ShepardReportUrl", ResearchSite.ReportUrl(request, (string)x.c.Attribute("DocumentId"), (string)x.c.Attribute("CaseName"))),
                     new XAttribute("Offset", x.m.Index),
                     new XAttribute("Length", x.m.Length),
                     new XAttribute("Story", 1)));

@@ -73,6 +73,14 @@ namespace Telbeno.Lmo.Stubs
         }
 
         /// <summary>
+        /// The Shepard's report of a document: a page of the back-end service (Shepards/GetShepardReport), titled after the case
+        /// </summary>
+        internal static string ReportUrl(HttpListenerRequest request, string id, string title)
+        {
+            return PageUrl(BackEnd.Server(request) + BackEnd.ServicePath, "Shepards/GetShepardReport", id, title);
+        }
+
+        /// <summary>
         /// A link to the page of a document
         /// </summary>
         private static string DocumentLink(string site, XElement document, string text)
@@ -130,7 +138,7 @@ namespace Telbeno.Lmo.Stubs
             {
                 head += Meta("citationId", (string)citation.Attribute("Text"))
                     + Meta("shepUriId", site + "shepards?id=" + id)
-                    + Meta("shepUri", BackEnd.ReportUrl(request, id, (string)citation.Attribute("CaseName")))
+                    + Meta("shepUri", ReportUrl(request, id, (string)citation.Attribute("CaseName")))
                     + Meta("shepsignaltype", (string)citation.Attribute("Signal"));
             }
             string actions = "<script>function deliver(mode) { window.external.GetJobIdfromLCA('" + site + "courier', '{\"mode\":\"' + mode + '\",\"docs\":\"" + id + "\"}'); }</script>"
@@ -159,7 +167,7 @@ namespace Telbeno.Lmo.Stubs
             string head = Meta("shepPageId", "shep")
                 + Meta("title", (string)citation.Attribute("CaseName"))
                 + Meta("deliveryuri", site + "courier/shepards;docs=" + id)
-                + Meta("printpreviewuri", BackEnd.ReportUrl(request, id, (string)citation.Attribute("CaseName")));
+                + Meta("printpreviewuri", ReportUrl(request, id, (string)citation.Attribute("CaseName")));
             return Html("Shepard's report", head, body.Append("</ul>").ToString());
         }
 

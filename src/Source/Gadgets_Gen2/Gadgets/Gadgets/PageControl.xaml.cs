@@ -640,10 +640,7 @@ namespace Telbeno.Lmo.Gadgets
                         if (childGadget == null)
                         {
                             // a section whose link is not opened yet takes the new values, and loads with them when it is opened
-                            foreach (XAttribute attrib in node.Attributes().Where(attrib => dictionary[matchValue].Attribute(attrib.Name) != null))
-                            {
-                                attrib.Value = dictionary[matchValue].Attribute(attrib.Name).Value;
-                            }
+                            TakeValues(node, dictionary[matchValue]);
                             continue;
                         }
                         ((BaseGadget)childGadget).Reload(dictionary[matchValue]);
