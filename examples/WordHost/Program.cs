@@ -44,7 +44,8 @@ namespace WordHost
                 PreferencesDialogHelper.Current.ExecuteValidateAndOpenForms(false);
 
                 var app = new System.Windows.Application();
-                Document document = new ApplicationClass().Documents.Add();
+                var word = new ApplicationClass();
+                Document document = word.Documents.Add();
                 if (args.Length > 0)
                 {
                     document.Content.InsertAfter(File.ReadAllText(args[0]));
@@ -52,8 +53,8 @@ namespace WordHost
                 var window = new Window { Title = "Right pane - " + document.Name, Width = 420, Height = 800 };
                 var host = new HostApi(window);
 
-                OfficePaneService.Current.OnExecuteLeftHandler += (doc, methodName, source, args) =>
-                    Console.WriteLine("ExecuteLeft {0}({1})", methodName, string.Join(", ", (args ?? new object[0]).Select(Describe)));
+                OfficePaneService.Current.OnExecuteLeftHandler += (doc, methodName, source, arguments) =>
+                    Console.WriteLine("ExecuteLeft {0}({1})", methodName, string.Join(", ", (arguments ?? new object[0]).Select(Describe)));
 
                 window.Content = new PaneManager().CreateWindow(document, ApplicationType.Word, host);
 
@@ -69,6 +70,9 @@ namespace WordHost
                 }) { IsBackground = true };
                 console.Start();
                 app.Run(window);
+                // the window is closed: Word is quit without saving the document
+                object saveChanges = false;
+                word.Quit(ref saveChanges);
             }
         }
 

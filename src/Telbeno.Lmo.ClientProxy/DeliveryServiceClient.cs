@@ -23,8 +23,10 @@ namespace Telbeno.Lmo.ClientProxy
         /// <param name="path">the folder to save to; empty for a mail</param>
         /// <param name="mode">Download, Print or Email</param>
         /// <param name="openInWord">whether a downloaded document is opened</param>
-        public void GetDelivery(string jobId, string path, string mode, bool openInWord)
+        /// <returns>whether the document was fetched and handed on</returns>
+        public bool GetDelivery(string jobId, string path, string mode, bool openInWord)
         {
+            DeliveredFile = null;
             try
             {
                 using (var client = new WebClient())
@@ -35,16 +37,20 @@ namespace Telbeno.Lmo.ClientProxy
                         + TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("CourierApi"));
                     string disposition = client.ResponseHeaders["Content-Disposition"] ?? string.Empty;
                     int name = disposition.IndexOf("filename=", StringComparison.OrdinalIgnoreCase);
-                    string fileName = name < 0 ? jobId + ".htm" : disposition.Substring(name + "filename=".Length).Trim('"', ' ');
+                    string fileName = name < 0 ? jobId + ".htm" : disposition.Substring(name + "filename=".Length).TrimStart();
+                    // the name alone: a quoted name ends at its quote, a plain one at the next parameter; no folder of its own
+                    fileName = Path.GetFileName(fileName.StartsWith("\"") ? fileName.Substring(1).Split('"')[0] : fileName.Split(';')[0].Trim());
                     string folder = string.IsNullOrEmpty(path) ? Path.GetTempPath() : path;
                     DeliveredFile = Path.Combine(folder, fileName);
                     File.WriteAllBytes(DeliveredFile, document);
                 }
                 HandOn(mode, openInWord);
+                return true;
             }
             catch (Exception ex)
             {
                 AddInTrace.WriteException(ex);
+                return false;
             }
         }
 

@@ -104,6 +104,8 @@ namespace Telbeno.Lmo.Server
             {
                 lock (m_lock)
                 {
+                    // read the file again: another window may have changed it since it was last read
+                    m_store = null;
                     change(Pins());
                     m_store.Save(StorePath);
                 }
@@ -111,6 +113,8 @@ namespace Telbeno.Lmo.Server
             catch (Exception ex)
             {
                 AddInTrace.WriteException(ex);
+                // what was not saved is not kept: the next read takes the file as it is
+                m_store = null;
             }
         }
 

@@ -1,6 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
 using Telbeno.Lmo.ClientProxy;
 using Telbeno.Lmo.Gadgets.ViewModels;
 using Xunit;
@@ -11,9 +14,17 @@ namespace Telbeno.Lmo.Gadgets.Tests
     public class LsaSearchTests
     {
         // What the LSA search gadget's worker does: the firm's documents found, then their citations
-        private static LsaSearchGadgetViewModel Search(string query, int itemsPerPage, ObservableCollection<AndPostFilters> filters = null)
+        private static LsaSearchGadgetViewModel Search(string query, int itemsPerPage, ObservableCollection<AndPostFilters> filters = null, List<string> rowChanges = null)
         {
             var viewModel = new LsaSearchGadgetViewModel { ItemsPerPage = itemsPerPage };
+            // as the bound list does: each row is listened to as it is added
+            viewModel.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == "LsaSearchList" && rowChanges != null)
+                {
+                    viewModel.LsaSearchList.CollectionChanged += (l, a) => ((LsaSearchViewModel)a.NewItems[0]).PropertyChanged += (r, p) => rowChanges.Add(p.PropertyName);
+                }
+            };
             if (filters != null)
             {
                 viewModel.AndPostFiltersList = filters;
@@ -30,7 +41,9 @@ namespace Telbeno.Lmo.Gadgets.Tests
         [Fact]
         public void TheFirmsDocumentsAreListedByPageWithTheirCitationsCountedByKind()
         {
-            LsaSearchGadgetViewModel found = Search("negligence", 2);
+            var rowChanges = new List<string>();
+            LsaSearchGadgetViewModel found = Search("negligence", 2, null, rowChanges);
+            Assert.Contains("CitationTotalCount", rowChanges);
             Assert.Equal(3, found.DocTotalCount);
             Assert.Equal(2, found.TotalPages);
             Assert.Equal(new[] { "firm-1", "firm-2" }, found.LsaSearchList.Select(d => d.DocId));
@@ -48,6 +61,11 @@ namespace Telbeno.Lmo.Gadgets.Tests
             string printed = (string)typeof(Telbeno.Lmo.Gadgets.Helpers.DeliveryReportHelper).GetMethod("GetLSAReportBody", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { found });
             Assert.Contains("<b>Sortby</b>:Date (newest first)", printed);
             Assert.Contains("Advice on the negligence claim", printed);
+
+            // Word takes the printout through the clipboard as HTML, whose offsets count UTF-8 bytes
+            string copied = (string)typeof(Telbeno.Lmo.Gadgets.Helpers.DeliveryReportHelper).GetMethod("HtmlClipboardData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { new StringBuilder("Brief for Société Générale") });
+            Func<string, int> offset = name => int.Parse(Regex.Match(copied, name + @":(\d+)").Groups[1].Value);
+            Assert.Equal("<SPAN>Brief for Société Générale</SPAN>", Encoding.UTF8.GetString(Encoding.UTF8.GetBytes(copied), offset("StartFragment"), offset("EndFragment") - offset("StartFragment")));
         }
 
         [Fact]

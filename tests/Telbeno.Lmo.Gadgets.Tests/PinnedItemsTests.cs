@@ -57,9 +57,14 @@ namespace Telbeno.Lmo.Gadgets.Tests
             store.AddUpdateNote(pins[1], "Overruled?", OfficeAppType.Outlook);
             Assert.Equal("Still good law", store.GetPinnedItems(_brief, "asmith", listed, true).Single().NotesPreview);
 
+            // another window pins an item meanwhile: unpinning here keeps it
             PinnedItem first = store.GetPinnedItems(_brief, string.Empty, false).First();
+            string file = TelbenoConfiguration.TelbenoConfigurationInstance.TelbenoUserFolderPath + "PinnedItems.xml";
+            XDocument changed = XDocument.Load(file);
+            changed.Root.Add(Pin(Guid.NewGuid(), _brief, "jdoe", "Outlook", "Caparo v Dickman", "doc-4", string.Empty));
+            changed.Save(file);
             store.UnpinItem(first);
-            Assert.Equal("Donoghue & Stevenson", store.GetPinnedItems(_brief, string.Empty, true).Single().Title);
+            Assert.Equal(new[] { "Donoghue & Stevenson", "Caparo v Dickman" }, store.GetPinnedItems(_brief, string.Empty, true).Select(p => p.Title));
             store.UnpinAll(_brief, string.Empty);
             Assert.Empty(store.GetPinnedItems(_brief, string.Empty, true));
             Assert.Single(store.GetPinnedItems(_other, string.Empty, true));

@@ -167,7 +167,7 @@ namespace Telbeno.Lmo.Gadgets
         {
             try
             {
-                if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation != TelbenoAdaptation.Australia ||
+                if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation != TelbenoAdaptation.Australia &&
                     TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation != TelbenoAdaptation.NewZealand)
                 {
                     parentCheckBox.Visibility = Visibility.Hidden;
@@ -519,7 +519,7 @@ namespace Telbeno.Lmo.Gadgets
                     if (insp != null && insp.CurrentItem != null)
                     {
                         Microsoft.Office.Interop.Outlook.MailItem item = insp.CurrentItem as Microsoft.Office.Interop.Outlook.MailItem;
-                        if (!string.IsNullOrEmpty(item.Subject))
+                        if (item != null && !string.IsNullOrEmpty(item.Subject))
                         {
                             subject = subject + item.Subject;
                         }
@@ -626,7 +626,7 @@ namespace Telbeno.Lmo.Gadgets
                         }
                         citationDetail.DisplayName = itemcitation.Display;
                         citationDetail.CitationUrl = new Uri(itemcitation.CiteUrl);
-                        citationDetail.CitationUrl = new Uri(itemcitation.CiteUrl + "&newtab=true&doctitle=" + itemcitation.Display);
+                        citationDetail.CitationUrl = new Uri(itemcitation.CiteUrl + "&newtab=true&doctitle=" + HttpUtility.UrlEncode(itemcitation.Display));
                         citationDetail.DocumentId = contentId;
                         citationDetail.SignalId = itemcitation.Signal;
                         citationDetail.ShepardUrl = new Uri(itemcitation.ShepardReportUrl);
@@ -954,7 +954,7 @@ namespace Telbeno.Lmo.Gadgets
                         }
                         citationDetail.DisplayName = itemcitation.Display;
                         citationDetail.CitationUrl = new Uri(itemcitation.CiteUrl);
-                        citationDetail.CitationUrl = new Uri(itemcitation.CiteUrl + "&newtab=true&doctitle=" + itemcitation.Display);
+                        citationDetail.CitationUrl = new Uri(itemcitation.CiteUrl + "&newtab=true&doctitle=" + HttpUtility.UrlEncode(itemcitation.Display));
                         citationDetail.DocumentId = contentId;
                         citationDetail.SignalId = itemcitation.Signal;
                         citationDetail.ShepardUrl = new Uri(itemcitation.ShepardReportUrl);
@@ -1317,8 +1317,9 @@ namespace Telbeno.Lmo.Gadgets
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                AddInTrace.WriteException(ex);
                 return string.Empty;
             }
             return uriData;
@@ -1388,8 +1389,9 @@ namespace Telbeno.Lmo.Gadgets
                         }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                AddInTrace.WriteException(ex);
                 return string.Empty;
             }
             return uriData;
@@ -1555,8 +1557,9 @@ namespace Telbeno.Lmo.Gadgets
 
                 }
             }
-            catch 
+            catch (Exception ex)
             {
+                AddInTrace.WriteException(ex);
                 return string.Empty;
             }
             return uriData;

@@ -131,9 +131,9 @@ namespace Telbeno.Lmo.Gadgets.Helpers
             //              SO... you need to get the string count of the TEMP value
             string empty = String.Format(CultureInfo.InvariantCulture, headerTemplate, 0, 0, 0, 0);
             int    intHeaderLen = empty.Length;
-            //              THEN You can get your fixed lengths
+            //              THEN You can get your fixed lengths (in UTF-8 bytes, as the clipboard holds HTML)
             int    intFragmentStart = intHeaderLen + headerHtml.Length;
-            int    intFragmentEnd = intFragmentStart + input.Length;
+            int    intFragmentEnd = intFragmentStart + Encoding.UTF8.GetByteCount(input.ToString());
             int    intEndHTML = intFragmentEnd + footerHtml.Length;
             //              THEN Get the templated form again with the proper replacements
             System.String templatedForm = String.Format(CultureInfo.InvariantCulture, headerTemplate, intHeaderLen, intEndHTML, intFragmentStart, intFragmentEnd) + headerHtml;
@@ -175,7 +175,7 @@ namespace Telbeno.Lmo.Gadgets.Helpers
                 ViewModels.LsaSearchGadgetViewModel viewmodel = new ViewModels.LsaSearchGadgetViewModel();
 
                 htmlDoc.Append("<table width=\"90%\">"); //Main table tag starts
-                htmlDoc.Append("<tr style=\"padding-top:15px;padding-bottom:{0}\">"); //SearchResult Row tag starts
+                htmlDoc.Append("<tr style=\"padding-top:15px;padding-bottom:15px\">"); //SearchResult Row tag starts
                 htmlDoc.Append("<td>"); //Search result column starts
                 htmlDoc.Append("<hr>");
                 htmlDoc.AppendFormat("<table width=\"100%\" style=\"font-family:Calibri;font-size:18px;color:#535353;\"><tr><td>{0}</td><td></td><td></td><td></td><td></td><td></td><td>&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;</td><td><b>Sortby</b>:{1}</td></tr></table>", _viewModel.SearchresultCount, _viewModel.SortByText);
@@ -185,12 +185,12 @@ namespace Telbeno.Lmo.Gadgets.Helpers
                 foreach (object vm in _viewModel.LsaSearchList)
                 {
                     ViewModels.LsaSearchViewModel viewModel = vm as ViewModels.LsaSearchViewModel;
-                    citationHTML.AppendFormat("<table style=\"padding-Top: 20px;font-family:Calibri;font-size:18px;color:#333333;\"><tr><td style=\"vertical-align: top;\">{1}.</td><td>\"{0}</td></tr></table>", viewModel.Title, viewModel.RecordNum);
+                    citationHTML.AppendFormat("<table style=\"padding-Top: 20px;font-family:Calibri;font-size:18px;color:#333333;\"><tr><td style=\"vertical-align: top;\">{1}.</td><td>\"{0}</td></tr></table>", System.Web.HttpUtility.HtmlEncode(viewModel.Title), viewModel.RecordNum);
                     citationHTML.AppendFormat("<table style=\"font-family:Calibri;font-size:14px;color:#535353;padding-top:5px;padding-bottom:0px;\"><tr><td style=\"vertical-align:top;padding-Left: 20px;\"><img src=\"{0}{1}{2}\"/></td>", folderPath, "StatusIcons\\", "IconDoc.png");
                     citationHTML.AppendFormat("<td>{0}</td><td>&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;{1}</td></tr></table>", "View Word", "View in Telbeno Search Advantage");
-                    citationHTML.AppendFormat("<table><tr><td style=\"padding-Left: 20px;font-family:Calibri;font-size:14px;color:#333333;padding-top:5px;\">\"{0}</td></tr></table>", viewModel.DocTeaser);
+                    citationHTML.AppendFormat("<table><tr><td style=\"padding-Left: 20px;font-family:Calibri;font-size:14px;color:#333333;padding-top:5px;\">\"{0}</td></tr></table>", System.Web.HttpUtility.HtmlEncode(viewModel.DocTeaser));
                     citationHTML.Append("<br/>");
-                    citationHTML.AppendFormat("<table style=\"padding-Left: 10px;\"><tr style=\"font-family:Calibri;font-size:14px;color:#535353;font-weight:bold;\"><td></td><td>Client</td><td>&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;</td><td>Matter</td><td>&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;</td><td>Type</td><td>&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;</td><td>Author</td><td>&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;</td><td>Date</td> </tr><tr style=\"font-family:Calibri;font-style:italic;font-size:14px;color:#535353;\"><td></td><td>{0}</td> <td>&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;</td> <td>{1}</td> <td>&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;</td><td>{2}</td> <td>&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;</td><td>{3}</td> <td>&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;</td><td>{4}</td></tr></table>", viewModel.Client, viewModel.Matter, viewModel.Type, viewModel.Author, viewModel.DocDate);
+                    citationHTML.AppendFormat("<table style=\"padding-Left: 10px;\"><tr style=\"font-family:Calibri;font-size:14px;color:#535353;font-weight:bold;\"><td></td><td>Client</td><td>&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;</td><td>Matter</td><td>&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;</td><td>Type</td><td>&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;</td><td>Author</td><td>&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;</td><td>Date</td> </tr><tr style=\"font-family:Calibri;font-style:italic;font-size:14px;color:#535353;\"><td></td><td>{0}</td> <td>&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;</td> <td>{1}</td> <td>&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;</td><td>{2}</td> <td>&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;</td><td>{3}</td> <td>&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;</td><td>{4}</td></tr></table>", System.Web.HttpUtility.HtmlEncode(viewModel.Client), System.Web.HttpUtility.HtmlEncode(viewModel.Matter), System.Web.HttpUtility.HtmlEncode(viewModel.Type), System.Web.HttpUtility.HtmlEncode(viewModel.Author), System.Web.HttpUtility.HtmlEncode(viewModel.DocDate));
                     citationHTML.Append("<br/>");
                     citationHTML.AppendFormat("<table style=\"padding-Left: 10px;font-family:Calibri;font-size:14px;color:#535353;font-weight:bold;\"><tr><td></td><td> <b>Citations Referenced:({0})</b></td></tr></table><table><tr>", viewModel.CitationTotalCount);
                     foreach (Telbeno.Lmo.ClientProxy.LsaCiteScorecard citeObj in viewModel.CitationList)

@@ -1,4 +1,3 @@
-using System;
 using System.ComponentModel;
 
 namespace Telbeno.Lmo.Gadgets.ViewModels
@@ -6,7 +5,7 @@ namespace Telbeno.Lmo.Gadgets.ViewModels
     /// <summary>
     /// A view model that tells the screens bound to it which of its properties changed
     /// </summary>
-    public abstract class BaseViewModel : INotifyPropertyChanged, IDisposable
+    public abstract class BaseViewModel : INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -25,14 +24,6 @@ namespace Telbeno.Lmo.Gadgets.ViewModels
             {
                 handler(this, new PropertyChangedEventArgs(propertyName));
             }
-        }
-
-        /// <summary>
-        /// Lets go of the screens that listen to it
-        /// </summary>
-        public void Dispose()
-        {
-            PropertyChanged = null;
         }
     }
 }

@@ -399,6 +399,7 @@ namespace Telbeno.Lmo.Gadgets
                             Instrumentation.Current.InstrumentError(InstrumentationHelper.PrepareFunctionalityErrorData(ErrorCategory.AddInFunctionality.ToString(), "One or more of the pinned items from Telbeno® Draft Office could not be attached to this message.", string.Empty, this.AppType.ToString()));
                         }
 
+                        webClient.Dispose();
                         return false;
                     }
 
@@ -423,6 +424,7 @@ namespace Telbeno.Lmo.Gadgets
                             Instrumentation.Current.InstrumentError(InstrumentationHelper.PrepareFunctionalityErrorData(ErrorCategory.AddInFunctionality.ToString(), "One or more of the pinned items from Telbeno® Draft Office could not be attached to this message.", string.Empty, this.AppType.ToString()));
                         }
 
+                        webClient.Dispose();
                         return false;
                     }
 
@@ -492,8 +494,6 @@ namespace Telbeno.Lmo.Gadgets
                         webClient.DownloadFile(pinnedItem.Citation.CitationPermaUrl, imgFilename);
                         this.wordFileName = imgFilename;
                     }
-
-                    webClient.Dispose();
                 }
                 catch (SystemException ex)
                 {
@@ -505,6 +505,7 @@ namespace Telbeno.Lmo.Gadgets
                 }
             }
 
+            webClient.Dispose();
             return true;
         }
 
@@ -599,9 +600,11 @@ namespace Telbeno.Lmo.Gadgets
                         return false;
                     }
 
-                    CookieAwareWebClient webClient = new CookieAwareWebClient();
-                    webClient.UseDefaultCredentials = true;
-                    webClient.DownloadFile(uri, filepath);
+                    using (CookieAwareWebClient webClient = new CookieAwareWebClient())
+                    {
+                        webClient.UseDefaultCredentials = true;
+                        webClient.DownloadFile(uri, filepath);
+                    }
                     this.wordFileName = filepath;
                     this.continueOnFail = false;
                     this.docFailedToAttach = false;

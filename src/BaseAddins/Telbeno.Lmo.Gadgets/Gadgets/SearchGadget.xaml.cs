@@ -125,6 +125,10 @@ namespace Telbeno.Lmo.Gadgets
                         this._refreshGadgetEvent = new Action<string>(RefreshGadget);
                         this.Dispatcher.BeginInvoke(_refreshGadgetEvent, searchText);
                     }
+                    else
+                    {
+                        OnGadgetEventHandler(this, searchArgs);
+                    }
 
 
                 }

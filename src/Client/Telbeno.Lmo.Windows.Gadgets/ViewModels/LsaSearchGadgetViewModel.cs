@@ -544,7 +544,8 @@ namespace Telbeno.Lmo.Gadgets.ViewModels
                 {
                     Row search = lsaSearchResult.collections.results.collections.rows[i];
 
-                    using (LsaSearchViewModel lSASearch = new LsaSearchViewModel())
+                    // the row stays in the bound list: it is not disposed here
+                    LsaSearchViewModel lSASearch = new LsaSearchViewModel();
                     {
                         lSASearch.RecordNum = search.props.num;
                         lSASearch.Title = search.props.title.titletext;

@@ -2453,7 +2453,7 @@ namespace Telbeno.Lmo.Gadgets.Helpers
 						{
 							if (citation.CiteUrl.Contains("searchstring"))
 							{
-								citeDetails.CitationUrl = new Uri(citation.CiteUrl + "&newtab=true&doctitle=" + citation.Display);
+								citeDetails.CitationUrl = new Uri(citation.CiteUrl + "&newtab=true&doctitle=" + HttpUtility.UrlEncode(citation.Display));
 							}
 						}
 						citeDetails.DocumentId = documentId;

@@ -97,8 +97,8 @@ typeof(RoutedEventHandler), typeof(NotesPopUp));
 
         private void dragThumb_DragDelta(object sender, DragDeltaEventArgs e)
         {
-            notesPopup.HorizontalOffset = e.HorizontalChange;
-            notesPopup.VerticalOffset = e.VerticalChange;
+            notesPopup.HorizontalOffset += e.HorizontalChange;
+            notesPopup.VerticalOffset += e.VerticalChange;
         }
 
 

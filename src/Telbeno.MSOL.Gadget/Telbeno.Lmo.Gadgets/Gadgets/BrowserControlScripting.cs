@@ -236,7 +236,10 @@ namespace Telbeno.Lmo.Gadgets.Gadgets
         public void Courier(string jobId, string path, string mode, bool openInWord)
         {
             var deliveryServiceClient = new DeliveryServiceClient();
-            deliveryServiceClient.GetDelivery(jobId, path, mode, openInWord);
+            if (!deliveryServiceClient.GetDelivery(jobId, path, mode, openInWord))
+            {
+                System.Windows.MessageBox.Show(CommonFunctions.GetFromResource("DeliveryErrorMsg"));
+            }
         }
 
         /// <summary>
