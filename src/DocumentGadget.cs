@@ -338,7 +338,7 @@ namespace Telbeno.Lmo.Gadgets
                 zoomValue = zoomValue / 100;
                 ContentGrid.LayoutTransform = new ScaleTransform(zoomValue, zoomValue);
                 int size = zoomValue < 1 ? Convert.ToInt32(zoomValue) : Convert.ToInt32(zoomValue * 2);
-                if (size > 0 || size < 4)
+                if (size >= 0 && size <= 4)
                 {
                     Browser.BrowserControl.ChangeTextSize(size);
                 }

@@ -41,16 +41,31 @@ namespace Telbeno.Lmo.Gadgets
                     using (RegistryKey defaultIcon = progId == null ? null : Registry.ClassesRoot.OpenSubKey(progId + "\\DefaultIcon"))
                     {
                         string location = defaultIcon == null ? null : defaultIcon.GetValue(string.Empty) as string;
-                        string file = location == null ? null : Environment.ExpandEnvironmentVariables(location.Split(',')[0].Trim('"'));
+                        string[] parts = location == null ? null : location.Split(',');
+                        string file = parts == null ? null : Environment.ExpandEnvironmentVariables(parts[0].Trim('"'));
                         if (file == null || !File.Exists(file))
                         {
                             return null;
                         }
-                        using (Icon fileIcon = Icon.ExtractAssociatedIcon(file))
+                        // a library holds many icons: the type's own is the one of the index after the comma
+                        IntPtr[] indexed = new IntPtr[1];
+                        int index;
+                        bool fromLibrary = parts.Length > 1 && int.TryParse(parts[1].Trim(), out index) && Helper.NativeMethods.ExtractIconEx(file, index, indexed, null, 1) > 0 && indexed[0] != IntPtr.Zero;
+                        try
                         {
-                            BitmapSource image = Imaging.CreateBitmapSourceFromHIcon(fileIcon.Handle, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-                            image.Freeze();
-                            return image;
+                            using (Icon fileIcon = fromLibrary ? Icon.FromHandle(indexed[0]) : Icon.ExtractAssociatedIcon(file))
+                            {
+                                BitmapSource image = Imaging.CreateBitmapSourceFromHIcon(fileIcon.Handle, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                                image.Freeze();
+                                return image;
+                            }
+                        }
+                        finally
+                        {
+                            if (fromLibrary)
+                            {
+                                Helper.NativeMethods.DestroyIcon(indexed[0]);
+                            }
                         }
                     }
                 }

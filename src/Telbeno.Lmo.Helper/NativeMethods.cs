@@ -31,6 +31,13 @@ namespace Telbeno.Lmo.Helper
         [DllImport("user32.dll")]
         internal static extern IntPtr SetParent(IntPtr hWndChild, IntPtr hWndNewParent);
 
+        [DllImport("shell32.dll", CharSet = CharSet.Unicode)]
+        internal static extern uint ExtractIconEx(string file, int index, IntPtr[] largeIcons, IntPtr[] smallIcons, uint icons);
+
+        [DllImport("user32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        internal static extern bool DestroyIcon(IntPtr icon);
+
         [StructLayout(LayoutKind.Sequential)]
         internal struct RECT
         {

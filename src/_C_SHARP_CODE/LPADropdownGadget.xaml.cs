@@ -166,7 +166,7 @@ namespace Telbeno.Lmo.Gadgets
                             AddInTrace.WriteException(ex);
                         }
                     }
-                    string selectedModuledisplayName = virtaulModules.Elements("checkbox").SingleOrDefault(x => x.Attribute("value").Value == selectedModule).Attribute("name").Value.ToString();
+                    string selectedModuledisplayName = (virtaulModules.Elements("checkbox").SingleOrDefault(x => x.Attribute("value").Value == selectedModule) ?? virtaulModules.Elements("checkbox").First()).Attribute("name").Value.ToString();
 
                     cmblpamodules.DataContext = listOfModules;
                     cmblpamodules.Text = selectedModuledisplayName;

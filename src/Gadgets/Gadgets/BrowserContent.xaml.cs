@@ -97,7 +97,7 @@ namespace Telbeno.Lmo.Gadgets
                 double zoomValue = Notifier.ZoomValue;
                 zoomValue /= LmoContant.ValueHundred;
                 int textSize = zoomValue < 1 ? Convert.ToInt32(zoomValue) : Convert.ToInt32(zoomValue * LmoContant.Two);
-                if (textSize > 0 || textSize < 4)
+                if (textSize >= 0 && textSize <= 4)
                 {
                     this.BrowserControl.ChangeTextSize(textSize); 
                 }                

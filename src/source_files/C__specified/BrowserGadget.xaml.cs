@@ -201,7 +201,7 @@ namespace Telbeno.Lmo.Gadgets
 					double zoomPercentage = Notifier.ZoomValue;
 					zoomPercentage = zoomPercentage / 100;
 					int prefZoomVal = zoomPercentage < 1 ? Convert.ToInt32(zoomPercentage) : Convert.ToInt32(zoomPercentage * 2);
-					if (prefZoomVal > 0 || prefZoomVal < 4)
+					if (prefZoomVal >= 0 && prefZoomVal <= 4)
 					{
 						m_browserControl.ChangeTextSize(prefZoomVal);
 

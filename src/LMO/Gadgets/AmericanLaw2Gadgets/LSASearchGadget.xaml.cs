@@ -525,7 +525,7 @@ namespace Telbeno.Lmo.Gadgets
                         gadgetParameters.LsaSearchInNewTab = true;
                         gadgetParameters.SearchText = targetName;
                         this.GadgetContainer.ContainerAddNewPageToContainer(gadgetParameters);
-                        Instrumentation.Current.InstrumentLog(Telbeno.Lmo.Helper.InstrumentationHelper.PrepareInstrumentationData(InstrumentationFunctionality.LocalLSAMatterClick.ToString(), "My Firm", GadgetContainer.Notifier.DocProperties.AppType.ToString().Equals(OfficeAppType.Word) ? OfficeAppType.PowerPoint.ToString() : GadgetContainer.Notifier.DocProperties.AppType.ToString(), null, null, null, null, "ClientClicked"));
+                        Instrumentation.Current.InstrumentLog(Telbeno.Lmo.Helper.InstrumentationHelper.PrepareInstrumentationData(InstrumentationFunctionality.LocalLSAMatterClick.ToString(), "My Firm", GadgetContainer.Notifier.DocProperties.AppType.ToString().Equals(OfficeAppType.Word.ToString()) ? OfficeAppType.PowerPoint.ToString() : GadgetContainer.Notifier.DocProperties.AppType.ToString(), null, null, null, null, "ClientClicked"));
                     }
                 }
             }
@@ -555,7 +555,7 @@ namespace Telbeno.Lmo.Gadgets
                         gadgetParameters.LsaSearchInNewTab = true;
                         gadgetParameters.SearchText = targetName;
                         this.GadgetContainer.ContainerAddNewPageToContainer(gadgetParameters);
-                        Instrumentation.Current.InstrumentLog(Telbeno.Lmo.Helper.InstrumentationHelper.PrepareInstrumentationData(InstrumentationFunctionality.LocalLSAMatterClick.ToString(), "My Firm", GadgetContainer.Notifier.DocProperties.AppType.ToString().Equals(OfficeAppType.Word) ? OfficeAppType.PowerPoint.ToString() : GadgetContainer.Notifier.DocProperties.AppType.ToString(), null, null, null, null, "MatterClicked"));
+                        Instrumentation.Current.InstrumentLog(Telbeno.Lmo.Helper.InstrumentationHelper.PrepareInstrumentationData(InstrumentationFunctionality.LocalLSAMatterClick.ToString(), "My Firm", GadgetContainer.Notifier.DocProperties.AppType.ToString().Equals(OfficeAppType.Word.ToString()) ? OfficeAppType.PowerPoint.ToString() : GadgetContainer.Notifier.DocProperties.AppType.ToString(), null, null, null, null, "MatterClicked"));
                     }
                 }
             }
@@ -585,7 +585,7 @@ namespace Telbeno.Lmo.Gadgets
                         gadgetParameters.LsaSearchInNewTab = true;
                         gadgetParameters.SearchText = targetName;
                         this.GadgetContainer.ContainerAddNewPageToContainer(gadgetParameters);
-                        Instrumentation.Current.InstrumentLog(Telbeno.Lmo.Helper.InstrumentationHelper.PrepareInstrumentationData(InstrumentationFunctionality.LocalLSAMatterClick.ToString(), "My Firm", GadgetContainer.Notifier.DocProperties.AppType.ToString().Equals(OfficeAppType.Word) ? OfficeAppType.PowerPoint.ToString() : GadgetContainer.Notifier.DocProperties.AppType.ToString(),null,null,null,null, "TypeClicked"));
+                        Instrumentation.Current.InstrumentLog(Telbeno.Lmo.Helper.InstrumentationHelper.PrepareInstrumentationData(InstrumentationFunctionality.LocalLSAMatterClick.ToString(), "My Firm", GadgetContainer.Notifier.DocProperties.AppType.ToString().Equals(OfficeAppType.Word.ToString()) ? OfficeAppType.PowerPoint.ToString() : GadgetContainer.Notifier.DocProperties.AppType.ToString(),null,null,null,null, "TypeClicked"));
                     }
                 }
             }
@@ -615,7 +615,7 @@ namespace Telbeno.Lmo.Gadgets
                         gadgetParameters.LsaSearchInNewTab = true;
                         gadgetParameters.SearchText = targetName;
                         this.GadgetContainer.ContainerAddNewPageToContainer(gadgetParameters);
-                        Instrumentation.Current.InstrumentLog(Telbeno.Lmo.Helper.InstrumentationHelper.PrepareInstrumentationData(InstrumentationFunctionality.LocalLSAMatterClick.ToString(), "My Firm", GadgetContainer.Notifier.DocProperties.AppType.ToString().Equals(OfficeAppType.Word) ? OfficeAppType.PowerPoint.ToString() : GadgetContainer.Notifier.DocProperties.AppType.ToString(), null, null, null, null, "AuthorClicked"));
+                        Instrumentation.Current.InstrumentLog(Telbeno.Lmo.Helper.InstrumentationHelper.PrepareInstrumentationData(InstrumentationFunctionality.LocalLSAMatterClick.ToString(), "My Firm", GadgetContainer.Notifier.DocProperties.AppType.ToString().Equals(OfficeAppType.Word.ToString()) ? OfficeAppType.PowerPoint.ToString() : GadgetContainer.Notifier.DocProperties.AppType.ToString(), null, null, null, null, "AuthorClicked"));
                     }
                 }
             }

@@ -134,6 +134,8 @@ namespace Telbeno.Lmo.Gadgets
             catch(Exception excp)
             {
                 Logger.AddInTrace.WriteException(excp);
+                // nothing is navigated to: no page will finish loading to end the wait
+                UpdateProgressBar();
             }
         }
 
@@ -151,7 +153,7 @@ namespace Telbeno.Lmo.Gadgets
 
             int factor = val < 1 ? Convert.ToInt32(val) : Convert.ToInt32(val * 2);
             
-            if (factor > 0 || factor < 4)
+            if (factor >= 0 && factor <= 4)
             {
                 Browser.BrowserControl.ChangeTextSize(factor);
             }

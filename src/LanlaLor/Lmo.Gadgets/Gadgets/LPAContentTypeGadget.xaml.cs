@@ -216,8 +216,8 @@ namespace Telbeno.Lmo.Gadgets
                 BrowserGadgetEventArgs eventParameters = parameters as BrowserGadgetEventArgs;
 
                 //The initial tab is selected on the basis of Preferences settings.
-                System.Windows.Controls.Button defaultLink = m_lstButtons[1];
-                System.Windows.Controls.Button defaultLinkForFormsAndAgreements = m_lstButtons[0];
+                System.Windows.Controls.Button defaultLink = m_lstButtons.ElementAtOrDefault(1);
+                System.Windows.Controls.Button defaultLinkForFormsAndAgreements = m_lstButtons.FirstOrDefault();
 
                 if (((BaseGadget)((BaseGadget)this.GadgetParent).GadgetParent).GadgetName.Equals("2-searchall") || ((BaseGadget)((BaseGadget)this.GadgetParent).GadgetParent).GadgetName.Equals("2"))
                 {
@@ -276,8 +276,12 @@ namespace Telbeno.Lmo.Gadgets
                     if (gadgetNode != null && gadgetNode.Attribute("Id") != null && gadgetNode.Attribute("Id").Value.Equals("lpasubtopic1"))
                     {
                         //click that button which is seletcted/checked in xml response...
-                        string activeContentType = gadgetNode.Elements("Link").Where(c => c.Attribute("IsSelected").Value == "True").Select(c => c.Attribute("Title").Value).FirstOrDefault();
-                        btnElement_Click(m_lstButtons.FirstOrDefault(p => p.ToString().Contains(activeContentType)), new RoutedEventArgs());
+                        string activeContentType = gadgetNode.Elements("Link").Where(c => (string)c.Attribute("IsSelected") == "True").Select(c => (string)c.Attribute("Title")).FirstOrDefault();
+                        System.Windows.Controls.Button activeLink = m_lstButtons.FirstOrDefault(p => activeContentType != null && p.ToString().Contains(activeContentType));
+                        if (activeLink != null)
+                        {
+                            btnElement_Click(activeLink, new RoutedEventArgs());
+                        }
 
                         // Adding context header if any...
                         if (gadgetNode.Attribute("SubTopicTitle") != null && !string.IsNullOrEmpty(gadgetNode.Attribute("SubTopicTitle").Value))
@@ -822,12 +826,12 @@ namespace Telbeno.Lmo.Gadgets
                 }
                 else if (parameters is BrowserGadgetEventArgs)
                 {
-                    this._reloadQuery = this.GadgetElement.Attribute("ReloadUrl").Value;
+                    this._reloadQuery = (string)this.GadgetElement.Attribute("ReloadUrl") ?? string.Empty;
                     eventHandlerParameters.SearchText = this.GadgetPage.SearchText;
                 }
                 else if (searchGadgetParameters != null)
                 {
-                    this._reloadQuery = this.GadgetElement.Attribute("ReloadUrl").Value;
+                    this._reloadQuery = (string)this.GadgetElement.Attribute("ReloadUrl") ?? string.Empty;
                     eventHandlerParameters.SearchText = searchGadgetParameters.SearchText;
                 }
 

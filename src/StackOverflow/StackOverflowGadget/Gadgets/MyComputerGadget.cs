@@ -235,20 +235,24 @@ namespace Telbeno.Lmo.Gadgets
 						{
 							if (message.Attachments.Count > 0)
 							{
+								// the mail is shown only when none of its attachments is the one found
+								var opened = false;
 								foreach (Microsoft.Office.Interop.Outlook.Attachment attachment in message.Attachments)
 								{
 									if (attachment.FileName == selectedItem.Name)
 									{
 										var fileFullPath = Environment.GetEnvironmentVariable("TEMP") + "\\"
-										                   + DateTime.Now.ToString("yymmddHHMMss-")
+										                   + DateTime.Now.ToString("yyMMddHHmmss-")
 										                   + attachment.FileName;
 										attachment.SaveAsFile(fileFullPath);
 										this.OpenSelectedItem(selectedItem, fileFullPath);
+										opened = true;
 									}
-									else
-									{
-										message.Display();
-									}
+								}
+
+								if (!opened)
+								{
+									message.Display();
 								}
 							}
 							else
@@ -429,6 +433,12 @@ namespace Telbeno.Lmo.Gadgets
 
 				foreach (var sqlItem in sqlList)
 				{
+					// a share's results replace the placeholder left by an index without results
+					if (this.m_listItems.Count == 1 && this.m_listItems[0].Name == CommonFunctions.GetFromResource("NoItemsFoundMessage"))
+					{
+						this.m_listItems.Clear();
+					}
+
 					try
 					{
 						using (var adoConnection = new OleDbConnection(queryHelper.ConnectionString))
@@ -561,6 +571,8 @@ namespace Telbeno.Lmo.Gadgets
             catch (Exception exception)
             {
                 AddInTrace.WriteException(exception);
+                // the caller tells the user that the file cannot be opened
+                throw;
             }
         }
 

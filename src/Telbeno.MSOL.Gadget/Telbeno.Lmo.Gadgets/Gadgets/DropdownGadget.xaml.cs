@@ -45,7 +45,7 @@ namespace Telbeno.Lmo.Gadgets.Gadgets
         {
             try
             {
-                XDocument doc = XDocument.Load("D:\\config\\Jur.xml");
+                XDocument doc = XDocument.Load("C:\\config\\Jur.xml");
                 cmbtest.ItemsSource = doc.Descendants("contenttype");
             }
             catch (Exception ex)

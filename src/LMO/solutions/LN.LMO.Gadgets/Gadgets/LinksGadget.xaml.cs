@@ -215,7 +215,7 @@ namespace Telbeno.Lmo.Gadgets
                             {
                                 foreach (var link in m_lstLinks)
                                 {
-                                    if (Helper.Preferences.Current.SearchTab.HighLevelContentType != null && Helper.Preferences.Current.SearchTab.HighLevelContentType.Equals(link.Content.ToString(), System.StringComparison.OrdinalIgnoreCase))
+                                    if (Helper.Preferences.Current.SearchTab.HighLevelContentType != null && Helper.Preferences.Current.SearchTab.HighLevelContentType.Equals(LinkTitle(link), System.StringComparison.OrdinalIgnoreCase))
                                     {
                                         linkBtnToClick = link;
                                         break;
@@ -411,7 +411,7 @@ namespace Telbeno.Lmo.Gadgets
                 }
                 if (this!=null && BrowserGadget.isViewAllClicked == false && !(GadgetParent is PageControl))
                 {
-                    BrowserGadget.contentBtnName = linkButton.Content.ToString();
+                    BrowserGadget.contentBtnName = LinkTitle(linkButton);
                 }
                 //reset child links panel
                 LinksContentPanel.Children.Clear();
@@ -427,7 +427,7 @@ namespace Telbeno.Lmo.Gadgets
 
                 Collection<UIElement> GadgetCollection = btnElement.Tag as Collection<UIElement>;
 
-                string linkContent = (string)btnElement.Content;                
+                string linkContent = LinkTitle(btnElement);                
                 UIElement nextElement = new UIElement();           
                 if (GadgetCollection != null)
                 {
@@ -461,7 +461,7 @@ namespace Telbeno.Lmo.Gadgets
                
                 ResetButtonVisibility(sender);
 
-                string title = (string)((Button)sender).Content;
+                string title = LinkTitle((Button)sender);
 
                 if (e.Source != null)
                 {
@@ -545,6 +545,15 @@ namespace Telbeno.Lmo.Gadgets
         #endregion
 
         #endregion
+
+        /// <summary>
+        /// The title of a link: its content, or the text beside its image
+        /// </summary>
+        private static string LinkTitle(Button link)
+        {
+            StackPanel panel = link.Content as StackPanel;
+            return panel == null ? Convert.ToString(link.Content) : panel.Children.OfType<TextBlock>().First().Text;
+        }
 
         #region ButtonElement
         /// <summary>

@@ -554,11 +554,11 @@ namespace Telbeno.Lmo.Gadgets
 
                 if (Preferences.Current.LocalLsaState == LSAState.Enable)
                 {
-                    btnElement_Click(m_lstButtons[cmbContentType.SelectedIndex + 3], new RoutedEventArgs());
+                    btnElement_Click(m_lstButtons[cmbContentType.SelectedIndex + numberOfResults + 2], new RoutedEventArgs());
                 }
                 else
                 {
-                    btnElement_Click(m_lstButtons[cmbContentType.SelectedIndex + 2], new RoutedEventArgs());
+                    btnElement_Click(m_lstButtons[cmbContentType.SelectedIndex + numberOfResults + 1], new RoutedEventArgs());
                 }
             }
             catch (Exception ex)
@@ -583,7 +583,7 @@ namespace Telbeno.Lmo.Gadgets
                     return;
                 }
 
-                _lastSelecteditem = e.RemovedItems[0];
+                _lastSelecteditem = e.RemovedItems.Count != 0 ? e.RemovedItems[0] : null;
                 const bool reloadContent = true;
                 Telbeno.Lmo.Common.RefreshButtonElementContents refreshButtonElementContents = new Telbeno.Lmo.Common.RefreshButtonElementContents(RefreshButtonElementContents);
                 Dispatcher.BeginInvoke(refreshButtonElementContents, reloadContent);
@@ -1164,9 +1164,10 @@ namespace Telbeno.Lmo.Gadgets
         {
             try
             {
-                foreach (IGadget obj in JurisdictionChildGadgets)
+                // the firm search gadget has no visited state
+                foreach (BrowserGadget obj in JurisdictionChildGadgets.OfType<BrowserGadget>())
                 {
-                    ((BrowserGadget)obj).IsVisited = false;
+                    obj.IsVisited = false;
                 }
             }
             catch (Exception)
