@@ -243,7 +243,7 @@ namespace Telbeno.Lmo.Gadgets
                         double[] borderThickness = new double[thicknessArr.Count()];
                         for (int index = 0; index < thicknessArr.Count(); index++)
                         {
-                            borderThickness[index] = Convert.ToDouble(thicknessArr[index], CultureInfo.CurrentCulture);
+                            borderThickness[index] = Convert.ToDouble(thicknessArr[index], CultureInfo.InvariantCulture);
                         }
 
                         if (gridObj != null)
@@ -265,6 +265,11 @@ namespace Telbeno.Lmo.Gadgets
                                 border.BorderBrush = Brushes.LightGray;
                             }
                         }
+                    }
+                    else if (gridObj != null)
+                    {
+                        // not four sides: the content goes without a border
+                        this.Content = gridObj;
                     }
                 }
                 catch (NullReferenceException nullex)

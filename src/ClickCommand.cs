@@ -28,6 +28,8 @@ namespace Telbeno.Lmo.Gadgets
             catch (Exception ex)
             {
                 AddInTrace.WriteException(ex);
+                // a command that cannot execute is not made
+                throw;
             }
         }
 

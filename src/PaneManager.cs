@@ -186,6 +186,12 @@ namespace Telbeno.Lmo.Gadgets
         {
             try
             {
+                // a call for no document runs on the manager, as RunMethod does
+                if (doc == null)
+                {
+                    return GetType().GetMethod(methodName).Invoke(this, args);
+                }
+
                 RightPane pane = null;
 
                 _panes.TryGetValue((Document)doc, out pane);

@@ -191,6 +191,11 @@ namespace Telbeno.Lmo.Gadgets
         {
             try
             {
+                // a list or combo box of a page changed its own selection, not the tab's
+                if (e.OriginalSource != this)
+                {
+                    return;
+                }
                 PageContainer pgContainer = this.FindParent<PageContainer>(this);
                 if (m_lastOriginalSource == null)
                 {
@@ -506,6 +511,8 @@ namespace Telbeno.Lmo.Gadgets
                     Items.Add(tabItemToUpdate);
                 }
 
+                // the selection handler goes back to the last index: it is the page's own
+                m_LastTabIndex = Items.IndexOf(tabItemToUpdate);
                 SelectedItem = tabItemToUpdate;
                 tabItemToUpdate.Focus();
             }
@@ -613,8 +620,9 @@ namespace Telbeno.Lmo.Gadgets
             try
             {
                 Items.Add(newTabItem);
-                SelectedItem = newTabItem;
+                // the selection handler goes back to the last index: it is the new page's
                 m_LastTabIndex = Items.Count - 1;
+                SelectedItem = newTabItem;
                 newTabItem.Focus();
             }
             catch (Exception ex)

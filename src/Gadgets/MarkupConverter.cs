@@ -45,6 +45,8 @@ namespace Telbeno.Lmo.Gadgets
                     //find and replace every word in span tag as style run and rembove span tags
                     Paragraph paragraph = new Paragraph();
                     List<Run> runs = new List<Run>();
+                    // where each run stands in the text, so that they are taken in that order
+                    Dictionary<Run, int> positions = new Dictionary<Run, int>();
                     
                     if (resourceStyles == null)
                     {
@@ -57,22 +59,29 @@ namespace Telbeno.Lmo.Gadgets
                         foreach (System.Text.RegularExpressions.Match boldmatch in boldmatches)
                         {
                             string s = boldmatch.Groups["boldspan"].Value;
-                            runs.Add(new Run { Text = s, FontWeight = FontWeights.Bold });
+                            Run bold = new Run { Text = s, FontWeight = FontWeights.Bold };
+                            runs.Add(bold);
+                            positions[bold] = boldmatch.Index;
                         }
                     }
                     #endregion
-                    if (stringValue.Contains("<br/>", StringComparison.CurrentCultureIgnoreCase))
+                    for (int lineBreakAt = stringValue.IndexOf("<br/>"); lineBreakAt >= 0; lineBreakAt = stringValue.IndexOf("<br/>", lineBreakAt + 1))
                     {
-                        runs.Add(new Run("<br/>"));
+                        Run lineBreak = new Run("<br/>");
+                        runs.Add(lineBreak);
+                        positions[lineBreak] = lineBreakAt;
                     }
                     if (matches.Count > 0)
                     {
                         foreach (System.Text.RegularExpressions.Match match in matches)
                         {
                             string z = match.Groups["removal"].Value;
-                            runs.Add(new Run { Text = z, Style = resourceStyles["RunStyleYellow"] as Style });
+                            Run highlighted = new Run { Text = z, Style = resourceStyles["RunStyleYellow"] as Style };
+                            runs.Add(highlighted);
+                            positions[highlighted] = match.Index;
                         }
                     }
+                    runs.Sort((first, second) => positions[first].CompareTo(positions[second]));
                     stringValue = stringValue.Replace(ConstantResources.SpanTagBegin, string.Empty).Replace(ConstantResources.SpanTagEnd, string.Empty).Replace(ConstantResources.BoldSpanTagBegin, string.Empty).Replace(ConstantResources.SpanTagEnd, string.Empty);
                     //Added new fix for PLV-11647
                     foreach (Run item in runs)

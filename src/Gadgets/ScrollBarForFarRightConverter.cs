@@ -13,16 +13,16 @@ namespace Telbeno.Lmo.Gadgets
         {
             if (values == null)
             {
-                return false;
+                return Visibility.Collapsed;
             }
 
             if (values[0] == null || values[1] == null || values[2] == null)
             {
-                return false;
+                return Visibility.Collapsed;
             }
             if (values[0].Equals(double.NaN) || values[1].Equals(double.NaN) || values[2].Equals(double.NaN))
             {
-                return false;
+                return Visibility.Collapsed;
             }
 
             double firstValue = 0;

@@ -207,7 +207,8 @@ namespace Telbeno.Lmo.Gadgets
                 }
                 else
                 {
-                    dpiPercentage = 1;
+                    // no scaling at the standard DPI or below: the region is not enlarged
+                    dpiPercentage = 0;
                 }
 
                 return dpiPercentage;

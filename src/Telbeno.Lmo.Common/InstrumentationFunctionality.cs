@@ -10,6 +10,7 @@ namespace Telbeno.Lmo.Common
         AssortedMenuClicks,
         BriefsIcon,
         BtnClickedBarToolbarNavigatorNextBtnClicked,
+        BtnClickedBarToolbarNavigatorPreviousBtnClicked,
         CLICK_LINK,
         CaseAnalyzerUseragent,
         CasesIcon,

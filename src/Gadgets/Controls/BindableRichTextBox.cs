@@ -26,12 +26,15 @@ namespace Telbeno.Lmo.Gadgets
         {
             get
             {
-                this.text = ReturnCompleteText(this.Document);
+                // the text box's own document: the bound one is handed to it and may never be set
+                this.text = ReturnCompleteText(((RichTextBox)this).Document);
                 return this.text;
             }
             set
             {
                 this.text = value;
+                FlowDocument document = ((RichTextBox)this).Document;
+                new TextRange(document.ContentStart, document.ContentEnd).Text = value ?? string.Empty;
             }
         }
 

@@ -142,12 +142,13 @@ namespace Telbeno.Lmo.Gadgets
                 if (telbenoImageButton != null)
                 {
                     ImageSource sourceImage = (ImageSource)baseValue;
-                    if (telbenoImageButton.ImageOnMouseOver == null)
+                    // the other states follow the image unless they were given images of their own
+                    if (telbenoImageButton.ImageOnMouseOver == null || telbenoImageButton.ImageOnMouseOver == telbenoImageButton.Image)
                     {
                         telbenoImageButton.ImageOnMouseOver = sourceImage;
                     }
 
-                    if (telbenoImageButton.ImageInDisabledState == null)
+                    if (telbenoImageButton.ImageInDisabledState == null || telbenoImageButton.ImageInDisabledState == telbenoImageButton.Image)
                     {
                         telbenoImageButton.ImageInDisabledState = sourceImage;
                     }

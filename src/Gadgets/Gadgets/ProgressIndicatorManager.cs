@@ -174,6 +174,12 @@ namespace Telbeno.Lmo.Gadgets.Common
                 if (m_Gadgets.Keys.Count(t => t.GadgetPage == gadget.GadgetPage) == 0)
                 {
                     gadget.GadgetPage.SetProgressImage(ProgressStatus.Input);
+                    // the new timer refreshes what the one before would have: that one stops
+                    if (m_RefreshTimer != null)
+                    {
+                        m_RefreshTimer.Stop();
+                        m_RefreshTimer.Tick -= refreshTimer_Tick;
+                    }
                     m_RefreshTimer = new DispatcherTimer(DispatcherPriority.Loaded);
                     m_RefreshTimer.Tick += refreshTimer_Tick;
                     m_RefreshTimer.Interval = new TimeSpan(0, 0, 2);

@@ -847,8 +847,10 @@ namespace Telbeno.Lmo.Gadgets
                     }
                     else if (source != null)
                     {
-                        // the host names a source of the search menu: that source is selected
+                        // the host names a source of the search menu: that source is selected, and the operation it sets is kept
+                        Notifier.Operation = args.Operation;
                         this.SetSearchOption((string)source.Attribute("Header"), (string)source.Attribute("Page"));
+                        args.Operation = Notifier.Operation;
                     }
                     else
                     {

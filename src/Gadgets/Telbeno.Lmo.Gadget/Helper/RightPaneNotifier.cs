@@ -1002,7 +1002,8 @@ namespace Telbeno.Lmo.Gadgets.Helpers
 				else if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation.Equals(TelbenoAdaptation.TelbenoUpNZ) &&
 					entityType == "Company" && entity != null)
 				{
-					bool displayResults = true;
+					// a company without an address of its own is shown by its data
+					bool displayResults = entity.CompanyURL != null;
 					if (entity.CompanyURL != null && entity.CompanyURL.Split(',').Length > 1)
 					{
 						displayResults = false;
@@ -2513,7 +2514,7 @@ namespace Telbeno.Lmo.Gadgets.Helpers
 
 					dtoNavigator.Start = 1;
 					dtoNavigator.End = citationViewArray.Length;
-					if (dtoNavigator.SignalId == 0)
+					if (dtoNavigator.SignalId == -2)
 					{
 						dtoNavigator.TotalNumber = this.Context.Citations.Count();
 					}
@@ -2604,7 +2605,7 @@ namespace Telbeno.Lmo.Gadgets.Helpers
 					if (dtoNavigator.SignalId == -2)
 					{
 						citationViewArray = this.Context.Citations.Where(f =>
-								(from o in f.Offsets where o.WordStoryType.WordStoryType == type select o).Count() > 0).Skip((dtoNavigator.Start - 1) * 10).Take(this.Context.Citations.Count()).ToArray();
+								(from o in f.Offsets where o.WordStoryType.WordStoryType == type select o).Count() > 0).Take(this.Context.Citations.Count()).ToArray();
 
 						totalNumberOfCites = (from f in Context.Citations
 											  where (from o in f.Offsets where o.WordStoryType.WordStoryType == type select o).Count() > 0
@@ -2725,7 +2726,9 @@ namespace Telbeno.Lmo.Gadgets.Helpers
 						LsaCitation.Add(cite);
 					}
 
-					string htmlData = HtmlConverter.ConvertCitationsToHtml(citationViewArray, dtoNavigator.Start - 1, dtoNavigator.SignalId, dtoNavigator.CurrentAnalysisIndex, dtoNavigator.StoryType, dtoNavigator.CurrentNarrowByIndex, dtoNavigator.isAlphabetical, currentCite);
+					// the page asked for: its ten citations, numbered by their place in the list
+					Array pageOfCitations = citationViewArray.Cast<ICitation>().Skip((dtoNavigator.Start - 1) * 10).Take(10).ToArray();
+					string htmlData = HtmlConverter.ConvertCitationsToHtml(pageOfCitations, (dtoNavigator.Start - 1) * 10, dtoNavigator.SignalId, dtoNavigator.CurrentAnalysisIndex, dtoNavigator.StoryType, dtoNavigator.CurrentNarrowByIndex, dtoNavigator.isAlphabetical, currentCite);
 
 					dtoNavigator.TotalNumber = totalNumberOfCites;
 					dtoNavigator.End = dtoNavigator.Start * 10;

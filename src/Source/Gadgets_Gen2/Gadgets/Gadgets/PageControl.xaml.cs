@@ -636,6 +636,11 @@ namespace Telbeno.Lmo.Gadgets
                     foreach (XElement node in GadgetElement.Descendants("Section"))
                     {
                         string matchValue = node.Attribute("Id") != null ? node.Attribute("Id").Value : node.Attribute("Type").Value;
+                        if (!dictionary.ContainsKey(matchValue))
+                        {
+                            // the new definition leaves this section as it was
+                            continue;
+                        }
                         IGadget childGadget = this.FindGadget(matchValue);
                         if (childGadget == null)
                         {

@@ -94,8 +94,9 @@ namespace Telbeno.Lmo.Gadgets
             {
                 BrowserGadget.checkBoxState.Clear();
                 base.Load(gadgetNode, parameters);
-                this.InvokeGadget(this, parameters);
+                // the delivery bar is found by the browser's name when the gadget is invoked
                 this.m_refBrowserName = gadgetNode.Attribute("refBrowserName").Value;
+                this.InvokeGadget(this, parameters);
             }
             catch (Exception exception)
             {
@@ -129,7 +130,8 @@ namespace Telbeno.Lmo.Gadgets
                     this.cmbAnalysis.SelectedIndex = args.CurrentAnalysisIndex;
                     this.cmbBoxNarrowBy.SelectedIndex = args.CurrentNarrowByIndex;
                     this.cmbBoxSorting.SelectedIndex = args.isAlphabetical ? 1 : 0;
-                    this.cmbAnalysis.ToolTip = ((CitationAnalysis)this.cmbAnalysis.SelectedItem).NameOfCitationType;
+                    CitationAnalysis analysis = this.cmbAnalysis.SelectedItem as CitationAnalysis;
+                    this.cmbAnalysis.ToolTip = analysis == null ? null : analysis.NameOfCitationType;
                     a = args.CurrentCitationView.ToString();
                 }
                 base.InvokeGadget(sender, parameters);
@@ -257,7 +259,7 @@ namespace Telbeno.Lmo.Gadgets
 
                     }
                     e2.InstrumentationCategory = InstrumentationCategory.BarToolbar.ToString();
-                    e2.InstrumentationFunctionality = InstrumentationFunctionality.BtnClickedBarToolbarNavigatorNextBtnClicked.ToString();
+                    e2.InstrumentationFunctionality = InstrumentationFunctionality.BtnClickedBarToolbarNavigatorPreviousBtnClicked.ToString();
                     e2.IsInstrumentDataSet = true;
                     GetComboValues(e2);
                     this.UpdateBrowser(e2, false, false);
