@@ -98,6 +98,9 @@ namespace Telbeno.Lmo.Gadgets
 
                         if (e.Error != null)
                         {
+                            // the search ended without an answer: the caller learns it from an empty response
+                            AddInTrace.WriteException(e.Error);
+                            UIThreadSynchronization.Dispatcher.Invoke((System.Action)delegate() { this.OnSearchCompleted(new SearchEventArgs()); });
                             return;
                         }
 

@@ -181,8 +181,10 @@ namespace Telbeno.Lmo.Gadgets
                     browserUrl.Navigate(lcaUrl, "_self", null, headers);
                 else
                 {
-                    var byteCourierPost = Encoding.ASCII.GetBytes(lcaUrl);
-                    browserUrl.Navigate(lcaUrl, "_self", byteCourierPost, headers);
+                    // too long for an address: the page is asked for with its query posted as a form
+                    int query = lcaUrl.IndexOf('?');
+                    var byteCourierPost = Encoding.ASCII.GetBytes(query < 0 ? string.Empty : lcaUrl.Substring(query + 1));
+                    browserUrl.Navigate(query < 0 ? lcaUrl : lcaUrl.Substring(0, query), "_self", byteCourierPost, "Content-Type: application/x-www-form-urlencoded\r\n" + headers);
                 }
             }
         }

@@ -20,9 +20,9 @@ namespace Telbeno.Lmo.Gadgets.Tests
             return new BingSearchAPI().Search(new Uri(Setting("BingURL")), CommonFunctions.Decrypt(Setting("BingAccountKey")), term, Setting("BingCountry"), count, offset);
         }
 
-        private static SearchEventArgs Google(string term, int start, int num)
+        private static SearchEventArgs Google(string term, int start, int num, string engine = "GoogleCX2")
         {
-            var search = new GoogleSearch { Key = Setting("GoogleAPIKey2"), CX = Setting("GoogleCX2"), Country = Setting("GoogleCountry") };
+            var search = new GoogleSearch { Key = Setting("GoogleAPIKey2"), CX = Setting(engine), Country = Setting("GoogleCountry") };
             SearchEventArgs result = null;
             var done = new ManualResetEventSlim();
             search.SearchCompleted += (sender, e) => { result = e; done.Set(); };
@@ -84,6 +84,14 @@ namespace Telbeno.Lmo.Gadgets.Tests
             SearchEventArgs none = Google("trademark", 1, 10);
             Assert.Equal(0, none.Response.Queries.Request[0].TotalResults);
             Assert.Null(none.Response.Items);
+        }
+
+        [Fact]
+        public void GoogleWithAWrongEngineEndsTheSearchWithoutAResponse()
+        {
+            SearchEventArgs failed = Google("negligence", 1, 10, "GoogleAPIKey2");
+            Assert.NotNull(failed);
+            Assert.Null(failed.Response);
         }
     }
 }

@@ -177,7 +177,8 @@ namespace Telbeno.Lmo.Gadgets
                 return;
             }
 
-            if(!string.IsNullOrWhiteSpace(m_thisDocument.ActiveElement.GetAttribute("data-action")) && ExtensionFunctions.Contains(m_thisDocument.ActiveElement.GetAttribute("data-action"), "sheppreview", StringComparison.OrdinalIgnoreCase))
+            // no document read yet, or no element active: nothing was clicked
+            if(m_thisDocument != null && m_thisDocument.ActiveElement != null && !string.IsNullOrWhiteSpace(m_thisDocument.ActiveElement.GetAttribute("data-action")) && ExtensionFunctions.Contains(m_thisDocument.ActiveElement.GetAttribute("data-action"), "sheppreview", StringComparison.OrdinalIgnoreCase))
             {
                 return;
             }

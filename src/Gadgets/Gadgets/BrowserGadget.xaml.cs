@@ -150,7 +150,7 @@ namespace Telbeno.Lmo.Gadgets
                         if (e.Url.OriginalString.ToLower().Contains("doctitle"))
                         {
                             isDocTitlePresent = true;
-                            searchText = e.Url.OriginalString.Split(new string[] { "doctitle=" }, StringSplitOptions.None)[1].Split(new string[] { "&" }, StringSplitOptions.None)[0];
+                            searchText = System.Text.RegularExpressions.Regex.Split(e.Url.OriginalString, "doctitle=?", System.Text.RegularExpressions.RegexOptions.IgnoreCase)[1].Split(new string[] { "&" }, StringSplitOptions.None)[0];
                             if (string.IsNullOrEmpty(searchText) && e.Url.OriginalString.Contains("parentdoctitle"))
                             {
                                 searchText = e.Url.OriginalString.Split(new string[] { "parentdoctitle=" }, StringSplitOptions.None)[1].Split(new string[] { "&" }, StringSplitOptions.None)[0];

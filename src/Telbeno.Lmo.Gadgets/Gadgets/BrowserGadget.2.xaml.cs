@@ -303,7 +303,7 @@ namespace Telbeno.Lmo.Gadgets
                                 }
                             }
                         }
-                        if (!bingVAClicked || !googleVAClicked)
+                        if (!bingVAClicked && !googleVAClicked)
                         {
                             if (LastLinksEventId == Guid.Empty)
                             {
@@ -530,7 +530,7 @@ namespace Telbeno.Lmo.Gadgets
                                     }
                                 }
                             }
-                            else if (string.IsNullOrEmpty(m_gadgetURL) && m_gadgetURL.ToLower().StartsWith("javascript:void 0", StringComparison.CurrentCulture))
+                            else if (!string.IsNullOrEmpty(m_gadgetURL) && m_gadgetURL.ToLower().StartsWith("javascript:void 0", StringComparison.CurrentCulture))
                             {
 
                                 e.ReturnValue = false;
@@ -542,8 +542,9 @@ namespace Telbeno.Lmo.Gadgets
                             }
                         }
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        AddInTrace.WriteException(ex);
                         return;
                     }
 

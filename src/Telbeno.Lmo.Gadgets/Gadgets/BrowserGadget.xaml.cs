@@ -263,13 +263,18 @@ namespace Telbeno.Lmo.Gadgets
                                 HtmlElement scriptEl = m_browserControl.Document.CreateElement("script");
 
                                 IHTMLScriptElement element = (IHTMLScriptElement)scriptEl.DomElement;
-                                element.src = "http://ajax.aspnetcdn.com/ajax/jQuery/jquery-1.4.2.min.js";
+                                element.src = "https://ajax.aspnetcdn.com/ajax/jQuery/jquery-1.4.2.min.js";
                                 headCollection.AppendChild(scriptEl);
                                 HtmlElement Script = m_browserControl.Document.CreateElement("script");
 
                                 IHTMLScriptElement element1 = (IHTMLScriptElement)Script.DomElement;
                                 element1.text = @"
                 function prepareList() {
+                    // jQuery loads after this script: the list waits for it
+                    if (!window.jQuery) {
+                        setTimeout(prepareList, 50);
+                        return;
+                    }
                     $('#expList').find('li:has(ul)')
                     .click( function(event) {
                         if (this == event.target) {
@@ -280,14 +285,10 @@ namespace Telbeno.Lmo.Gadgets
                     })
                     .addClass('collapsed')
                     .children('ul').hide();       
-                };
-
-                $(document).ready( function() {
-                prepareList()
-                })";
+                };";
                                 headCollection.AppendChild(Script);
 
-
+                                // once: the list is prepared when jQuery has loaded
                                 m_browserControl.Document.InvokeScript("prepareList");
                             }
 

@@ -35,7 +35,8 @@ namespace Telbeno.Lmo.Gadgets.ViewModels
                 TocHeight = HeightAttribute("TocHeight");
                 SupportHeight = HeightAttribute("SupportHeight");
                 LegalAnalyticsHeight = HeightAttribute("LegalAnalyticsHeight");
-                OnPropertyChanged("GadgetDUIXml");
+                // every address, title, height and pane visibility follows the section: the screen reads them all again
+                OnPropertyChanged(string.Empty);
             }
         }
 

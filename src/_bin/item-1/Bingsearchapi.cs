@@ -48,8 +48,10 @@ namespace Bing
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // no response: the caller tells a failure from a search without pages
+                Telbeno.Lmo.Logger.AddInTrace.WriteException(ex);
             }
             return bingResponse;
         }

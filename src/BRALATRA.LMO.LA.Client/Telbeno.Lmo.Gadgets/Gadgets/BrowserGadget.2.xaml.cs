@@ -145,7 +145,7 @@ namespace Telbeno.Lmo.Gadgets
                                     divPager.InnerHtml = htmlPager;
                                     resultsList.InnerHtml = resultsList.InnerHtml ?? "";
                                 }
-                                else if (currentStartIndex > 90)
+                                else if (currentStartIndex > 90 || endIndex >= m_totalBingResultCount)
                                 {
                                     resultsHeader.InnerHtml += "<div id='tnt_paginationTop'>";
                                     var divPager = m_browserControl.Document.GetElementById("tnt_paginationTop");
@@ -200,7 +200,7 @@ namespace Telbeno.Lmo.Gadgets
                                         "<p style='text-align: right;'>&nbsp&nbsp&nbsp&nbsp&nbsp<span class=active_tnt_link><a href='about:blank' id='NextBingResult2'>Next</a></span></p></div><br /><br />";
                                     divPager.InnerHtml = htmlPager;     
                                 }
-                                else if (currentStartIndex > 90)
+                                else if (currentStartIndex > 90 || endIndex >= m_totalBingResultCount)
                                 {
                                     resultsList.InnerHtml += "<div id='tnt_paginationBottom'>";
                                     var divPager = m_browserControl.Document.GetElementById("tnt_paginationBottom");
@@ -283,7 +283,8 @@ namespace Telbeno.Lmo.Gadgets
                 search.Country = TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("GoogleCountry");
                 search.SearchCompleted += delegate(object o, SearchEventArgs args)
                 {
-                    long resultsCount = args.Response.Queries.Request[0].TotalResults;
+                    // no response: the search failed, and is shown as finding nothing
+                    long resultsCount = args.Response == null ? 0 : args.Response.Queries.Request[0].TotalResults;
 
                     if (resultsCount > 0)
                     {
@@ -332,7 +333,7 @@ namespace Telbeno.Lmo.Gadgets
                                         divPager.InnerHtml = htmlPager;
                                         resultsList.InnerHtml = resultsList.InnerHtml ?? "";
                                     }
-                                    else if (args.Response.Queries.Request[0].StartIndex > 90)
+                                    else if (args.Response.Queries.Request[0].StartIndex > 90 || args.Response.Queries.Request[0].StartIndex + itemsCount > m_googleTotalResult)
                                     {
                                         resultsHeader.InnerHtml += "<div id='tnt_paginationTop'>";
 
@@ -380,7 +381,7 @@ namespace Telbeno.Lmo.Gadgets
                                             "<p style='text-align: right;'>&nbsp&nbsp&nbsp&nbsp&nbsp<span class=active_tnt_link><a href='about:blank' id='NextGoogleResult2'>Next</a></span></p></div><br /><br />";
                                         divPager.InnerHtml = htmlPager;
                                     }
-                                    else if (args.Response.Queries.Request[0].StartIndex > 90)
+                                    else if (args.Response.Queries.Request[0].StartIndex > 90 || args.Response.Queries.Request[0].StartIndex + itemsCount > m_googleTotalResult)
                                     {
                                         resultsList.InnerHtml += "<div id='tnt_paginationBottom'>";
 

@@ -432,12 +432,20 @@ namespace Telbeno.Lmo.Gadgets
                     GadgetHelper.InstrumentGadgetLog(InstrumentationFunctionality.Refined.ToString(),
                         null, GadgetContainer);
                 }
-                if (m_thisDocument != null && ((WebBrowser)sender).Document != null)
+                // the handlers leave the document navigated away from, which may be gone already
+                if (m_thisDocument != null)
                 {
-                    ((WebBrowser)sender).Document.Window.Error -= new HtmlElementErrorEventHandler(Window_Error);
-                    ((WebBrowser)sender).Document.Window.DetachEventHandler("onerror", HtmlWindowError);
-                    ((WebBrowser)sender).Document.Click -= new HtmlElementEventHandler(thisDocument_Click);
-                    ((WebBrowser)sender).Document.MouseUp -= new HtmlElementEventHandler(thisDocument_MouseUp);
+                    try
+                    {
+                        m_thisDocument.Window.Error -= new HtmlElementErrorEventHandler(Window_Error);
+                        m_thisDocument.Window.DetachEventHandler("onerror", HtmlWindowError);
+                        m_thisDocument.Click -= new HtmlElementEventHandler(thisDocument_Click);
+                        m_thisDocument.MouseUp -= new HtmlElementEventHandler(thisDocument_MouseUp);
+                    }
+                    catch (Exception ex)
+                    {
+                        AddInTrace.WriteException(ex);
+                    }
                 }
                 m_thisDocument = m_browserControl.Document;
                 if (m_thisDocument != null)
@@ -634,9 +642,10 @@ namespace Telbeno.Lmo.Gadgets
                 {
                     m_currentBingOffset = m_currentBingOffset + (int)m_countWebResults;
 
-                    if (m_currentBingOffset > m_totalBingResultCount)
+                    if (m_currentBingOffset >= m_totalBingResultCount)
                     {
-                        m_currentBingOffset = m_totalBingResultCount - (m_totalBingResultCount - (int)m_countWebResults);
+                        // past the last result: the offset of the last page
+                        m_currentBingOffset = (m_totalBingResultCount - 1) / (int)m_countWebResults * (int)m_countWebResults;
                         if (isCustomNextSearch != false)
                         {
                             return false;
@@ -652,7 +661,8 @@ namespace Telbeno.Lmo.Gadgets
                     m_currentGoogleOffset = m_currentGoogleOffset + m_googleWebResults;
                     if (m_currentGoogleOffset > m_googleTotalResult)
                     {
-                        m_currentGoogleOffset = m_googleTotalResult - (m_googleTotalResult - m_googleWebResults);
+                        // past the last result: the first result of the last page, counted from 1
+                        m_currentGoogleOffset = (m_googleTotalResult - 1) / m_googleWebResults * m_googleWebResults + 1;
                         if (isCustomNextSearch != false)
                         {
                             return false;

@@ -181,7 +181,8 @@ namespace Telbeno.Lmo.Gadgets.Gadgets
         public string GetJobId(string LcaUrl, string data)
         {
             var jobId = string.Empty;
-            if (LcaUrl != null)
+            // the session goes to the research site only
+            if (LcaUrl != null && IsOnResearchSite(LcaUrl))
             {
                 try
                 {
@@ -224,6 +225,14 @@ namespace Telbeno.Lmo.Gadgets.Gadgets
                 }
             }
             return jobId;
+        }
+
+        /// <summary>
+        /// Whether the address is on the research site, the one site that is sent the user's session
+        /// </summary>
+        internal static bool IsOnResearchSite(string address)
+        {
+            return address.StartsWith(TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("LCADomainUrl"), StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>
@@ -293,8 +302,9 @@ namespace Telbeno.Lmo.Gadgets.Gadgets
                 }
                 
                 browserUrlString = url;
-                var postData = Encoding.ASCII.GetBytes(url);
-                BrowserControl.Navigate(new Uri(url), string.Empty, postData, strXLNSchemaURL);
+                // too long for an address: the page is asked for with its query posted as the form
+                var postData = Encoding.ASCII.GetBytes(url.Substring(url.IndexOf('?') + 1));
+                BrowserControl.Navigate(new Uri(url.Substring(0, url.IndexOf('?'))), string.Empty, postData, strXLNSchemaURL);
             }
             AddInTrace.WriteInfo("Navigating to LCA URL -- New functionality::" + url + Environment.NewLine, TraceLevel.Verbose);
         }
@@ -372,6 +382,12 @@ namespace Telbeno.Lmo.Gadgets.Gadgets
             {
                 string invalids = new string(System.IO.Path.GetInvalidFileNameChars());
                 Regex reg = new Regex(String.Format("[{0}]", Regex.Escape(invalids)));
+                // the type names a format: no folder of its own, and nothing Windows runs as a program
+                fileType = reg.Replace(fileType, "");
+                if ((Environment.GetEnvironmentVariable("PATHEXT") ?? string.Empty).Split(';').Contains("." + fileType, StringComparer.OrdinalIgnoreCase))
+                {
+                    fileType = "PDF";
+                }
                 fileName = reg.Replace(fileName, "") + "." + fileType;
             }
             else
@@ -388,6 +404,11 @@ namespace Telbeno.Lmo.Gadgets.Gadgets
         public bool GetLCADocument(Uri uri, String fileName)
         {
             bool docCollection = false;
+            // the session goes to the research site only
+            if (!IsOnResearchSite(uri.AbsoluteUri))
+            {
+                return docCollection;
+            }
             try
             {
                 var rememberMeCookieValue = CookieHelper.GetUriCookieContainer(new Uri(TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("CookieDomainUrl")));
@@ -441,7 +462,9 @@ namespace Telbeno.Lmo.Gadgets.Gadgets
                 var isTelbenoAdvance = true;
                 lcaUrl = CommonFunctions.GetSAMLTelbenoAdvanceUrl(new Uri(lcaUrl), isTelbenoAdvance, false);
             }
-            if (!string.IsNullOrEmpty(lcaUrl))
+            // only a web address is handed to the browser: nothing else is started
+            Uri address;
+            if (!string.IsNullOrEmpty(lcaUrl) && Uri.TryCreate(lcaUrl, UriKind.Absolute, out address) && (address.Scheme == Uri.UriSchemeHttp || address.Scheme == Uri.UriSchemeHttps))
                 System.Diagnostics.Process.Start(lcaUrl);
         }
 
@@ -661,7 +684,8 @@ namespace Telbeno.Lmo.Gadgets.Gadgets
 
                 if (!String.IsNullOrWhiteSpace(fileName))
                 {
-                    fileName = Path.GetTempPath() + fileName + docExt;
+                    // the name alone: the document stays in the temp folder
+                    fileName = Path.GetTempPath() + Path.GetFileName(fileName) + docExt;
                 }
                 else
                 {

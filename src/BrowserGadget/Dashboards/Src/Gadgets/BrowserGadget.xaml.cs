@@ -302,7 +302,7 @@ namespace Telbeno.Lmo.Gadgets
 
                     if (args != null &&
                         args.TabLink != null &&
-                        args.TabLink.ToLower(System.Globalization.CultureInfo.CurrentCulture).Contains(lcaUrl) && args.Operation != "LmoNull")
+                        Gadgets.BrowserControlScripting.IsOnResearchSite(args.TabLink) && args.Operation != "LmoNull")
                     {
                         string xRequest = string.Empty;
                         string xApplication = string.Empty;
@@ -624,7 +624,7 @@ namespace Telbeno.Lmo.Gadgets
                 }
                 if (isBingGoogleViewAllClicked)
                 {
-                    browserArgs.DocumentId = GadgetPage.ParentDocumentId.ToString();
+                    browserArgs.DocumentId = bingGoogleViewAllGuid.ToString();
                 }
                 if (GadgetPage.ParentDocumentId != Guid.Empty)
                 {
