@@ -133,6 +133,28 @@ namespace Telbeno.Lmo.Gadgets.Tests
             Assert.Null(notifier.ReadConfigNodes("Hadley v Baxendale", "Vessel", "Background"));
         }
 
+        // A company of the New Zealand service with no address of its own is shown by its data
+        [Fact]
+        public void ACompanyWithoutAnAddressIsShownByItsData()
+        {
+            RightPaneNotifier notifier = SignedInNotifier();
+            var clicks = new List<Tuple<BrowserGadgetEventArgs, string>>();
+            notifier.OnEntityClickHandler += (sender, args, entityType) => clicks.Add(Tuple.Create(args, entityType));
+            var adaptation = typeof(TelbenoConfiguration).GetProperty("Adaptation");
+            TelbenoAdaptation shipped = TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation;
+            adaptation.SetValue(TelbenoConfiguration.TelbenoConfigurationInstance, TelbenoAdaptation.TelbenoUpNZ);
+            try
+            {
+                notifier.ExecutePACEntityClick(new Entity { EntityType = "Company", Display = "Acme Ltd", DisplayName = "Acme Ltd" }, "Company", PreferenceCallerType.None);
+            }
+            finally
+            {
+                adaptation.SetValue(TelbenoConfiguration.TelbenoConfigurationInstance, shipped);
+            }
+            Assert.Equal("NZCompany", clicks.Single().Item2);
+            Assert.Contains("<h3>Acme Ltd</h3>", clicks.Single().Item1.HtmlData);
+        }
+
         [Fact]
         public void ALinkOpensInATabNamedAfterItsPage()
         {
