@@ -2727,8 +2727,9 @@ namespace Telbeno.Lmo.Gadgets.Helpers
 					}
 
 					// the page asked for: its ten citations, numbered by their place in the list
-					Array pageOfCitations = citationViewArray.Cast<ICitation>().Skip((dtoNavigator.Start - 1) * 10).Take(10).ToArray();
-					string htmlData = HtmlConverter.ConvertCitationsToHtml(pageOfCitations, (dtoNavigator.Start - 1) * 10, dtoNavigator.SignalId, dtoNavigator.CurrentAnalysisIndex, dtoNavigator.StoryType, dtoNavigator.CurrentNarrowByIndex, dtoNavigator.isAlphabetical, currentCite);
+					int citationsBefore = (dtoNavigator.Start - 1) * 10;
+					Array pageOfCitations = citationViewArray.Cast<ICitation>().Skip(citationsBefore).Take(10).ToArray();
+					string htmlData = HtmlConverter.ConvertCitationsToHtml(pageOfCitations, citationsBefore, dtoNavigator.SignalId, dtoNavigator.CurrentAnalysisIndex, dtoNavigator.StoryType, dtoNavigator.CurrentNarrowByIndex, dtoNavigator.isAlphabetical, currentCite);
 
 					dtoNavigator.TotalNumber = totalNumberOfCites;
 					dtoNavigator.End = dtoNavigator.Start * 10;

@@ -303,8 +303,9 @@ namespace Telbeno.Lmo.Gadgets.Gadgets
                 
                 browserUrlString = url;
                 // too long for an address: the page is asked for with its query posted as the form
-                var postData = Encoding.ASCII.GetBytes(url.Substring(url.IndexOf('?') + 1));
-                BrowserControl.Navigate(new Uri(url.Substring(0, url.IndexOf('?'))), string.Empty, postData, strXLNSchemaURL);
+                int query = url.IndexOf('?');
+                var postData = Encoding.ASCII.GetBytes(url.Substring(query + 1));
+                BrowserControl.Navigate(new Uri(url.Substring(0, query)), string.Empty, postData, strXLNSchemaURL);
             }
             AddInTrace.WriteInfo("Navigating to LCA URL -- New functionality::" + url + Environment.NewLine, TraceLevel.Verbose);
         }
