@@ -642,10 +642,10 @@ namespace Telbeno.Lmo.Gadgets
                 {
                     m_currentBingOffset = m_currentBingOffset + (int)m_countWebResults;
 
-                    if (m_currentBingOffset >= m_totalBingResultCount)
+                    if (m_currentBingOffset - (int)m_countWebResults >= m_totalBingResultCount)
                     {
-                        // past the last result: the offset of the last page
-                        m_currentBingOffset = (m_totalBingResultCount - 1) / (int)m_countWebResults * (int)m_countWebResults;
+                        // past the last result: the offset of the last page (an offset is its page number times the page size)
+                        m_currentBingOffset = (m_totalBingResultCount + (int)m_countWebResults - 1) / (int)m_countWebResults * (int)m_countWebResults;
                         if (isCustomNextSearch != false)
                         {
                             return false;

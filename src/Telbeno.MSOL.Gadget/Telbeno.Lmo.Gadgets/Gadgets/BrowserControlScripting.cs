@@ -384,8 +384,8 @@ namespace Telbeno.Lmo.Gadgets.Gadgets
                 string invalids = new string(System.IO.Path.GetInvalidFileNameChars());
                 Regex reg = new Regex(String.Format("[{0}]", Regex.Escape(invalids)));
                 // the type names a format: no folder of its own, and nothing Windows runs as a program
-                fileType = reg.Replace(fileType, "");
-                if ((Environment.GetEnvironmentVariable("PATHEXT") ?? string.Empty).Split(';').Contains("." + fileType, StringComparer.OrdinalIgnoreCase))
+                fileType = reg.Replace(fileType, "").TrimEnd('.', ' ');
+                if ((Environment.GetEnvironmentVariable("PATHEXT") ?? string.Empty).Split(';').Contains(Path.GetExtension("." + fileType), StringComparer.OrdinalIgnoreCase))
                 {
                     fileType = "PDF";
                 }
