@@ -22,10 +22,13 @@ namespace Telbeno.Lmo.Server
 
         string GetNote(Guid pinId);
 
-        void AddUpdateNote(Guid pinId, string noteText, OfficeAppType appType);
+        /// <returns>false when the change could not be saved</returns>
+        bool AddUpdateNote(Guid pinId, string noteText, OfficeAppType appType);
 
-        void UnpinItem(PinnedItem pinnedItem);
+        /// <returns>false when the change could not be saved</returns>
+        bool UnpinItem(PinnedItem pinnedItem);
 
-        void UnpinAll(Guid documentId, string userId);
+        /// <returns>false when the change could not be saved</returns>
+        bool UnpinAll(Guid documentId, string userId);
     }
 }

@@ -72,20 +72,20 @@ namespace Telbeno.Lmo.Server
             }
         }
 
-        public void AddUpdateNote(Guid pinId, string noteText, OfficeAppType appType)
+        public bool AddUpdateNote(Guid pinId, string noteText, OfficeAppType appType)
         {
-            Change(pins => pins.Where(p => (Guid)p.Attribute("Id") == pinId && (string)p.Attribute("AppType") == appType.ToString()).ToList()
+            return Change(pins => pins.Where(p => (Guid)p.Attribute("Id") == pinId && (string)p.Attribute("AppType") == appType.ToString()).ToList()
                 .ForEach(p => p.Value = noteText ?? string.Empty));
         }
 
-        public void UnpinItem(PinnedItem pinnedItem)
+        public bool UnpinItem(PinnedItem pinnedItem)
         {
-            Change(pins => pins.Where(p => (string)p.Attribute("Id") == pinnedItem.PinId && (string)p.Attribute("AppType") == pinnedItem.AppType.ToString()).Remove());
+            return Change(pins => pins.Where(p => (string)p.Attribute("Id") == pinnedItem.PinId && (string)p.Attribute("AppType") == pinnedItem.AppType.ToString()).Remove());
         }
 
-        public void UnpinAll(Guid documentId, string userId)
+        public bool UnpinAll(Guid documentId, string userId)
         {
-            Change(pins => pins.Where(p => (Guid)p.Attribute("DocumentId") == documentId
+            return Change(pins => pins.Where(p => (Guid)p.Attribute("DocumentId") == documentId
                 && (string.IsNullOrEmpty(userId) || (string)p.Attribute("UserId") == userId)).Remove());
         }
 
@@ -98,7 +98,7 @@ namespace Telbeno.Lmo.Server
             return m_store.Root.Elements("Pin");
         }
 
-        private void Change(Action<System.Collections.Generic.IEnumerable<XElement>> change)
+        private bool Change(Action<System.Collections.Generic.IEnumerable<XElement>> change)
         {
             try
             {
@@ -108,6 +108,7 @@ namespace Telbeno.Lmo.Server
                     m_store = null;
                     change(Pins());
                     m_store.Save(StorePath);
+                    return true;
                 }
             }
             catch (Exception ex)
@@ -115,6 +116,7 @@ namespace Telbeno.Lmo.Server
                 AddInTrace.WriteException(ex);
                 // what was not saved is not kept: the next read takes the file as it is
                 m_store = null;
+                return false;
             }
         }
 

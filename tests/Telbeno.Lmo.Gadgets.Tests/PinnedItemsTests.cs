@@ -70,6 +70,19 @@ namespace Telbeno.Lmo.Gadgets.Tests
             Assert.Single(store.GetPinnedItems(_other, string.Empty, true));
         }
 
+        // the file is open elsewhere: the unpin is said to have failed, so the list keeps the item
+        [Fact]
+        public void AnUnpinThatCannotBeSavedIsSaidToHaveFailed()
+        {
+            PinsPinned();
+            IUserStorageAreaProvider store = Facade.Current.UserStorageArea;
+            PinnedItem first = store.GetPinnedItems(_brief, string.Empty, true).First();
+            using (new FileStream(TelbenoConfiguration.TelbenoConfigurationInstance.TelbenoUserFolderPath + "PinnedItems.xml", FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                Assert.False(store.UnpinItem(first));
+            }
+        }
+
         [Fact]
         public void TheListMailedAsLinksHoldsEachTitleLinkAndWholeNote()
         {

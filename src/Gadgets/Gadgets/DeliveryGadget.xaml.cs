@@ -337,7 +337,7 @@ namespace Telbeno.Lmo.Gadgets
                             docargument = DeliveryForCitationReport(GadgetContainer.Notifier.LsaCitation);
                             UrlDomain = TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("CourierShepardApi");
                         }
-                        if (string.IsNullOrEmpty(docargument))
+                        if (docargument == string.Empty)
                         {
                             System.Windows.MessageBox.Show("There is no report to download", CommonFunctions.GetFromResource("TelbenoNexisCaption"), MessageBoxButton.OK, MessageBoxImage.Information, MessageBoxResult.OK, MessageBoxOptions.None);
                             return;
@@ -377,7 +377,7 @@ namespace Telbeno.Lmo.Gadgets
                                 docargument = DeliveryForCitation(GadgetContainer.Notifier.LsaCitation);
                         }
 
-                        if (string.IsNullOrEmpty(docargument))
+                        if (docargument == string.Empty)
                         {
                             System.Windows.MessageBox.Show("There is no document to download", CommonFunctions.GetFromResource("TelbenoNexisCaption"), MessageBoxButton.OK, MessageBoxImage.Information, MessageBoxResult.OK, MessageBoxOptions.None);
                             return;
@@ -463,7 +463,7 @@ namespace Telbeno.Lmo.Gadgets
                             docargument = DeliveryForWorkFolder(GadgetContainer.Notifier.LsaCitation, (rbtnShephardReport.IsChecked.Equals(true)));
                     }
 
-                    if (string.IsNullOrEmpty(docargument))
+                    if (docargument == string.Empty)
                     {
                         System.Windows.MessageBox.Show("There is no document to save to work folder", CommonFunctions.GetFromResource("TelbenoNexisCaption"), MessageBoxButton.OK, MessageBoxImage.Information, MessageBoxResult.OK, MessageBoxOptions.None);
                         return;
@@ -682,7 +682,7 @@ namespace Telbeno.Lmo.Gadgets
                             docargument = DeliveryForCitationReport(GadgetContainer.Notifier.LsaCitation);
                             UrlDomain = TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("CourierShepardApi");
                         }
-                        if (string.IsNullOrEmpty(docargument))
+                        if (docargument == string.Empty)
                         {
                             System.Windows.MessageBox.Show("There is no report to email", CommonFunctions.GetFromResource("TelbenoNexisCaption"), MessageBoxButton.OK, MessageBoxImage.Information, MessageBoxResult.OK, MessageBoxOptions.None);
                             return;
@@ -721,7 +721,7 @@ namespace Telbeno.Lmo.Gadgets
                             else
                                 docargument = DeliveryForCitation(GadgetContainer.Notifier.LsaCitation);
                         }
-                        if (string.IsNullOrEmpty(docargument))
+                        if (docargument == string.Empty)
                         {
                             System.Windows.MessageBox.Show("There is no document to email", CommonFunctions.GetFromResource("TelbenoNexisCaption"), MessageBoxButton.OK, MessageBoxImage.Information, MessageBoxResult.OK, MessageBoxOptions.None);
                             return;
@@ -789,7 +789,7 @@ namespace Telbeno.Lmo.Gadgets
                                 docargument = DeliveryForCitationReport(GadgetContainer.Notifier.LsaCitation);
                                 UrlDomain = TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("CourierShepardApi");
                             }
-                            if (string.IsNullOrEmpty(docargument))
+                            if (docargument == string.Empty)
                             {
                                 System.Windows.MessageBox.Show("There is no report to print", CommonFunctions.GetFromResource("TelbenoNexisCaption"), MessageBoxButton.OK, MessageBoxImage.Information, MessageBoxResult.OK, MessageBoxOptions.None);
                                 return;
@@ -828,7 +828,7 @@ namespace Telbeno.Lmo.Gadgets
                                 else
                                     docargument = DeliveryForCitation(GadgetContainer.Notifier.LsaCitation);
                             }
-                            if (string.IsNullOrEmpty(docargument))
+                            if (docargument == string.Empty)
                             {
                                 System.Windows.MessageBox.Show("There is no document to print", CommonFunctions.GetFromResource("TelbenoNexisCaption"), MessageBoxButton.OK, MessageBoxImage.Information, MessageBoxResult.OK, MessageBoxOptions.None);
                                 return;
@@ -1320,7 +1320,8 @@ namespace Telbeno.Lmo.Gadgets
             catch (Exception ex)
             {
                 AddInTrace.WriteException(ex);
-                return string.Empty;
+                // not empty: the caller says the delivery failed, not that there is nothing to deliver
+                return null;
             }
             return uriData;
         }
@@ -1392,7 +1393,8 @@ namespace Telbeno.Lmo.Gadgets
             catch (Exception ex)
             {
                 AddInTrace.WriteException(ex);
-                return string.Empty;
+                // not empty: the caller says the delivery failed, not that there is nothing to deliver
+                return null;
             }
             return uriData;
 
@@ -1560,7 +1562,8 @@ namespace Telbeno.Lmo.Gadgets
             catch (Exception ex)
             {
                 AddInTrace.WriteException(ex);
-                return string.Empty;
+                // not empty: the caller says the delivery failed, not that there is nothing to deliver
+                return null;
             }
             return uriData;
         }

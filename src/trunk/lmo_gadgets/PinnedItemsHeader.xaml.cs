@@ -827,7 +827,13 @@ namespace Telbeno.Lmo.Gadgets
                 string notesPreview = noteText.Substring(0, noteText.Length > 250 ? 250 : noteText.Length);
                 notesPinBtnForSync = "NoteButton" + this.m_notes.PinID;
                 IUserStorageAreaProvider userStorageAreaProvider = Facade.Current.UserStorageArea;
-                userStorageAreaProvider.AddUpdateNote(new Guid(notesPinBtnForSync.Replace("NoteButton", string.Empty)), noteText, this.GadgetContainer.Notifier.DocProperties.AppType);
+                if (!userStorageAreaProvider.AddUpdateNote(new Guid(notesPinBtnForSync.Replace("NoteButton", string.Empty)), noteText, this.GadgetContainer.Notifier.DocProperties.AppType))
+                {
+                    // the note was not saved: its window stays open with the text
+                    ShowUnableToSaveChanges();
+                    return;
+                }
+
                 this.UpdatePinnedItemsTab();
                 this.GadgetContainer.Notifier.PaneManager.NotifyNoteSync(this.GadgetContainer.Notifier.DocProperties.DocumentId, notesPinBtnForSync, notesPreview);
 
@@ -984,6 +990,14 @@ namespace Telbeno.Lmo.Gadgets
             }
 
             this.lblPinnedItemCount.Content = "Pinned Items: " + this.PinnedItemsCollection.Count;
+        }
+
+        /// <summary>
+        /// Says that a pin or note change was not saved.
+        /// </summary>
+        private static void ShowUnableToSaveChanges()
+        {
+            System.Windows.Forms.MessageBox.Show("We are currently unable to either save any new pins or save changes you've made to existing pins. Please try again in a few minutes.", "Unable to Save Changes ", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error, System.Windows.Forms.MessageBoxDefaultButton.Button1);
         }
 
         /// <summary>
@@ -1188,7 +1202,12 @@ namespace Telbeno.Lmo.Gadgets
                                                
             currentPinnedItem.AppType = this.GadgetContainer.Notifier.DocProperties.AppType;
             IUserStorageAreaProvider userStorageAreaProvider = Facade.Current.UserStorageArea;
-            userStorageAreaProvider.UnpinItem(currentPinnedItem);
+            if (!userStorageAreaProvider.UnpinItem(currentPinnedItem))
+            {
+                ShowUnableToSaveChanges();
+                return;
+            }
+
             this.PinnedItemsCollection.Remove(currentPinnedItem);
 
             this.SortBindPinCollection();
@@ -1820,7 +1839,12 @@ namespace Telbeno.Lmo.Gadgets
             if (result == MessageBoxResult.OK)
             {
                 IUserStorageAreaProvider userStorageAreaProvider = Facade.Current.UserStorageArea;
-                userStorageAreaProvider.UnpinAll(this.GadgetContainer.Notifier.DocProperties.DocumentId, string.Empty);
+                if (!userStorageAreaProvider.UnpinAll(this.GadgetContainer.Notifier.DocProperties.DocumentId, string.Empty))
+                {
+                    ShowUnableToSaveChanges();
+                    return;
+                }
+
                 int pinItemsCount = Math.Abs(this.PinnedItemsCollection.Count) * -1;
                 this.GadgetContainer.Notifier.OnPinnedItemCountChanged(pinItemsCount);
                 this.PinnedItemsCollection.Clear();
@@ -2275,7 +2299,12 @@ namespace Telbeno.Lmo.Gadgets
                     
                     item.AppType = this.GadgetContainer.Notifier.DocProperties.AppType;
                     IUserStorageAreaProvider userStorageAreaProvider = Facade.Current.UserStorageArea;
-                    userStorageAreaProvider.UnpinItem(item);
+                    if (!userStorageAreaProvider.UnpinItem(item))
+                    {
+                        ShowUnableToSaveChanges();
+                        return;
+                    }
+
                     this.PinnedItemsCollection.Remove(item);
                     this.SortBindPinCollection();
                     this.GadgetContainer.Notifier.OnPinnedItemCountChanged(-1);
