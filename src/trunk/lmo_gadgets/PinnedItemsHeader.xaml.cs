@@ -199,7 +199,7 @@ namespace Telbeno.Lmo.Gadgets
             this.InitializeComponent();
             if (this.PinnedItemsCollection == null)
             {
-                System.Windows.Forms.MessageBox.Show("We are currently unable to either save any new pins or save changes you've made to existing pins. Please try again in a few minutes.", "Unable to Save Changes ", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error, System.Windows.Forms.MessageBoxDefaultButton.Button1);
+                ShowUnableToSaveChanges();
                 Instrumentation.Current.InstrumentError(InstrumentationHelper.PrepareFunctionalityErrorData(ErrorCategory.AddInFunctionality.ToString(), "We are currently unable to either save any new pins or save changes you've made to existing pins. Please try again in a few minutes.", string.Empty, this.AppType.ToString()));
             }
             else
@@ -1862,7 +1862,7 @@ namespace Telbeno.Lmo.Gadgets
                 PinnedItemsCol = this.PinnedItemsCollection;
                 if (pin == null)
                 {
-                    System.Windows.Forms.MessageBox.Show("We are currently unable to either save any new pins or save changes you've made to existing pins. Please try again in a few minutes.", "Unable to Save Changes ", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error, System.Windows.Forms.MessageBoxDefaultButton.Button1);
+                    ShowUnableToSaveChanges();
                 }
                 else
                 {
