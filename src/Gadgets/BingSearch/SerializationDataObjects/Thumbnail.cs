@@ -6,7 +6,7 @@ namespace Bing
     /// <summary>
     /// Object that represents the thumbnail
     /// </summary>
-    public class Thumbnail3
+    public class Thumbnail
     {
         /// <summary>
         /// Gets or sets the width

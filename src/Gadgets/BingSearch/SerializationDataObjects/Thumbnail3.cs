@@ -6,7 +6,7 @@ namespace Bing
     /// <summary>
     /// Object that represents the thumbnail
     /// </summary>
-    public class Thumbnail
+    public class Thumbnail3
     {
         /// <summary>
         /// Gets or sets the width
