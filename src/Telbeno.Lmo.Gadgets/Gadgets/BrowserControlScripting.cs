@@ -206,9 +206,9 @@ namespace Telbeno.Lmo.Gadgets.Gadgets
                     }
                             
                     req.KeepAlive = false;
-                    using (var responce = (HttpWebResponse)req.GetResponse())
+                    using (var response = (HttpWebResponse)req.GetResponse())
                     {
-                        using (var resultStream = responce.GetResponseStream())
+                        using (var resultStream = response.GetResponseStream())
                         {
                             jobId = new StreamReader(resultStream).ReadToEnd();
                         }
@@ -426,11 +426,11 @@ namespace Telbeno.Lmo.Gadgets.Gadgets
                 req.Headers.Add("LmoVersion", strXlnSrcResourceValue[4]);
                 req.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
                 req.ContentLength = 0;
-                using (var responce = (HttpWebResponse)req.GetResponse())
+                using (var response = (HttpWebResponse)req.GetResponse())
                 {
-                    if (responce.StatusCode == HttpStatusCode.OK)
+                    if (response.StatusCode == HttpStatusCode.OK)
                     {
-                        using (Stream responseStream = responce.GetResponseStream())
+                        using (Stream responseStream = response.GetResponseStream())
                         {
                             using (var fileStream = new FileStream(fileName, FileMode.Create))
                             {

@@ -69,7 +69,7 @@ namespace Telbeno.Lmo.Gadgets
                             InsertDTContextMenu();
                         }
 
-                        #region MutlipulGadgetDisplayLogic
+                        #region MultipleGadgetDisplayLogic
 
                         Boolean showDRBar = false;
                         Boolean showNavigation = false;
@@ -118,7 +118,7 @@ namespace Telbeno.Lmo.Gadgets
                         {
                             if (tmpShowDR && showDRBar)
                             {
-                                if (m_nDbar == null)
+                                if (m_deliveryBar == null)
                                 {
                                     bool _tmpShowButtonBar = false;
                                     if (tbDRBValue != null)
@@ -135,13 +135,13 @@ namespace Telbeno.Lmo.Gadgets
                                         _tmpShowButtonBar = tmpbDRBValue;
                                     }
 
-                                    m_nDbar = new DeliveryGadget(this, _tmpShowButtonBar, false);
+                                    m_deliveryBar = new DeliveryGadget(this, _tmpShowButtonBar, false);
                                 }
-                                m_nDbar.SetVisibilityofControls("LGB Page");
+                                m_deliveryBar.SetVisibilityofControls("LGB Page");
                             }
                             else
                             {
-                                if (m_nDbar == null)
+                                if (m_deliveryBar == null)
                                 {
                                     bool _tmpShowButtonBar = false;
                                     if (tbDRBValue != null)
@@ -158,7 +158,7 @@ namespace Telbeno.Lmo.Gadgets
                                         _tmpShowButtonBar = tmpbDRBValue;
                                     }
 
-                                    m_nDbar = new DeliveryGadget(this, _tmpShowButtonBar, false);
+                                    m_deliveryBar = new DeliveryGadget(this, _tmpShowButtonBar, false);
                                 }
 
                                 if (this.GadgetParent is PageControl)
@@ -174,12 +174,12 @@ namespace Telbeno.Lmo.Gadgets
                                     }
                                     if (selection == null || (selection != null && !selection.ToLower().Contains("citations list")))
                                     {
-                                        m_nDbar.SetVisibilityofControls("LGB Home Page");
+                                        m_deliveryBar.SetVisibilityofControls("LGB Home Page");
                                     }
                                 }
                                 else
                                 {
-                                    m_nDbar.SetVisibilityofControls("LGB Home Page");
+                                    m_deliveryBar.SetVisibilityofControls("LGB Home Page");
                                 }
                             }
 
@@ -254,7 +254,7 @@ namespace Telbeno.Lmo.Gadgets
 
                         this.SetPrintAndDRBButtonVisibility();
 
-                        #region Multipule Gadget Configuration
+                        #region Multiple Gadget Configuration
                         if (m_browserControl.Document != null)
                         {
                             if (m_isDuplicateAUEntityPage == true)
@@ -325,11 +325,11 @@ namespace Telbeno.Lmo.Gadgets
 
                             if (m_PageType == "Toc")
                             {
-                                if (m_nDbar != null)
+                                if (m_deliveryBar != null)
                                 {
-                                    m_nDbar.btnDownload.Visibility = System.Windows.Visibility.Collapsed;
-                                    m_nDbar.btnEmail.Visibility = System.Windows.Visibility.Collapsed;
-                                    m_nDbar.btnPrint.Visibility = System.Windows.Visibility.Collapsed;
+                                    m_deliveryBar.btnDownload.Visibility = System.Windows.Visibility.Collapsed;
+                                    m_deliveryBar.btnEmail.Visibility = System.Windows.Visibility.Collapsed;
+                                    m_deliveryBar.btnPrint.Visibility = System.Windows.Visibility.Collapsed;
                                 }
                             }
 
@@ -368,9 +368,9 @@ namespace Telbeno.Lmo.Gadgets
                                 }
                                 else if (string.IsNullOrEmpty(m_PageType))
                                 {
-                                    if (m_nDbar != null)
+                                    if (m_deliveryBar != null)
                                     {
-                                        m_nDbar.Visibility = System.Windows.Visibility.Visible;
+                                        m_deliveryBar.Visibility = System.Windows.Visibility.Visible;
                                         if (this.Parent.GetType().Name == "Grid")
                                         {
                                             ((DeliveryGadget)this.FindGadgetByBottomUp("brwDelivery")).Visibility = System.Windows.Visibility.Visible;
@@ -386,14 +386,14 @@ namespace Telbeno.Lmo.Gadgets
                             {
                                 if (m_PageType == "FullDocView")
                                 {
-                                    if (m_nDbar != null)
+                                    if (m_deliveryBar != null)
                                     {
-                                        m_nDbar.Visibility = System.Windows.Visibility.Visible;
-                                        m_nDbar.FullDocStackPanel.Visibility = System.Windows.Visibility.Visible;
+                                        m_deliveryBar.Visibility = System.Windows.Visibility.Visible;
+                                        m_deliveryBar.FullDocStackPanel.Visibility = System.Windows.Visibility.Visible;
 
                                         if (haveShepUrl == false)
                                         {
-                                            m_nDbar.FullDocStackPanel.Visibility = System.Windows.Visibility.Collapsed;
+                                            m_deliveryBar.FullDocStackPanel.Visibility = System.Windows.Visibility.Collapsed;
                                         }
                                         if (this.Parent.GetType().Name == "Grid")
                                         {
@@ -432,9 +432,9 @@ namespace Telbeno.Lmo.Gadgets
                                 }
                                 else
                                 {
-                                    if (m_nDbar != null)
+                                    if (m_deliveryBar != null)
                                     {
-                                        m_nDbar.Visibility = System.Windows.Visibility.Visible;
+                                        m_deliveryBar.Visibility = System.Windows.Visibility.Visible;
                                         if (this.Parent != null && this.Parent.GetType().Name == "Grid")
                                         {
                                             DeliveryGadget deliveryGadget = (DeliveryGadget)this.FindGadgetByBottomUp("brwDelivery");
@@ -449,20 +449,20 @@ namespace Telbeno.Lmo.Gadgets
                                 }
                             }
 
-                            if (m_tmpShepardUrl.Contains("Shepards/GetShepardReport") && this.GadgetParent is LinksGadget && m_nDbar != null)
+                            if (m_tmpShepardUrl.Contains("Shepards/GetShepardReport") && this.GadgetParent is LinksGadget && m_deliveryBar != null)
                             {
-                                m_nDbar.FullDocStackPanel.Visibility = System.Windows.Visibility.Visible;
+                                m_deliveryBar.FullDocStackPanel.Visibility = System.Windows.Visibility.Visible;
                             }
 
-                            if (m_tmpTableOfContentsUrl.Contains("FullToc/GetTableOfContents") && this.GadgetParent is LinksGadget && m_nDbar != null)
+                            if (m_tmpTableOfContentsUrl.Contains("FullToc/GetTableOfContents") && this.GadgetParent is LinksGadget && m_deliveryBar != null)
                             {
-                                m_nDbar.FullDocStackPanel.Visibility = System.Windows.Visibility.Visible;
-                                m_nDbar.btnTOC.Visibility = System.Windows.Visibility.Visible;
+                                m_deliveryBar.FullDocStackPanel.Visibility = System.Windows.Visibility.Visible;
+                                m_deliveryBar.btnTOC.Visibility = System.Windows.Visibility.Visible;
                             }
 
                             if (obj.IgnoreDeliveryGadget)
                             {
-                                m_nDbar.Visibility = Visibility.Hidden;
+                                m_deliveryBar.Visibility = Visibility.Hidden;
                                 obj.IgnoreDeliveryGadget = false;
                             }
 
@@ -551,7 +551,7 @@ namespace Telbeno.Lmo.Gadgets
             this.LogMethodEntry();
             try
             {
-                if (m_nBbar != null)
+                if (m_navigationBar != null)
                 {
                     this.GetDocumentMetaData(BrowserGadget.DeliveryMetaName);
                 }
@@ -575,7 +575,7 @@ namespace Telbeno.Lmo.Gadgets
                 {
 
 
-                    if (this.m_eventArgsforPageTitle != null && this.m_eventArgsforPageTitle.SearchText.IndexOf("Untitled") != -1)
+                    if (this.m_eventArgsForPageTitle != null && this.m_eventArgsForPageTitle.SearchText.IndexOf("Untitled") != -1)
                     {
 
 

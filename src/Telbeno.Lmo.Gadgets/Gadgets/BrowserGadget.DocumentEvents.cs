@@ -56,7 +56,7 @@ namespace Telbeno.Lmo.Gadgets
         /// Method to check if the event map url exists in the page and open a custom search tab
         /// </summary>
         /// <returns></returns>
-        private bool CheckandOpenEventMapUrl()
+        private bool CheckAndOpenEventMapUrl()
         {
             AddInTrace.LogMethodEntry();
             try
@@ -156,10 +156,10 @@ namespace Telbeno.Lmo.Gadgets
             try
             {
 
-                if (m_nBbar != null)
+                if (m_navigationBar != null)
                 {
-                    m_nBbar.UnloadNavigationBar();
-                    m_nBbar = null;
+                    m_navigationBar.UnloadNavigationBar();
+                    m_navigationBar = null;
                 }
                 m_gridBrowserProgressBar.Children.Clear();
                 m_gadgetGrid.Children.Clear();
@@ -226,7 +226,7 @@ namespace Telbeno.Lmo.Gadgets
             AddInTrace.LogMethodEntry();
             try
             {
-                if (CheckandOpenEventMapUrl())
+                if (CheckAndOpenEventMapUrl())
                 {
                     m_openNewWindow = true;
                     m_navigatingCancelled = false;
@@ -609,7 +609,7 @@ namespace Telbeno.Lmo.Gadgets
             AddInTrace.LogMethodEntry();
             try
             {
-                bool allcheckBoxSelected = true;
+                bool allCheckBoxesSelected = true;
                 modifiedHtmlForCurrentPage.HtmlData = m_browserControl.Document.Body.InnerHtml;
                 CheckBoxCollection = Browser.Document.GetElementsByTagName("input");
                 bool anyChecked = false;
@@ -631,7 +631,7 @@ namespace Telbeno.Lmo.Gadgets
                     checkBoxState.Add(new KeyValuePair<string, bool>(checkBox.Id, checkBoxValue));
                     if (!System.Convert.ToBoolean(checkBox.GetAttribute("CHECKED")))
                     {
-                        allcheckBoxSelected = false;
+                        allCheckBoxesSelected = false;
                     }
                 }
                 if (anyChecked)
@@ -656,7 +656,7 @@ namespace Telbeno.Lmo.Gadgets
                         }
                     }
                 }
-                if (allcheckBoxSelected)
+                if (allCheckBoxesSelected)
                 {
                     foreach (IGadget gadget in ((PageControl)GadgetParent).ChildGadgets)
                     {

@@ -77,7 +77,7 @@ namespace Telbeno.Lmo.Gadgets
                 var DeliveryBarVisibility = this.GadgetElement.Attribute("DeliveryBarVisibility");
 
                 bool isNavBarVisible = false;
-                bool isDeliverBarVisble = false;
+                bool isDeliveryBarVisible = false;
                 bool isdisableJavaScriptVisible = false;
 
                 if (NavigationBarVisibility != null)
@@ -111,7 +111,7 @@ namespace Telbeno.Lmo.Gadgets
                     {
                         AddInTrace.WriteInfo(ex.Message);
                     }
-                    isDeliverBarVisble = isDeliverBar;
+                    isDeliveryBarVisible = isDeliverBar;
 
                   
                 }
@@ -121,24 +121,24 @@ namespace Telbeno.Lmo.Gadgets
                     row.Height = new GridLength(1, GridUnitType.Auto);
                     m_gadgetGrid.RowDefinitions.Add(row);
 
-                    m_nBbar = new NavigationBar(this, isNavBarVisible, isdisableJavaScriptVisible);
-                    Grid.SetColumn(m_nBbar, 0);
-                    Grid.SetRow(m_nBbar, rowPosition);
-                    m_gadgetGrid.Children.Add(m_nBbar);
+                    m_navigationBar = new NavigationBar(this, isNavBarVisible, isdisableJavaScriptVisible);
+                    Grid.SetColumn(m_navigationBar, 0);
+                    Grid.SetRow(m_navigationBar, rowPosition);
+                    m_gadgetGrid.Children.Add(m_navigationBar);
                     rowPosition++;
                 }
 
-                if (isDeliverBarVisble)
+                if (isDeliveryBarVisible)
                 {
                     RowDefinition row = new RowDefinition();
                     row.Height = new GridLength(1, GridUnitType.Auto);
                     m_gadgetGrid.RowDefinitions.Add(row);
 
-                    m_nDbar = new DeliveryGadget(this, isDeliverBarVisble, isdisableJavaScriptVisible);
-                    m_nDbar.Visibility = Visibility.Collapsed;
-                    Grid.SetColumn(m_nDbar, 0);
-                    Grid.SetRow(m_nDbar, rowPosition);
-                    m_gadgetGrid.Children.Add(m_nDbar);
+                    m_deliveryBar = new DeliveryGadget(this, isDeliveryBarVisible, isdisableJavaScriptVisible);
+                    m_deliveryBar.Visibility = Visibility.Collapsed;
+                    Grid.SetColumn(m_deliveryBar, 0);
+                    Grid.SetRow(m_deliveryBar, rowPosition);
+                    m_gadgetGrid.Children.Add(m_deliveryBar);
                     rowPosition++;
                 }
                 else
@@ -325,15 +325,15 @@ namespace Telbeno.Lmo.Gadgets
 
                         if (IsVisited == false)
                         {
-                            string multipleJuridictionurl = string.Empty;
+                            string multipleJurisdictionUrl = string.Empty;
 
                             if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == TelbenoAdaptation.Telbeno_Advance && args.TabLink.Contains("filters=jurisdiction:"))
                             {
                                 //Select multiple Jurisdiction
-                                multipleJuridictionurl = GetMultipleJurisdiction();
-                                if (!string.IsNullOrEmpty(multipleJuridictionurl))
+                                multipleJurisdictionUrl = GetMultipleJurisdiction();
+                                if (!string.IsNullOrEmpty(multipleJurisdictionUrl))
                                 {
-                                    args.TabLink = args.TabLink.Replace("filters=jurisdiction:", multipleJuridictionurl);
+                                    args.TabLink = args.TabLink.Replace("filters=jurisdiction:", multipleJurisdictionUrl);
                                 }
                             }
 
@@ -397,7 +397,7 @@ namespace Telbeno.Lmo.Gadgets
                                     headers = "Accept: application/atom+xml" + "\r\n" + headers;
                                 }
                                 //for post data while naviagting top tab bar link.
-                                if (!string.IsNullOrEmpty(multipleJuridictionurl))
+                                if (!string.IsNullOrEmpty(multipleJurisdictionUrl))
                                 {
                                     postData = Encoding.ASCII.GetBytes(args.TabLink.Split("?".ToCharArray())[1]);
                                     args.TabLink = args.TabLink.Split("?".ToCharArray())[0];
@@ -410,7 +410,7 @@ namespace Telbeno.Lmo.Gadgets
                                 byte[] postData = null;
 
                                 //for post data while naviagting top tab bar link.
-                                if (!string.IsNullOrEmpty(multipleJuridictionurl))
+                                if (!string.IsNullOrEmpty(multipleJurisdictionUrl))
                                 {
                                     if (args.TabLink.Contains("?"))
                                     {
@@ -617,7 +617,7 @@ namespace Telbeno.Lmo.Gadgets
                     }
                     browserArgs.OpenedFromOperation = "InnerLinks";
                 }
-                m_eventArgsforPageTitle = browserArgs;
+                m_eventArgsForPageTitle = browserArgs;
                 if (GadgetContainer.Notifier.DocProperties.DocumentId != Guid.Empty)
                 {
                     browserArgs.IsOpenedFromGadgetView = true;

@@ -31,12 +31,12 @@ namespace Telbeno.Lmo.Gadgets
                 {
                     m_browserControl.Document.InvokeScript("getSelected", new object[] { citationOnly });
                     HtmlElement citation = m_browserControl.Document.GetElementById("citrus_quote");
-                    HtmlElement refere = m_browserControl.Document.GetElementById("citrus_cite");
-                    if (citation != null && refere != null)
+                    HtmlElement citeReference = m_browserControl.Document.GetElementById("citrus_cite");
+                    if (citation != null && citeReference != null)
                     {
                         string text = GetSelectedText();
 
-                        Notifier.PerformCopy(copyType, citation.InnerText, refere.InnerText, text);
+                        Notifier.PerformCopy(copyType, citation.InnerText, citeReference.InnerText, text);
                         System.Windows.Clipboard.SetText(text, System.Windows.TextDataFormat.UnicodeText);
                     }
                     else
@@ -479,17 +479,17 @@ namespace Telbeno.Lmo.Gadgets
                             {
                                 if (GadgetPage.ChildGadgets != null && GadgetPage.ChildGadgets.Count > 0)
                                 {
-                                    foreach (IGadget chldGadget in GadgetPage.ChildGadgets)
+                                    foreach (IGadget childGadget in GadgetPage.ChildGadgets)
                                     {
-                                        if ((chldGadget as LinksGadget) != null && chldGadget.ChildGadgets != null && chldGadget.ChildGadgets.Count > 0)
+                                        if ((childGadget as LinksGadget) != null && childGadget.ChildGadgets != null && childGadget.ChildGadgets.Count > 0)
                                         {
-                                            foreach (IGadget linksChldGadget in chldGadget.ChildGadgets)
+                                            foreach (IGadget linksChildGadget in childGadget.ChildGadgets)
                                             {
-                                                if (((chldGadget as LinksGadget).ContentText == "Telbeno Advance®" || (chldGadget as LinksGadget).ContentText == "Telbeno®"))
+                                                if (((childGadget as LinksGadget).ContentText == "Telbeno Advance®" || (childGadget as LinksGadget).ContentText == "Telbeno®"))
                                                 {
-                                                    if ((linksChldGadget as ContentTypeGadget) != null)
+                                                    if ((linksChildGadget as ContentTypeGadget) != null)
                                                     {
-                                                        ContentTypeGadget contentTypeGadget = (linksChldGadget as ContentTypeGadget);
+                                                        ContentTypeGadget contentTypeGadget = (linksChildGadget as ContentTypeGadget);
                                                         foreach (System.Windows.Controls.Button b in contentTypeGadget.LstButtons)
                                                         {
                                                             if ((b.Content.ToString() == "Cases" && GadgetPage.PageUrl.Contains("%2Fshared%2Fdocument%2Fcases")) || (b.Content.ToString() == "Legislative" && GadgetPage.PageUrl.Contains("%2Fshared%2Fdocument%2Fstatutes-legislation")))
@@ -501,9 +501,9 @@ namespace Telbeno.Lmo.Gadgets
                                                         }
                                                     }
                                                 }
-                                                if ((chldGadget as LinksGadget).ContentText == "Practical Guidance" && linksChldGadget as LPAContentTypeGadget != null)
+                                                if ((childGadget as LinksGadget).ContentText == "Practical Guidance" && linksChildGadget as LPAContentTypeGadget != null)
                                                 {
-                                                    LinksGadget lnkGadget = (chldGadget as LinksGadget);
+                                                    LinksGadget lnkGadget = (childGadget as LinksGadget);
                                                     foreach (System.Windows.Controls.Button b in lnkGadget.ListLinks)
                                                     {
                                                         if (b.Content.ToString() == "Telbeno®")
@@ -632,13 +632,13 @@ namespace Telbeno.Lmo.Gadgets
         /// Return true if the browser navigates to next Bing, Google result page. false if the User 
         /// has reached the end of results page in Bing, Google.     
         /// </returns>
-        public bool CustomSearchPageGoForward(string isBingorGoogle, bool? isCustomNextSearch = null)
+        public bool CustomSearchPageGoForward(string searchEngine, bool? isCustomNextSearch = null)
         {
             AddInTrace.LogMethodEntry();
 
             try
             {
-                if (isBingorGoogle == "Bing")
+                if (searchEngine == "Bing")
                 {
                     m_currentBingOffset = m_currentBingOffset + (int)m_countWebResults;
 
@@ -656,7 +656,7 @@ namespace Telbeno.Lmo.Gadgets
 
                     BingSearch(m_bingSearchText, m_currentBingOffset, isCustomNextSearch == true ? null : isCustomNextSearch);
                 }
-                else if (isBingorGoogle == "Google")
+                else if (searchEngine == "Google")
                 {
                     m_currentGoogleOffset = m_currentGoogleOffset + m_googleWebResults;
                     if (m_currentGoogleOffset > m_googleTotalResult)
@@ -691,13 +691,13 @@ namespace Telbeno.Lmo.Gadgets
         /// Return true if the browser navigates to next Bing, Google result page. False if the User 
         /// has reached the end of results page in Bing,Google.     
         /// </returns>
-        public bool CustomSearchPageGoBack(string isBingorGoogle, bool navigatingFromANonCustomSearchPage, bool? isCustomPreviousSearch = null)
+        public bool CustomSearchPageGoBack(string searchEngine, bool navigatingFromANonCustomSearchPage, bool? isCustomPreviousSearch = null)
         {
             AddInTrace.LogMethodEntry();
 
             try
             {
-                if (isBingorGoogle == "Bing")
+                if (searchEngine == "Bing")
                 {
                     bool? isCustomPreviousSearchFlipped = isCustomPreviousSearch == true ? null : isCustomPreviousSearch == null ? null : !isCustomPreviousSearch;
 
@@ -723,7 +723,7 @@ namespace Telbeno.Lmo.Gadgets
 
                     BingSearch(m_bingSearchText, m_currentBingOffset, isCustomPreviousSearchFlipped);
                 }
-                else if (isBingorGoogle == "Google")
+                else if (searchEngine == "Google")
                 {
                     bool? isCustomPreviousSearchFlipped = isCustomPreviousSearch == true ? null : isCustomPreviousSearch == null ? null : !isCustomPreviousSearch;
 

@@ -34,7 +34,7 @@ namespace Telbeno.Lmo.Gadgets
 					if (parameters is BrowserGadgetEventArgs)
 					{
 						var browserEventArgs = (BrowserGadgetEventArgs)parameters;
-						m_eventArgsforPageTitle = browserEventArgs;
+						m_eventArgsForPageTitle = browserEventArgs;
 						if((browserEventArgs.EntityType != "PACEntity") && (browserEventArgs.EntityType != "NZCompany"))
 							browserEventArgs.BrowserDataType = BrowserUrlType.LocalFile;
 						if (GadgetElement.Attribute("Url") != null)

@@ -105,7 +105,7 @@ namespace Telbeno.Lmo.Gadgets
 		private int m_googleResultCount;
 		private int m_googleTotalResult;
 		private int m_googleCurrentStartIndex = 1;
-		private BrowserGadgetEventArgs m_eventArgsforPageTitle;
+		private BrowserGadgetEventArgs m_eventArgsForPageTitle;
 
 
 		private ProgressIndicatorManager progressMan = ProgressIndicatorManager.Instance;
@@ -114,8 +114,8 @@ namespace Telbeno.Lmo.Gadgets
 		private string m_innerHtml = string.Empty;
 		private bool m_openNewWindow = false;
 		private bool m_parentIsExpander = false;
-		private NavigationBar m_nBbar = null;
-		private DeliveryGadget m_nDbar = null;
+		private NavigationBar m_navigationBar = null;
+		private DeliveryGadget m_deliveryBar = null;
 		private bool isDocToolsEntitled = false;
 		GoogleSearch search = null;
 		private bool bViewAllURL = false;
