@@ -99,9 +99,9 @@ namespace Telbeno.Lmo.Gadgets
         #endregion
 
         #region Event Handlers
-        private static void OnIsContextMenuOpenChanged (DependencyObject depenobj, DependencyPropertyChangedEventArgs e)
+        private static void OnIsContextMenuOpenChanged (DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
         {
-            SearchDropdown searchDropdown = (SearchDropdown)depenobj;
+            SearchDropdown searchDropdown = (SearchDropdown)dependencyObject;
             searchDropdown.EnsureContextMenuIsValid ();
 
             if (!searchDropdown.ContextMenu.HasItems)

@@ -7,10 +7,10 @@ namespace Telbeno.Lmo.Gadgets
     /// </summary>
     public class SearchedListItem
     {
-        public SearchedListItem(string name, string infolder, string fileType, string dateModified, string location, ImageSource icon)
+        public SearchedListItem(string name, string inFolder, string fileType, string dateModified, string location, ImageSource icon)
         {
             Name = name;
-            Infolder = infolder;
+            InFolder = inFolder;
             FileType = fileType;
             DateModified = dateModified;
             Location = location;
@@ -22,7 +22,7 @@ namespace Telbeno.Lmo.Gadgets
         /// <summary>
         /// The folder that holds the file
         /// </summary>
-        public string Infolder { get; private set; }
+        public string InFolder { get; private set; }
 
         public string FileType { get; private set; }
 

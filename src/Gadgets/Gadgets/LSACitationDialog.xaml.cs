@@ -54,10 +54,10 @@ namespace Telbeno.Lmo.Gadgets.Gadgets
             if (hyperlink.Tag != null)
             {
                 var rootUrl = TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("ResearchBrowserHomePage");
-                var resolvserUrl = TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("LSACitationLinkurl");
-                resolvserUrl = rootUrl + resolvserUrl;
-                resolvserUrl = string.Format(resolvserUrl, hyperlink.Tag);
-                System.Diagnostics.Process.Start(resolvserUrl);
+                var resolverUrl = TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("LSACitationLinkurl");
+                resolverUrl = rootUrl + resolverUrl;
+                resolverUrl = string.Format(resolverUrl, hyperlink.Tag);
+                System.Diagnostics.Process.Start(resolverUrl);
                 this.Close();
             }
         }
@@ -68,10 +68,10 @@ namespace Telbeno.Lmo.Gadgets.Gadgets
             if (button.Tag != null)
             {
                 var rootUrl = TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("ResearchBrowserHomePage");
-                var resolvserUrl = TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("LSAcitationshepardurl");
-                resolvserUrl =rootUrl+resolvserUrl;
-                resolvserUrl = string.Format(resolvserUrl, button.Tag);
-                System.Diagnostics.Process.Start(resolvserUrl);
+                var resolverUrl = TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("LSAcitationshepardurl");
+                resolverUrl =rootUrl+resolverUrl;
+                resolverUrl = string.Format(resolverUrl, button.Tag);
+                System.Diagnostics.Process.Start(resolverUrl);
                 this.Close();
             }
         }

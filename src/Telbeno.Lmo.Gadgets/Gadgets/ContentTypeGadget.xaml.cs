@@ -29,8 +29,8 @@ namespace Telbeno.Lmo.Gadgets
         private int lastSelectedItemIndex;
         private int numberOfResults;
 
-        public bool isAllJursidictionSelected;
-        public bool isJursidictionSelected;
+        public bool isAllJurisdictionSelected;
+        public bool isJurisdictionSelected;
         public bool isFederalSelected;
         public bool isStateSelected;
 
@@ -528,7 +528,7 @@ namespace Telbeno.Lmo.Gadgets
             try
             {
                 int selectedValue = cmbContentType.SelectedIndex;
-                int combboxItemCount = cmbContentType.Items.Count - 1;
+                int comboBoxItemCount = cmbContentType.Items.Count - 1;
 
                 if (lastSelectedItemIndex == 0)
                 {
@@ -838,16 +838,16 @@ namespace Telbeno.Lmo.Gadgets
                 {
                     foreach (IGadget childG in ChildGadgets)
                     {
-                        XElement gadgetNodetoBind = newNode.Descendants("Section").Where(nNode => nNode.Attribute("Id").Value == childG.GadgetName).First<XElement>();
-                        ((BaseGadget)childG).Reload(gadgetNodetoBind);
+                        XElement gadgetNodeToBind = newNode.Descendants("Section").Where(nNode => nNode.Attribute("Id").Value == childG.GadgetName).First<XElement>();
+                        ((BaseGadget)childG).Reload(gadgetNodeToBind);
                     }
                 }
                 else if (this.JurisdictionChildGadgets != null && this.JurisdictionChildGadgets.Count != 0)
                 {
                     foreach (IGadget childG in this.JurisdictionChildGadgets)
                     {
-                        XElement gadgetNodetoBind = newNode.Descendants("Section").Where(nNode => nNode.Attribute("Id").Value == childG.GadgetName).First<XElement>();
-                        ((BaseGadget)childG).Reload(gadgetNodetoBind);
+                        XElement gadgetNodeToBind = newNode.Descendants("Section").Where(nNode => nNode.Attribute("Id").Value == childG.GadgetName).First<XElement>();
+                        ((BaseGadget)childG).Reload(gadgetNodeToBind);
                     }
                 }
             }
@@ -1187,7 +1187,7 @@ namespace Telbeno.Lmo.Gadgets
             RestoreJurisdictionSelection();
         }
 
-        private void AllJusrisdictionsCheckbox_Checked(object sender, RoutedEventArgs e)
+        private void AllJurisdictionsCheckbox_Checked(object sender, RoutedEventArgs e)
         {
             try
             {

@@ -107,26 +107,26 @@ namespace Telbeno.Lmo.Gadgets
                 var moduledetails = jsonSerializer.Deserialize<Dictionary<string, string>>(responseMessage);
 
                 //for binding the response array to combobox
-                XElement virtaulModules = new XElement("practiceadvice");
+                XElement virtualModules = new XElement("practiceadvice");
                 List<string> listOfModules = new List<string>();
-                foreach (KeyValuePair<string, string> podetail in moduledetails)
+                foreach (KeyValuePair<string, string> moduleDetail in moduledetails)
                 {
-                    if (!string.IsNullOrEmpty(podetail.Value))
+                    if (!string.IsNullOrEmpty(moduleDetail.Value))
                     {
                         XElement virtualModule = new XElement("checkbox",
-                             new XAttribute("name", podetail.Value),
-                             new XAttribute("value", podetail.Key), podetail.Value);
+                             new XAttribute("name", moduleDetail.Value),
+                             new XAttribute("value", moduleDetail.Key), moduleDetail.Value);
                         if (virtualModule.Attribute("value").Value != "LpaHome")
                         {
-                            virtaulModules.Add(virtualModule);
-                            listOfModules.Add(podetail.Value.ToString());
+                            virtualModules.Add(virtualModule);
+                            listOfModules.Add(moduleDetail.Value.ToString());
                         }
                     }
                 }
 
-                if (virtaulModules.Elements("checkbox").Any())
+                if (virtualModules.Elements("checkbox").Any())
                 {
-                    cmblpamodules.ItemsSource = virtaulModules.Elements("checkbox");
+                    cmblpamodules.ItemsSource = virtualModules.Elements("checkbox");
                     string selectedModule = string.Empty;
                     int index;
 
@@ -166,7 +166,7 @@ namespace Telbeno.Lmo.Gadgets
                             AddInTrace.WriteException(ex);
                         }
                     }
-                    string selectedModuledisplayName = (virtaulModules.Elements("checkbox").SingleOrDefault(x => x.Attribute("value").Value == selectedModule) ?? virtaulModules.Elements("checkbox").First()).Attribute("name").Value.ToString();
+                    string selectedModuledisplayName = (virtualModules.Elements("checkbox").SingleOrDefault(x => x.Attribute("value").Value == selectedModule) ?? virtualModules.Elements("checkbox").First()).Attribute("name").Value.ToString();
 
                     cmblpamodules.DataContext = listOfModules;
                     cmblpamodules.Text = selectedModuledisplayName;

@@ -136,21 +136,21 @@ namespace Telbeno.Lmo.Gadgets
                 var btnElemsConfigNodes = from elem in gadgetNode.Elements("Link").Cast<XElement>()
                                           select elem;               
                 var noBtnContentFound = false;
-                foreach (XElement btnCongigElem in btnElemsConfigNodes)
+                foreach (XElement btnConfigElem in btnElemsConfigNodes)
                 {
                  //if there is a practice advisor restricted link, ensure adaption is LPA US
-                    if (btnCongigElem.Attribute("practiceAdvisorVisibility") != null && (btnCongigElem.Attribute("practiceAdvisorVisibility") == null || !Helper.Preferences.Current.TelbenoUserEntitlement.LPA || TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation != TelbenoAdaptation.PADUS_en_US))
+                    if (btnConfigElem.Attribute("practiceAdvisorVisibility") != null && (btnConfigElem.Attribute("practiceAdvisorVisibility") == null || !Helper.Preferences.Current.TelbenoUserEntitlement.LPA || TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation != TelbenoAdaptation.PADUS_en_US))
                     {
                         continue;
                     }
 
-                    string buttonText = btnCongigElem.Attribute("Title") == null ? "" : btnCongigElem.Attribute("Title").Value;
+                    string buttonText = btnConfigElem.Attribute("Title") == null ? "" : btnConfigElem.Attribute("Title").Value;
                     
-                    LinkButton btn = ButtonElement(btnCongigElem);
+                    LinkButton btn = ButtonElement(btnConfigElem);
 
-                    btn.Tag = btnCongigElem;
+                    btn.Tag = btnConfigElem;
                     
-                    if (btnCongigElem.Attribute("Image") != null )
+                    if (btnConfigElem.Attribute("Image") != null )
                     {
                         StackPanel sp = new StackPanel();
                         sp.Orientation = Orientation.Horizontal;
@@ -166,7 +166,7 @@ namespace Telbeno.Lmo.Gadgets
 
                         System.Windows.Controls.Image img = new System.Windows.Controls.Image();
 
-                        System.Windows.Media.Imaging.BitmapSource bitImage = ImagingFunctions.DecodeBase64Image(btnCongigElem.Attribute("Image").Value);
+                        System.Windows.Media.Imaging.BitmapSource bitImage = ImagingFunctions.DecodeBase64Image(btnConfigElem.Attribute("Image").Value);
                         img.Source = bitImage;
                         if (img.Source!=null)
                         {

@@ -212,7 +212,7 @@ namespace Telbeno.Lmo.Gadgets
 						return;
 					}
 
-					var filePath = selectedItem.Infolder + "\\" + selectedItem.Name;
+					var filePath = selectedItem.InFolder + "\\" + selectedItem.Name;
 
 					if (filePath.IndexOf("/") == 0)
 					{

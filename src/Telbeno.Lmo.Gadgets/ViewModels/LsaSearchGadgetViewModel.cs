@@ -644,16 +644,16 @@ namespace Telbeno.Lmo.Gadgets.ViewModels
             {
                 if (lsaSearch != null)
                 {
-                    dynamic doucmentcitestotals = null;
+                    dynamic documentCiteTotals = null;
 
                     if (lsaCiteScorecard != null)
                     {
-                        doucmentcitestotals = lsaCiteScorecard.CiteScoreList.Where(citeScore => citeScore.DocId == lsaSearch.DocId);
+                        documentCiteTotals = lsaCiteScorecard.CiteScoreList.Where(citeScore => citeScore.DocId == lsaSearch.DocId);
                     }
 
-                    if (doucmentcitestotals != null)
+                    if (documentCiteTotals != null)
                     {
-                        foreach (var item in doucmentcitestotals)
+                        foreach (var item in documentCiteTotals)
                         {
                             if (item != null)
                             {
