@@ -25,7 +25,7 @@ using Telbeno.Lmo.Logger;
 namespace Telbeno.Lmo.Gadgets
 {
     /// <summary>
-    /// Interaction logic for LSASearchGadget.xaml
+    /// Interaction logic for LsaSearchGadget.xaml
     /// </summary>
     public partial class LsaSearchGadget : BaseGadget
     {
