@@ -486,7 +486,7 @@ namespace Telbeno.Lmo.Gadgets
         }
         #endregion RightClickCommands
 
-        #region TabOpeartions
+        #region TabOperations
         #region UpdatePage
 
         /// <summary>
@@ -631,7 +631,7 @@ namespace Telbeno.Lmo.Gadgets
             }
         }
         #endregion AddPage
-        #endregion TabOpeartions
+        #endregion TabOperations
 
         #region Events
 

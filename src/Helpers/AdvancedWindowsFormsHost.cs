@@ -178,8 +178,8 @@ namespace Telbeno.Lmo.Gadgets
                 m_region.LeftTopY = top;
                 m_region.RightBottomX = right;
                 m_region.RightBottomY = bottom;
-                IntPtr hadleRegion = NativeMethods.CreateRectRgn(m_region.LeftTopX, m_region.LeftTopY, m_region.RightBottomX, m_region.RightBottomY);
-                if (NativeMethods.SetWindowRgn(this.Handle, hadleRegion, true) == 0)
+                IntPtr handleRegion = NativeMethods.CreateRectRgn(m_region.LeftTopX, m_region.LeftTopY, m_region.RightBottomX, m_region.RightBottomY);
+                if (NativeMethods.SetWindowRgn(this.Handle, handleRegion, true) == 0)
                 {
                     AddInTrace.WriteError("Set Window Region failed");
                 }

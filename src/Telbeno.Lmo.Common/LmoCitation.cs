@@ -17,7 +17,7 @@ namespace Telbeno.Lmo.Common
 
         public Uri CitationDeliveryUrl { get; set; }
 
-        public Uri CitaionShepUrl { get; set; }
+        public Uri CitationShepUrl { get; set; }
 
         public CitingDecisionSignalMapping Signal { get; set; }
 

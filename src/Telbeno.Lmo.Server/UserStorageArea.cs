@@ -136,7 +136,7 @@ namespace Telbeno.Lmo.Server
                 {
                     CitationPermaUrl = address("PermaUrl"),
                     CitationDeliveryUrl = address("DeliveryUrl"),
-                    CitaionShepUrl = address("ShepUrl")
+                    CitationShepUrl = address("ShepUrl")
                 }
             };
         }

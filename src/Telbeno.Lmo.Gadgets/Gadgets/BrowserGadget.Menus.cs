@@ -327,7 +327,7 @@ namespace Telbeno.Lmo.Gadgets
                         string shepMetaValue = PinNotesHelper.UnEscape(shepElement.GetAttribute("CONTENT"), m_browserControl.Document);
                         if (!string.IsNullOrEmpty(shepMetaValue))
                         {
-                            citation.CitaionShepUrl = new Uri(shepMetaValue);
+                            citation.CitationShepUrl = new Uri(shepMetaValue);
                         }
                     }
                     int attributeValue;

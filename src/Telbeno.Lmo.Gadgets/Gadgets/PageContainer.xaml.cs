@@ -1237,7 +1237,7 @@ namespace Telbeno.Lmo.Gadgets
                 }
                 pgControl.AddPages += new EventHandler(pgControl_AddPages);
                 pgControl.GadgetsLoaded += new EventHandler(pgControl_GadgetsLoaded);
-                pgControl.InitPageCongrol(isClosable, pageConfiguration, parameters, this, pgControl);
+                pgControl.InitPageControl(isClosable, pageConfiguration, parameters, this, pgControl);
                 if (Pages == null)
                 {
                     Pages = new List<PageControl>();
@@ -1341,17 +1341,17 @@ namespace Telbeno.Lmo.Gadgets
                     string LCADomainUrl = TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("LCADomainUrl");
                     if (args.TabLink.Contains(LCADomainUrl))
                     {
-                        pageNode = SubstitueValueForLCA(args);
+                        pageNode = SubstituteValueForLCA(args);
                     }
                     else
                     {
-                        pageNode = SubstitueValueForLGB(args);
+                        pageNode = SubstituteValueForLGB(args);
                     }
                     Document = new XDocument(pageNode);
                 }
                 else
                 {
-                    pageNode = SubstitueValueForLSAFirmAppNewTab(args);
+                    pageNode = SubstituteValueForLSAFirmAppNewTab(args);
                 }
                 return pageNode;
             }
@@ -1362,7 +1362,7 @@ namespace Telbeno.Lmo.Gadgets
             }
         }
 
-        private static XElement SubstitueValueForLSAFirmAppNewTab(BrowserGadgetEventArgs args)
+        private static XElement SubstituteValueForLSAFirmAppNewTab(BrowserGadgetEventArgs args)
         {
             try
             {
@@ -1384,7 +1384,7 @@ namespace Telbeno.Lmo.Gadgets
             }
         }
 
-        private XElement SubstitueValueForLCA(BrowserGadgetEventArgs args)
+        private XElement SubstituteValueForLCA(BrowserGadgetEventArgs args)
         {
             try
             {
@@ -1520,7 +1520,7 @@ namespace Telbeno.Lmo.Gadgets
             }
         }
 
-        private XElement SubstitueValueForLGB(BrowserGadgetEventArgs args)
+        private XElement SubstituteValueForLGB(BrowserGadgetEventArgs args)
         {
             try
             {
@@ -2083,23 +2083,23 @@ namespace Telbeno.Lmo.Gadgets
 
         private void SearchGotKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
-            var seletedItem = sender as Image;
+            var selectedItem = sender as Image;
 
-            if (seletedItem.ToolTip is ToolTip)
+            if (selectedItem.ToolTip is ToolTip)
             {
-                _toolTip = (ToolTip)seletedItem.ToolTip;
+                _toolTip = (ToolTip)selectedItem.ToolTip;
 
             }
             else
             {
                 _toolTip = new ToolTip();
-                _toolTip.Content = seletedItem.ToolTip;
+                _toolTip.Content = selectedItem.ToolTip;
                 _toolTip.StaysOpen = false;
             }
 
             _toolTip.PlacementTarget = sender as UIElement;
-            _toolTip.PlacementRectangle = new Rect(0, (seletedItem).Height, 0, 0);
-            _toolTip.IsOpen = seletedItem.IsKeyboardFocusWithin;
+            _toolTip.PlacementRectangle = new Rect(0, (selectedItem).Height, 0, 0);
+            _toolTip.IsOpen = selectedItem.IsKeyboardFocusWithin;
         }
 
         private void SearchLostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
@@ -2111,23 +2111,23 @@ namespace Telbeno.Lmo.Gadgets
 
         private void ClearSearchTextGotKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
-            var seletedItem = sender as Button;
+            var selectedItem = sender as Button;
 
-            if (seletedItem.ToolTip is ToolTip)
+            if (selectedItem.ToolTip is ToolTip)
             {
-                _toolTip = (ToolTip)seletedItem.ToolTip;
+                _toolTip = (ToolTip)selectedItem.ToolTip;
 
             }
             else
             {
                 _toolTip = new ToolTip();
-                _toolTip.Content = seletedItem.ToolTip;
+                _toolTip.Content = selectedItem.ToolTip;
                 _toolTip.StaysOpen = false;
             }
 
             _toolTip.PlacementTarget = sender as UIElement;
-            _toolTip.PlacementRectangle = new Rect(0, (seletedItem).Height, 0, 0);
-            _toolTip.IsOpen = seletedItem.IsKeyboardFocusWithin;
+            _toolTip.PlacementRectangle = new Rect(0, (selectedItem).Height, 0, 0);
+            _toolTip.IsOpen = selectedItem.IsKeyboardFocusWithin;
         }
 
         private void ClearSearchTextLostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)

@@ -139,7 +139,7 @@ namespace Telbeno.Lmo.Gadgets
 
         public string Operation { get; set; }
 
-        public void InitPageCongrol(bool closeable, XElement gadgetNode, object parameters, PageContainer gadgetContainer, PageControl gadgetPage)
+        public void InitPageControl(bool closeable, XElement gadgetNode, object parameters, PageContainer gadgetContainer, PageControl gadgetPage)
         {
             try
             {

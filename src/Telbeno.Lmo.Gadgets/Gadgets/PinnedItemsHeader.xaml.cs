@@ -2352,7 +2352,7 @@ namespace Telbeno.Lmo.Gadgets
 
                         if (item != null)
                         {
-                            if (item.Citation == null || item.Citation.CitaionShepUrl == null) 
+                            if (item.Citation == null || item.Citation.CitationShepUrl == null) 
                             { 
                                 return; 
                             }
@@ -2360,7 +2360,7 @@ namespace Telbeno.Lmo.Gadgets
                             BrowserGadgetEventArgs objInfo = new BrowserGadgetEventArgs();
                             objInfo.BrowserDataType = BrowserUrlType.VerySimple;
                             objInfo.SearchText = StripTagsCharArray(item.Title);
-                            objInfo.TabLink = item.Citation.CitaionShepUrl.ToString();
+                            objInfo.TabLink = item.Citation.CitationShepUrl.ToString();
                             objInfo.OpenedFromOperation = "PinnedItems";
                             this.GadgetContainer.ContainerAddNewPageToContainer(objInfo);
                         }

@@ -29,7 +29,7 @@ namespace Telbeno.Lmo.Gadgets.Helpers
 
         public DocumentProperties DocProperties { get; protected set; }
 
-        public ProgressBarManger PManager { get; protected set; }
+        public ProgressBarManager PManager { get; protected set; }
 
         public Dispatcher DispatcherObject { get; protected set; }
 

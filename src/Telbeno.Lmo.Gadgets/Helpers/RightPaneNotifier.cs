@@ -183,7 +183,7 @@ namespace Telbeno.Lmo.Gadgets.Helpers
 				this.PaneManager = paneManager;
 				LmoApi = lmoApi;
 				InitDocumentObject();
-				PManager = new ProgressBarManger();
+				PManager = new ProgressBarManager();
 				DispatcherObject = Dispatcher.CurrentDispatcher;
 			}
 			catch (Exception ex)
@@ -736,8 +736,8 @@ namespace Telbeno.Lmo.Gadgets.Helpers
 			{
 				ExecuteContextChanged(context);
 				AnalyzeManager caMgr = new AnalyzeManager();
-				var additionalParamters = DocumentOperation.GetChapterComment + "," + documentId;
-				var citeContext = GetDocumentContent(additionalParamters);
+				var additionalParameters = DocumentOperation.GetChapterComment + "," + documentId;
+				var citeContext = GetDocumentContent(additionalParameters);
 				var documentContent = CommonFunctions.GetDocumentData(citeContext, documentId);
 				if (!string.IsNullOrWhiteSpace(documentContent))
 				{
@@ -1421,8 +1421,8 @@ namespace Telbeno.Lmo.Gadgets.Helpers
 
 					EntityType entityTypeValue;
 					this.Context = context;
-					var selecteEntityType = selectedEntity.EntityType;
-					switch (selecteEntityType)
+					var selectedEntityType = selectedEntity.EntityType;
+					switch (selectedEntityType)
 					{
 						case "Firm":
 							{

@@ -416,7 +416,7 @@ namespace Telbeno.Lmo.Gadgets.ViewModels
         {
         }
 
-        public string StatutesorLegislation
+        public string StatutesOrLegislation
         {
             get
             {

@@ -9,7 +9,7 @@ namespace Telbeno.Lmo.Gadgets.Helpers
     /// <summary>
     /// Shows that the pane is busy: a small window with a running progress bar, closed when the work ends
     /// </summary>
-    public class ProgressBarManger
+    public class ProgressBarManager
     {
         private Form m_progress;
 

@@ -8,14 +8,14 @@ namespace Telbeno.Lmo.Gadgets
     /// <summary>
     /// A number the user types, or steps up and down with the arrows beside it
     /// </summary>
-    public class IncrementDecerement : UserControl
+    public class IncrementDecrement : UserControl
     {
         public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(
-            "Value", typeof(int), typeof(IncrementDecerement), new FrameworkPropertyMetadata(0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnValueChanged));
+            "Value", typeof(int), typeof(IncrementDecrement), new FrameworkPropertyMetadata(0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnValueChanged));
 
         private readonly TextBox m_text = new TextBox { Width = 48, VerticalContentAlignment = VerticalAlignment.Center, Text = "0" };
 
-        public IncrementDecerement()
+        public IncrementDecrement()
         {
             var up = new RepeatButton { Content = "\u25B2", FontSize = 7, Height = 11, Width = 18 };
             var down = new RepeatButton { Content = "\u25BC", FontSize = 7, Height = 11, Width = 18 };
@@ -57,7 +57,7 @@ namespace Telbeno.Lmo.Gadgets
 
         private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            ((IncrementDecerement)d).m_text.Text = ((int)e.NewValue).ToString(CultureInfo.CurrentCulture);
+            ((IncrementDecrement)d).m_text.Text = ((int)e.NewValue).ToString(CultureInfo.CurrentCulture);
         }
     }
 }
