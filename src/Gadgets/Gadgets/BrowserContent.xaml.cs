@@ -95,8 +95,8 @@ namespace Telbeno.Lmo.Gadgets
             if (GadgetContainer != null && GadgetContainer.Notifier != null)
             {
                 double zoomValue = Notifier.ZoomValue;
-                zoomValue /= LmoContant.ValueHundred;
-                int textSize = zoomValue < 1 ? Convert.ToInt32(zoomValue) : Convert.ToInt32(zoomValue * LmoContant.Two);
+                zoomValue /= LmoConstant.ValueHundred;
+                int textSize = zoomValue < 1 ? Convert.ToInt32(zoomValue) : Convert.ToInt32(zoomValue * LmoConstant.Two);
                 if (textSize >= 0 && textSize <= 4)
                 {
                     this.BrowserControl.ChangeTextSize(textSize); 

@@ -3,7 +3,7 @@ namespace Telbeno.Lmo.Common.LmoConstants
     /// <summary>
     /// Numbers the browser's zoom works with
     /// </summary>
-    public static class LmoContant
+    public static class LmoConstant
     {
         /// <summary>
         /// The zoom of the pane in percent that shows text at its normal size
