@@ -145,7 +145,7 @@ namespace Telbeno.Lmo.Gadgets
             this.IsVisibleChanged += new DependencyPropertyChangedEventHandler(DeliveryBar_IsVisibleChanged);
         }
 
-        public System.Windows.Forms.WebBrowser browserforPrintingCitation
+        public System.Windows.Forms.WebBrowser browserForPrintingCitation
         {
             get
             {
@@ -194,7 +194,7 @@ namespace Telbeno.Lmo.Gadgets
         /// To set the visibility of controls from the hosting window
         /// </summary>
         /// <param name="filterCriteria"></param>
-        public void SetVisibilityofControls(string filterCriteria)
+        public void SetVisibilityOfControls(string filterCriteria)
         {
             try
             {
@@ -257,7 +257,7 @@ namespace Telbeno.Lmo.Gadgets
 
                             if ((TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == TelbenoAdaptation.ShepardsReport))
                             {
-                                rbtnShephardReport.Visibility = Visibility.Visible;
+                                rbtnShepardReport.Visibility = Visibility.Visible;
                             }
 
                             btnDownload.Visibility = Visibility.Visible;
@@ -269,7 +269,7 @@ namespace Telbeno.Lmo.Gadgets
 
                             if (filteredCitations.Count().Equals(0))
                             {
-                                rbtnShephardReport.Visibility = Visibility.Hidden;
+                                rbtnShepardReport.Visibility = Visibility.Hidden;
                             }
 
                             if (filteredFullDocumentCitations.Count().Equals(0))
@@ -330,7 +330,7 @@ namespace Telbeno.Lmo.Gadgets
 
                 try
                 {
-                    if (rbtnShephardReport.IsChecked.Equals(true))
+                    if (rbtnShepardReport.IsChecked.Equals(true))
                     {
                         if (GadgetContainer.Notifier.LsaCitation.Count > 0)
                         {
@@ -394,8 +394,8 @@ namespace Telbeno.Lmo.Gadgets
                         browser.Show();
                         if (isCitationList || isCitationWithContext)
                         {
-                            string UrlprefixforList = TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("LCADomainUrl");
-                            browser.showLCAContentViewer(UrlprefixforList + UrlDomain, "Download", DownloadTitle, strDocArgument);
+                            string UrlPrefixForList = TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("LCADomainUrl");
+                            browser.showLCAContentViewer(UrlPrefixForList + UrlDomain, "Download", DownloadTitle, strDocArgument);
                         }
                         else
                         {
@@ -451,16 +451,16 @@ namespace Telbeno.Lmo.Gadgets
                             }
                             if (citations.Count > 0)
                             {
-                                docargument = DeliveryForWorkFolder(citations, (rbtnShephardReport.IsChecked.Equals(true)));
+                                docargument = DeliveryForWorkFolder(citations, (rbtnShepardReport.IsChecked.Equals(true)));
                             }
                             else
                             {
                                 System.Windows.MessageBox.Show("Because you did not select any specific documents, all unique items in the list will be saved.", CommonFunctions.GetFromResource("TelbenoNexisCaption"), MessageBoxButton.OK, MessageBoxImage.Information, MessageBoxResult.OK, MessageBoxOptions.None);
-                                docargument = DeliveryForWorkFolder(GadgetContainer.Notifier.LsaCitation, (rbtnShephardReport.IsChecked.Equals(true)));
+                                docargument = DeliveryForWorkFolder(GadgetContainer.Notifier.LsaCitation, (rbtnShepardReport.IsChecked.Equals(true)));
                             }
                         }
                         else
-                            docargument = DeliveryForWorkFolder(GadgetContainer.Notifier.LsaCitation, (rbtnShephardReport.IsChecked.Equals(true)));
+                            docargument = DeliveryForWorkFolder(GadgetContainer.Notifier.LsaCitation, (rbtnShepardReport.IsChecked.Equals(true)));
                     }
 
                     if (docargument == string.Empty)
@@ -476,8 +476,8 @@ namespace Telbeno.Lmo.Gadgets
                     browser.Show();
                     if (isCitationList || isCitationWithContext)
                     {
-                        string UrlprefixforList = TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("LCADomainUrl");
-                        browser.showLCAContentViewer(UrlprefixforList + UrlDomain, "Download", DownloadTitle, strDocArgument);
+                        string UrlPrefixForList = TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("LCADomainUrl");
+                        browser.showLCAContentViewer(UrlPrefixForList + UrlDomain, "Download", DownloadTitle, strDocArgument);
                     }
                     else
                     {
@@ -582,7 +582,7 @@ namespace Telbeno.Lmo.Gadgets
                 else if (isCitationWithContext)
                 {
                     #region Telbeno  G3 One CSNR
-                    string dataforservice = string.Empty;
+                    string dataForService = string.Empty;
                     var citationDetailWithContext = new List<CitationDetails>();
                     int documentCount = 0;
                     int identity = 0;
@@ -611,17 +611,17 @@ namespace Telbeno.Lmo.Gadgets
                             if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation.Equals(TelbenoAdaptation.Australia) ||
                                 TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation.Equals(TelbenoAdaptation.NewZealand))
                             {
-                                dataforservice = dataforservice + ";" + contentId + "|" + collectionName;
+                                dataForService = dataForService + ";" + contentId + "|" + collectionName;
                             }
                             else
                             {
-                                dataforservice = dataforservice + ";" + contentId;
+                                dataForService = dataForService + ";" + contentId;
                             }
                             documentCount = documentCount + 1;
                             int batchsize = Convert.ToInt16(TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("CSNRContextViewBatchSize"));
                             if (documentCount % batchsize == 0)
                             {
-                                dataforservice = dataforservice + '#';
+                                dataForService = dataForService + '#';
                             }
                         }
                         citationDetail.DisplayName = itemcitation.Display;
@@ -635,8 +635,8 @@ namespace Telbeno.Lmo.Gadgets
                         citationDetailWithContext.Add(citationDetail);
                         identity = identity + 1;
                     }
-                    dataforservice = dataforservice.Trim('#', ';');
-                    string[] batchdata = dataforservice.Split('#');
+                    dataForService = dataForService.Trim('#', ';');
+                    string[] batchdata = dataForService.Split('#');
                     ERRDServiceClient errdClientInstance = new ERRDServiceClient();
                     string feeddata = string.Empty;
                     int count = 0;
@@ -675,7 +675,7 @@ namespace Telbeno.Lmo.Gadgets
             string DownloadTitle = string.Empty;
                 try
                 {
-                    if (rbtnShephardReport.IsChecked.Equals(true))
+                    if (rbtnShepardReport.IsChecked.Equals(true))
                     {
                         if (GadgetContainer.Notifier.LsaCitation.Count > 0)
                         {
@@ -738,8 +738,8 @@ namespace Telbeno.Lmo.Gadgets
                         browser.Show();
                         if (isCitationList || isCitationWithContext)
                         {
-                            string UrlprefixforList = TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("LCADomainUrl");
-                            browser.showLCAContentViewer(UrlprefixforList + UrlDomain, "Email", DownloadTitle, strDocArgument);
+                            string UrlPrefixForList = TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("LCADomainUrl");
+                            browser.showLCAContentViewer(UrlPrefixForList + UrlDomain, "Email", DownloadTitle, strDocArgument);
                         }
                          else
                         {
@@ -782,7 +782,7 @@ namespace Telbeno.Lmo.Gadgets
                         string UrlDomain = TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("CourierApi");
                         string docargument = string.Empty;
                         string DownloadTitle = string.Empty;
-                        if (rbtnShephardReport.IsChecked.Equals(true))
+                        if (rbtnShepardReport.IsChecked.Equals(true))
                         {
                             if (GadgetContainer.Notifier.LsaCitation.Count > 0)
                             {
@@ -846,8 +846,8 @@ namespace Telbeno.Lmo.Gadgets
                                 browser.Show();
                                 if (isCitationList || isCitationWithContext)
                                 {
-                                    string UrlprefixforList = TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("LCADomainUrl");
-                                    browser.showLCAContentViewer(UrlprefixforList + UrlDomain, "Print", DownloadTitle, strDocArgument);
+                                    string UrlPrefixForList = TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("LCADomainUrl");
+                                    browser.showLCAContentViewer(UrlPrefixForList + UrlDomain, "Print", DownloadTitle, strDocArgument);
                                 }
                                 else
                                 {
@@ -888,16 +888,16 @@ namespace Telbeno.Lmo.Gadgets
                 int citationLen = GadgetContainer.Notifier.LsaCitation.Count;
                 for (int i = 1; i <= citationLen; i++)
                 {
-                    if (browserforPrintingCitation != null)
+                    if (browserForPrintingCitation != null)
                     {
-                        currentHtmlDocument = browserforPrintingCitation.Document;
+                        currentHtmlDocument = browserForPrintingCitation.Document;
                         if (Convert.ToBoolean(currentHtmlDocument.GetElementById("checkBox" + i.ToString()).GetAttribute("checked")))
                         {
                             citations.Add(GadgetContainer.Notifier.LsaCitation[i - 1]);
                         }
                     }
                 }
-                Array citationsarry = citations.Cast<ICitation>().ToArray();
+                Array citationsArray = citations.Cast<ICitation>().ToArray();
                 string css = "<style type='text/css' media='print'/>.NonPrintable{display: none;}.style1{font-size: x-small;font-family: Calibri;}.style2{font-size: x-small;font-family: Calibri;height: 11px;width: 26px;}.style3{height: 11px;}.style5{height: 11px;}</style>";
                 if (isCitationList)
                 {
@@ -908,13 +908,13 @@ namespace Telbeno.Lmo.Gadgets
                         ListPrint_WebBrowser.Document.Write(string.Empty);
                     }
 
-                    string strFilterData = HtmlConverter.ConvertCitationsToHtml(citationsarry, 0, 0, 0, 0, 0, false);
+                    string strFilterData = HtmlConverter.ConvertCitationsToHtml(citationsArray, 0, 0, 0, 0, 0, false);
                     ListPrint_WebBrowser.DocumentText = css + strFilterData;
                 }
                 else if (isCitationWithContext)
                 {
                         #region Telbeno G3 CSNR
-                    string dataforservice = string.Empty;
+                    string dataForService = string.Empty;
 
                     //Construct Citation Details
                     List<CitationDetails> citationDetailWithContext = new List<CitationDetails>();
@@ -943,13 +943,13 @@ namespace Telbeno.Lmo.Gadgets
                                 }
                             }
 
-                            dataforservice = dataforservice + ";" + contentId + "|" + collectionName;
+                            dataForService = dataForService + ";" + contentId + "|" + collectionName;
 
                             documentCount = documentCount + 1;
                             int batchsize = Convert.ToInt16(TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("CSNRContextViewBatchSize"));
                             if (documentCount % batchsize == 0)
                             {
-                                dataforservice = dataforservice + '#';
+                                dataForService = dataForService + '#';
                             }
                         }
                         citationDetail.DisplayName = itemcitation.Display;
@@ -963,8 +963,8 @@ namespace Telbeno.Lmo.Gadgets
                         citationDetailWithContext.Add(citationDetail);
                         identity = identity + 1;
                     }
-                    dataforservice = dataforservice.Trim('#', ';');
-                    string[] batchdata = dataforservice.Split('#');
+                    dataForService = dataForService.Trim('#', ';');
+                    string[] batchdata = dataForService.Split('#');
                     ERRDServiceClient errdClientInstance = new ERRDServiceClient();
                     string feeddata = string.Empty;
                     int count = 0;
@@ -1017,13 +1017,13 @@ namespace Telbeno.Lmo.Gadgets
                 else
                 {
                     System.Windows.MessageBox.Show("Because you did not select any specific documents, all unique items in the list will be printed.", CommonFunctions.GetFromResource("TelbenoNexisCaption"), MessageBoxButton.OK, MessageBoxImage.Information, MessageBoxResult.OK, MessageBoxOptions.None);
-                    browserforPrintingCitation.ShowPrintDialog();
+                    browserForPrintingCitation.ShowPrintDialog();
                 }
 
                 return;
             }
 
-            browserforPrintingCitation.ShowPrintDialog();
+            browserForPrintingCitation.ShowPrintDialog();
         }
 
         /// <summary>
@@ -1136,7 +1136,7 @@ namespace Telbeno.Lmo.Gadgets
         /// <summary>
         /// Method to show the download and email button when shepards report is selected
         /// </summary>
-        private void rbtnShephardReport_Checked(object sender, RoutedEventArgs e)
+        private void rbtnShepardReport_Checked(object sender, RoutedEventArgs e)
         {
             btnDownload.Visibility = Visibility.Visible;
             btnEmail.Visibility = Visibility.Visible;
@@ -1164,25 +1164,25 @@ namespace Telbeno.Lmo.Gadgets
                 }
                 if (Browser.Document != null)
                 {
-                    IEnumerable<HtmlElement> HetmlMetaTagFormID = Browser.Document.GetElementsByTagName("form").Cast<HtmlElement>().Select<HtmlElement, HtmlElement>
+                    IEnumerable<HtmlElement> HtmlMetaTagFormID = Browser.Document.GetElementsByTagName("form").Cast<HtmlElement>().Select<HtmlElement, HtmlElement>
                                             (metaelement => metaelement);
-                    pageId = HetmlMetaTagFormID.First().GetAttribute("data-pagename");
+                    pageId = HtmlMetaTagFormID.First().GetAttribute("data-pagename");
                     if (pageId == "FullDocView")
                     {
-                        IEnumerable<HtmlElement> HetmlMetaTag = Browser.Document.GetElementsByTagName("meta").Cast<HtmlElement>().Where<HtmlElement>
+                        IEnumerable<HtmlElement> HtmlMetaTag = Browser.Document.GetElementsByTagName("meta").Cast<HtmlElement>().Where<HtmlElement>
                                                               (metaelement => !string.IsNullOrEmpty(metaelement.Name) && metaelement.Name.Equals(metaID));
-                        IEnumerable<HtmlElement> HetmlMetaTagTitle = Browser.Document.GetElementsByTagName("meta").Cast<HtmlElement>().Where<HtmlElement>
+                        IEnumerable<HtmlElement> HtmlMetaTagTitle = Browser.Document.GetElementsByTagName("meta").Cast<HtmlElement>().Where<HtmlElement>
                                                                      (metaelement => !string.IsNullOrEmpty(metaelement.Name) && metaelement.Name.Equals(metaTitle));
-                        if (HetmlMetaTag.Count() > 0)
+                        if (HtmlMetaTag.Count() > 0)
                         {
-                            metaDocURI = HetmlMetaTag.First().GetAttribute("CONTENT").Split('?')[1].Split('&')[0];
+                            metaDocURI = HtmlMetaTag.First().GetAttribute("CONTENT").Split('?')[1].Split('&')[0];
                         }
                     }
                     else if (pageId == "Shepards")
                     {
-                        var HetmlMetaTagReport = Browser.Document.GetElementsByTagName("meta").Cast<HtmlElement>().Where<HtmlElement>
+                        var HtmlMetaTagReport = Browser.Document.GetElementsByTagName("meta").Cast<HtmlElement>().Where<HtmlElement>
                                                  (metaelement => !string.IsNullOrEmpty(metaelement.Name) && metaelement.Name.Equals(metaID));
-                        metaDocURI = HetmlMetaTagReport.First().GetAttribute("CONTENT");
+                        metaDocURI = HtmlMetaTagReport.First().GetAttribute("CONTENT");
                     }
                 }
 
@@ -1199,7 +1199,7 @@ namespace Telbeno.Lmo.Gadgets
         /// <param name="citations"></param>
         /// </summary>
         /// <returns></returns>
-        public static string DeliveryForWorkFolder(Collection<ICitation> citations, bool isShephardReport)
+        public static string DeliveryForWorkFolder(Collection<ICitation> citations, bool isShepardReport)
         {
             string uriData = string.Empty;
             bool displayAll = true;
@@ -1214,7 +1214,7 @@ namespace Telbeno.Lmo.Gadgets
                                              contentId_val = user.ContentComponentId,
                                              signalId_val = user.Signal,
                                              multiSignalList_val = user.MultiSignalList,
-                                             catagory_val = user.HrefMulti,
+                                             category_val = user.HrefMulti,
                                              citeurl_val = user.CiteUrl,
                                              casename_val = user.CaseNameForDelivery
 
@@ -1240,7 +1240,7 @@ namespace Telbeno.Lmo.Gadgets
                     foreach (var doc in documentsWithDocID)
                     {
                         #region Build document data for word
-                        if ( (!isShephardReport) || (isShephardReport && !string.IsNullOrEmpty(doc.ShepardID_val)))
+                        if ( (!isShepardReport) || (isShepardReport && !string.IsNullOrEmpty(doc.ShepardID_val)))
                         {
                             if (!string.IsNullOrEmpty(doc.docID_val) && !string.IsNullOrEmpty(doc.contentId_val))
                             {   
@@ -1274,7 +1274,7 @@ namespace Telbeno.Lmo.Gadgets
                                             priceplan = qscoll.Get("priceplan");                                  
                                         }
                                     }
-                                    documentIds = documentIds.Append(doc.catagory_val + "/" + doc.docID_val + ";" + doc.contentId_val + ";" + priceplan + ";" + encodedCaseName + HttpUtility.UrlEncode(" ") + encodeddocDisplayName + "|");
+                                    documentIds = documentIds.Append(doc.category_val + "/" + doc.docID_val + ";" + doc.contentId_val + ";" + priceplan + ";" + encodedCaseName + HttpUtility.UrlEncode(" ") + encodeddocDisplayName + "|");
                                 }
                             }
                         }
@@ -1420,7 +1420,7 @@ namespace Telbeno.Lmo.Gadgets
                                              contentId_val = user.ContentComponentId,
                                              signalId_val = user.Signal,
                                              multiSignalList_val = user. MultiSignalList,
-                                             catagory_val = user.HrefMulti,
+                                             category_val = user.HrefMulti,
                                              citeurl_val = user.CiteUrl,
                                              casename_val = user.CaseNameForDelivery,
                                              getCitedText_Val = user.GetCitedDocsFullText,
@@ -1479,13 +1479,13 @@ namespace Telbeno.Lmo.Gadgets
                                         priceplan = qscoll.Get("priceplan");  
                                     }
                                 }
-                                if (doc.catagory_val.Contains(doc.docID_val))
+                                if (doc.category_val.Contains(doc.docID_val))
                                 {
-                                    documentIds = documentIds.Append(doc.catagory_val + ";" + doc.contentId_val + ";" + priceplan + ";" + encodeddocDisplayName + ";" + encodedCaseName + "|");
+                                    documentIds = documentIds.Append(doc.category_val + ";" + doc.contentId_val + ";" + priceplan + ";" + encodeddocDisplayName + ";" + encodedCaseName + "|");
                                 }
                                 else
                                 {
-                                    documentIds = documentIds.Append(doc.catagory_val + "/" + doc.docID_val + ";" + doc.contentId_val + ";" + priceplan + ";" + encodeddocDisplayName + ";" + encodedCaseName + "|");
+                                    documentIds = documentIds.Append(doc.category_val + "/" + doc.docID_val + ";" + doc.contentId_val + ";" + priceplan + ";" + encodeddocDisplayName + ";" + encodedCaseName + "|");
                                 }
                                  
                             }
@@ -1627,20 +1627,20 @@ namespace Telbeno.Lmo.Gadgets
             }
             if (Browser.Document != null)
             {
-                IEnumerable<HtmlElement> HetmlMetaTagFormID = Browser.Document.GetElementsByTagName("form").Cast<HtmlElement>().Select<HtmlElement, HtmlElement>
+                IEnumerable<HtmlElement> HtmlMetaTagFormID = Browser.Document.GetElementsByTagName("form").Cast<HtmlElement>().Select<HtmlElement, HtmlElement>
                                         (metaelement => metaelement);
-                if (HetmlMetaTagFormID.First().GetAttribute("data-pagename") == "FullDocView")
+                if (HtmlMetaTagFormID.First().GetAttribute("data-pagename") == "FullDocView")
                 {
-                    IEnumerable<HtmlElement> HetmlMetaTag = Browser.Document.GetElementsByTagName("meta").Cast<HtmlElement>().Where<HtmlElement>
+                    IEnumerable<HtmlElement> HtmlMetaTag = Browser.Document.GetElementsByTagName("meta").Cast<HtmlElement>().Where<HtmlElement>
                                                           (metaelement => !string.IsNullOrEmpty(metaelement.Name) && metaelement.Name.Equals(metaID));
-                    IEnumerable<HtmlElement> HetmlMetaTagTitle = Browser.Document.GetElementsByTagName("meta").Cast<HtmlElement>().Where<HtmlElement>
+                    IEnumerable<HtmlElement> HtmlMetaTagTitle = Browser.Document.GetElementsByTagName("meta").Cast<HtmlElement>().Where<HtmlElement>
                                                                  (metaelement => !string.IsNullOrEmpty(metaelement.Name) && metaelement.Name.Equals(metaTitle));
-                    if (HetmlMetaTag.Count() > 0)
+                    if (HtmlMetaTag.Count() > 0)
                     {
-                        metaDocURI = HetmlMetaTag.First().GetAttribute("CONTENT");
-                        if (HetmlMetaTagTitle.Count() > 0)
+                        metaDocURI = HtmlMetaTag.First().GetAttribute("CONTENT");
+                        if (HtmlMetaTagTitle.Count() > 0)
                         {
-                            metaDocTitle = HetmlMetaTagTitle.First().GetAttribute("CONTENT");
+                            metaDocTitle = HtmlMetaTagTitle.First().GetAttribute("CONTENT");
                         }
                     }
                 }
@@ -2001,29 +2001,29 @@ namespace Telbeno.Lmo.Gadgets
                         {
                             ctr2++;
 
-                            string htmlsss = item.OuterHtml;
+                            string itemHtml = item.OuterHtml;
 
                             if (Event == "Print")
                             {
                                 if (ctr2 == 2 || ctr2 == 4)
                                 {
-                                    strHtmlData.Append(htmlsss);
+                                    strHtmlData.Append(itemHtml);
                                 }
                             }
 
                             else if (ctr2 == 4)
                             {
-                                strHtmlData.Append(htmlsss);
+                                strHtmlData.Append(itemHtml);
 
                                 try
                                 {
                                     System.Text.RegularExpressions.Regex rx = new System.Text.RegularExpressions.Regex(@"(?<=<[^<>]*\s+\w+\s*=\s*)(?!\"")[^\s>]*(?=[^<>]*>)");
-                                    htmlsss = rx.Replace(htmlsss, "\"$0\"");
+                                    itemHtml = rx.Replace(itemHtml, "\"$0\"");
 
                                     //Here we are replacing the nbsp entity with its numeric reference so the cell parses as XML
-                                    htmlsss = htmlsss.Replace("&nbsp;", "&#160;");
+                                    itemHtml = itemHtml.Replace("&nbsp;", "&#160;");
 
-                                    XElement get_href = XElement.Parse(htmlsss).Elements().
+                                    XElement get_href = XElement.Parse(itemHtml).Elements().
                                         Where(e => e.Name.LocalName.ToString().ToLowerInvariant() == "a").FirstOrDefault();
                                     if (get_href != null)
                                     {
@@ -2041,8 +2041,8 @@ namespace Telbeno.Lmo.Gadgets
 
                                 if (ctr2 == 3)
                                 {
-                                    htmlsss = htmlTD + ctr1.ToString() + htmlTDend;
-                                    strHtmlData.Append(htmlsss);
+                                    itemHtml = htmlTD + ctr1.ToString() + htmlTDend;
+                                    strHtmlData.Append(itemHtml);
                                 }
                         }
 

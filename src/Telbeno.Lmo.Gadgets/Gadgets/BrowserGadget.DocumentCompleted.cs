@@ -137,7 +137,7 @@ namespace Telbeno.Lmo.Gadgets
 
                                     m_deliveryBar = new DeliveryGadget(this, _tmpShowButtonBar, false);
                                 }
-                                m_deliveryBar.SetVisibilityofControls("LGB Page");
+                                m_deliveryBar.SetVisibilityOfControls("LGB Page");
                             }
                             else
                             {
@@ -174,12 +174,12 @@ namespace Telbeno.Lmo.Gadgets
                                     }
                                     if (selection == null || (selection != null && !selection.ToLower().Contains("citations list")))
                                     {
-                                        m_deliveryBar.SetVisibilityofControls("LGB Home Page");
+                                        m_deliveryBar.SetVisibilityOfControls("LGB Home Page");
                                     }
                                 }
                                 else
                                 {
-                                    m_deliveryBar.SetVisibilityofControls("LGB Home Page");
+                                    m_deliveryBar.SetVisibilityOfControls("LGB Home Page");
                                 }
                             }
 

@@ -392,7 +392,7 @@ namespace Telbeno.Lmo.Gadgets
             DeliveryGadget childByName = base.FindGadgetByBottomUp(this.m_refBrowserName) as DeliveryGadget;
             if (childByName != null)
             {
-                childByName.SetVisibilityofControls(((ComboBoxItem)this.cmbCiteView.SelectedItem).Content.ToString());
+                childByName.SetVisibilityOfControls(((ComboBoxItem)this.cmbCiteView.SelectedItem).Content.ToString());
             }
         }
 

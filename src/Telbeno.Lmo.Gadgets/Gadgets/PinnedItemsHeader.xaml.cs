@@ -796,7 +796,7 @@ namespace Telbeno.Lmo.Gadgets
         /// </summary>
         /// <param name="pinId">selected pin id</param>
         /// <param name="noteText">Notes text</param>
-        private void CreateorUpdateNewNoteWindow(Guid pinId, string noteText)
+        private void CreateOrUpdateNewNoteWindow(Guid pinId, string noteText)
         {
             this.m_noteWindow = new Window();
             this.m_noteWindow.WindowStyle = WindowStyle.None;
@@ -862,7 +862,7 @@ namespace Telbeno.Lmo.Gadgets
             ////In Outlook when we open another mail without closing the previous opened mail the x and y are relative to parent window and not the screen
             Guid pinId = new Guid(control.CommandParameter.ToString());
             string noteText = Facade.Current.UserStorageArea.GetNote(pinId);
-            this.CreateorUpdateNewNoteWindow(pinId, noteText);
+            this.CreateOrUpdateNewNoteWindow(pinId, noteText);
             Point p = Mouse.GetPosition(this.GadgetContainer);
             this.m_noteWindow.Left = p.X + 30;
             this.m_noteWindow.Top = p.Y;
