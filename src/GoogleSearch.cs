@@ -100,7 +100,7 @@ namespace Telbeno.Lmo.Gadgets
                         {
                             // the search ended without an answer: the caller learns it from an empty response
                             AddInTrace.WriteException(e.Error);
-                            UIThreadSynchronization.Dispatcher.Invoke((System.Action)delegate() { this.OnSearchCompleted(new SearchEventArgs()); });
+                            UIThreadSynchronization.Dispatcher.Invoke(delegate() { this.OnSearchCompleted(new SearchEventArgs()); });
                             return;
                         }
 
@@ -114,7 +114,7 @@ namespace Telbeno.Lmo.Gadgets
                         stream.Close();
                         UIThreadSynchronization.Dispatcher.Invoke
                         (
-                            (System.Action)delegate()
+                            delegate()
                             {
                                 this.InvokeSearch(googleSearchResponse);
                             }

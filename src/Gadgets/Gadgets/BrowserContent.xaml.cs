@@ -238,7 +238,7 @@ namespace Telbeno.Lmo.Gadgets
                         name = "LpaSubtopic";
                     }
 
-                    ((GadgetEventArgs)eventArgs).SearchText = name;
+                    eventArgs.SearchText = name;
                     if (!string.IsNullOrEmpty(eventArgs.TabLink) && !string.IsNullOrEmpty(name))
                     {
                         GadgetContainer.ContainerAddNewPageToContainer(eventArgs);

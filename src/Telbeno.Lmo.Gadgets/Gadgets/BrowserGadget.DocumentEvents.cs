@@ -392,7 +392,7 @@ namespace Telbeno.Lmo.Gadgets
                         // Check left mouse button clicked or not
                         // If the mouse button is not clicked,  
                         // page is loaded but not initiated by user.                        
-                        if (e.MouseButtonsPressed == MouseButtons.Left || (int)e.MouseButtonsPressed == 0)
+                        if (e.MouseButtonsPressed == MouseButtons.Left || e.MouseButtonsPressed == MouseButtons.None)
                         {
                             if (activeElement.Id != null)
                             {

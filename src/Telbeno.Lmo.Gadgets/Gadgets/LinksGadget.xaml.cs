@@ -194,7 +194,7 @@ namespace Telbeno.Lmo.Gadgets
                     }
 
                     stkButtons.Items.Add(btn);
-                    m_lstLinks.Add((Button)btn);
+                    m_lstLinks.Add(btn);
                 }
                     if (m_lstLinks.Count > 0 && (m_lstLinks[0] != null) && !m_IsFirstLinkClickedAsDefault)
                     {

@@ -525,7 +525,7 @@ namespace Telbeno.Lmo.Gadgets.ViewModels
 
                 double total = Convert.ToDouble(_doctotalcount) / _itemsperpage;
 
-                int tpages = (int)(this._doctotalcount / _itemsperpage);
+                int tpages = this._doctotalcount / _itemsperpage;
 
                 if (total % 1 != 0)
                 {
