@@ -1,6 +1,0 @@
-namespace Telbeno.Lmo.Gadgets
-{
-    public partial class BrowserGadget
-    {
-    }
-}
