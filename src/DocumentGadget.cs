@@ -158,14 +158,14 @@ namespace Telbeno.Lmo.Gadgets
                 _viewModel.TocSeparatorVisibility = Visibility.Visible;
                 SupportingExpander.ViewModel.SetExpanderState();
                 legalAnalyticsExpander.ViewModel.SetExpanderState();
-                tocExpanderRow.Height = GetGridLenght(ActualHeight / 3);
+                tocExpanderRow.Height = GetGridLength(ActualHeight / 3);
                 TocExpander.ViewModel.ExpanderHeight = tocExpanderRow.Height.Value - _viewModel.TocHeight;
                 TocExpander.ViewModel.BrowseUrl = _viewModel.TocUrl;
             }
             else
             {
                 _viewModel.TocSeparatorVisibility = Visibility.Collapsed;
-                tocExpanderRow.Height = GetGridLenght(_viewModel.TocHeight);
+                tocExpanderRow.Height = GetGridLength(_viewModel.TocHeight);
                 TocExpander.ViewModel.ExpanderHeight = _viewModel.TocHeight;
                 TocExpander.UpdateLayout();
             }
@@ -181,14 +181,14 @@ namespace Telbeno.Lmo.Gadgets
                 _viewModel.SupportSeparatorVisibility = Visibility.Visible;
                 TocExpander.ViewModel.SetExpanderState();
                 legalAnalyticsExpander.ViewModel.SetExpanderState();
-                supportExpanderRow.Height = GetGridLenght(ActualHeight / 3);
+                supportExpanderRow.Height = GetGridLength(ActualHeight / 3);
                 SupportingExpander.ViewModel.ExpanderHeight = supportExpanderRow.Height.Value - _viewModel.SupportHeight;
                 SupportingExpander.ViewModel.BrowseUrl = _viewModel.SupportUrl;
             }
             else
             {
                 _viewModel.SupportSeparatorVisibility = Visibility.Collapsed;
-                supportExpanderRow.Height = GetGridLenght(_viewModel.SupportHeight);
+                supportExpanderRow.Height = GetGridLength(_viewModel.SupportHeight);
                 SupportingExpander.ViewModel.ExpanderHeight = _viewModel.SupportHeight;
                 SupportingExpander.UpdateLayout();
             }
@@ -201,14 +201,14 @@ namespace Telbeno.Lmo.Gadgets
                 _viewModel.LegalAnalyticsSeparatorVisibility = Visibility.Visible;
                 TocExpander.ViewModel.SetExpanderState();
                 SupportingExpander.ViewModel.SetExpanderState();
-                legalAnalyticsExpanderRow.Height = GetGridLenght(ActualHeight / 3);
+                legalAnalyticsExpanderRow.Height = GetGridLength(ActualHeight / 3);
                 legalAnalyticsExpander.ViewModel.ExpanderHeight = legalAnalyticsExpanderRow.Height.Value - _viewModel.LegalAnalyticsHeight;
                 legalAnalyticsExpander.ViewModel.BrowseUrl = _viewModel.LegalAnalyticsUrl;
             }
             else
             {
                 _viewModel.LegalAnalyticsSeparatorVisibility = Visibility.Collapsed;
-                legalAnalyticsExpanderRow.Height = GetGridLenght(_viewModel.LegalAnalyticsHeight);
+                legalAnalyticsExpanderRow.Height = GetGridLength(_viewModel.LegalAnalyticsHeight);
                 legalAnalyticsExpander.ViewModel.ExpanderHeight = _viewModel.LegalAnalyticsHeight;
                 legalAnalyticsExpander.UpdateLayout();
             }
@@ -319,7 +319,7 @@ namespace Telbeno.Lmo.Gadgets
         /// </summary>
         /// <param name="rowHeight">the length to get gridlength for</param>
         /// <returns></returns>
-        private static GridLength GetGridLenght(double rowHeight)
+        private static GridLength GetGridLength(double rowHeight)
         {
             GridLengthConverter gridLengthConvertor = new GridLengthConverter();
             return (GridLength)gridLengthConvertor.ConvertFromString(rowHeight.ToString());

@@ -8,7 +8,7 @@ namespace Telbeno.Lmo.Gadgets
 {
     public class ScrollBarForFarRightConverter : IMultiValueConverter
     {
-        #region Interface IMultvalueConverter Members
+        #region Interface IMultiValueConverter Members
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
             if (values == null)

@@ -37,7 +37,7 @@ namespace Telbeno.Lmo.Gadgets
         }
 
         /// <summary>
-        /// Not implemented ConverBAck method
+        /// Not implemented ConvertBack method
         /// </summary>
         /// <param name="value">value</param>
         /// <param name="targetType">target type</param>

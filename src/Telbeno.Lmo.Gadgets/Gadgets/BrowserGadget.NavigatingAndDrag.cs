@@ -30,7 +30,7 @@ namespace Telbeno.Lmo.Gadgets
             try
             {
                 //check if we are bringing from a cache
-                citationArrowsclicked = false;
+                citationArrowsClicked = false;
                 if (Browser.Document == null)
                 {
                     vcmmanager.IgnoreDeliveryGadget = false;
@@ -209,7 +209,7 @@ namespace Telbeno.Lmo.Gadgets
                         else
                         {
                             if ((e.Url.OriginalString.ToLower().Contains("getcontentview") ||
-                                e.Url.AbsoluteUri.ToLower().Contains("customfilter")) && !citationArrowsclicked)
+                                e.Url.AbsoluteUri.ToLower().Contains("customfilter")) && !citationArrowsClicked)
                             {
                                 if (GadgetParent is PageControl && ((PageControl)GadgetParent).GadgetParent is PageContainer)
                                 {

@@ -31,7 +31,7 @@ namespace Telbeno.Lmo.Gadgets
         public static string contentBtnName = string.Empty;
         public static bool isBrowserLoad = false;
         public static bool logViewAll = false;
-        public static bool citationArrowsclicked = false;
+        public static bool citationArrowsClicked = false;
         public static List<KeyValuePair<string, bool>> checkBoxState = new List<KeyValuePair<string, bool>>();
 
         #endregion Variables

@@ -1019,7 +1019,7 @@ namespace Telbeno.Lmo.Gadgets
             }
         }
 
-        public string ToolTiptext
+        public string ToolTipText
         {
             get
             {

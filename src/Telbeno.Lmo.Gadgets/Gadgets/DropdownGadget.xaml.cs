@@ -46,7 +46,7 @@ namespace Telbeno.Lmo.Gadgets.Gadgets
             try
             {
                 XDocument doc = XDocument.Load("C:\\config\\Jur.xml");
-                cmbtest.ItemsSource = doc.Descendants("contenttype");
+                cmbContentType.ItemsSource = doc.Descendants("contenttype");
             }
             catch (Exception ex)
             {
@@ -62,8 +62,8 @@ namespace Telbeno.Lmo.Gadgets.Gadgets
         {
             try
             {
-                var element = cmbtest.SelectedValue as XElement;
-                txtbox1.Text = element.Attribute("title").Value.ToString();
+                var element = cmbContentType.SelectedValue as XElement;
+                txtTitle.Text = element.Attribute("title").Value.ToString();
             }
             catch (Exception ex)
             {

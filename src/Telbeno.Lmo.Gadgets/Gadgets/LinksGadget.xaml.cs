@@ -114,7 +114,7 @@ namespace Telbeno.Lmo.Gadgets
     }
         #endregion
 
-        #region IGadge Methods
+        #region IGadget Methods
 
         /// <summary>
         /// Loads the gadget with the content from the config gadget node.

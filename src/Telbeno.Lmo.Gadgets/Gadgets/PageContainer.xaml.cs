@@ -1077,9 +1077,9 @@ namespace Telbeno.Lmo.Gadgets
             {
                 Document = Notifier.ReadConfigNodes(string.Empty, "WorkFolders");
                 var nodes = Document.Descendants();
-                var workFoldereventArg = new WorkFolderEventArgs();
-                workFoldereventArg.Operation = "WorkFolders";
-                AddPage(nodes.FirstOrDefault(), workFoldereventArg, true);
+                var workFolderEventArg = new WorkFolderEventArgs();
+                workFolderEventArg.Operation = "WorkFolders";
+                AddPage(nodes.FirstOrDefault(), workFolderEventArg, true);
             }
             catch (TelbenoAuthenticationException)
             {
@@ -1408,7 +1408,7 @@ namespace Telbeno.Lmo.Gadgets
                     string LCADomain = TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("LCADomainUrl");
                     Uri uri = new Uri(args.TabLink);
                     var query = HttpUtility.ParseQueryString(uri.Query);
-                    string subTopidId = query.Get("topicId").ToString();
+                    string subTopicId = query.Get("topicId").ToString();
                     _httpRequest.Accept = "application/atom+xml";
                     _httpRequest.Headers.Add("X-LN-Session", tokens[2]);
                     _httpRequest.Headers.Add("X-LN-Application", tokens[1]);
@@ -1477,7 +1477,7 @@ namespace Telbeno.Lmo.Gadgets
                                                     new XAttribute("Type", "Browser"),
                                                     new XAttribute("Url", LCADomain + "/Lpa/TopicsLandingPage?contentType=%CONTENTTYPE%&topicid=%TOPIC_ID%&subtopicid=%SUBTOPIC_ID%&moduleid=%MODULE_ID%&appliedfilters=%value%"
                                                         .Replace("%CONTENTTYPE%", item.ContentType)
-                                                        .Replace("%TOPIC_ID%", subTopidId)
+                                                        .Replace("%TOPIC_ID%", subTopicId)
                                                         .Replace("%SUBTOPIC_ID%", item.SubTopicId)
                                                         .Replace("%MODULE_ID%", item.ModuleId)
                                                         .Replace("%value%", lpaToken))

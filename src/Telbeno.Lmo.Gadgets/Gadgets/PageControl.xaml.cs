@@ -447,11 +447,11 @@ namespace Telbeno.Lmo.Gadgets
             {
                 if (gadgetNodes != null)
                 {
-                    var conntentType = from node in gadgetNodes.Descendants("Section")
+                    var contentTypeSections = from node in gadgetNodes.Descendants("Section")
                                        where node.Attribute("Type").Value == "ContentType"
                                        select node;
 
-                    foreach (var cntNode in conntentType)
+                    foreach (var cntNode in contentTypeSections)
                     {
                         IGadget containerGadget = this.FindGadget(cntNode.Attribute("Id").Value);
 
@@ -469,10 +469,10 @@ namespace Telbeno.Lmo.Gadgets
                                 containerGadget.OnGadgetEventHandler += new System.Action<object, EventArgs>(jurisdictionGadget.InvokeGadget);
 
                                 BrowserGadget currentJurGadget = (BrowserGadget)jurisdictionGadget;
-                                ContentTypeGadget currentgetJurConGadget = (ContentTypeGadget)containerGadget;
+                                ContentTypeGadget currentContentTypeGadget = (ContentTypeGadget)containerGadget;
 
-                                currentJurGadget.OnBrowserHistoryChange -= new Action<BrowserHistoryEventArgs>(currentgetJurConGadget.SetJurisdictionID);
-                                currentJurGadget.OnBrowserHistoryChange += new Action<BrowserHistoryEventArgs>(currentgetJurConGadget.SetJurisdictionID);
+                                currentJurGadget.OnBrowserHistoryChange -= new Action<BrowserHistoryEventArgs>(currentContentTypeGadget.SetJurisdictionID);
+                                currentJurGadget.OnBrowserHistoryChange += new Action<BrowserHistoryEventArgs>(currentContentTypeGadget.SetJurisdictionID);
                             }
                         }
                     }
