@@ -18,6 +18,7 @@ using Telbeno.Lmo.Logger;
 using Telbeno.Lmo.CommunicationModel;
 using Telbeno.Lmo.Gadgets.ViewModels;
 using Telbeno.Lmo.Helper;
+using Telbeno.Lmo.Common.LmoConstants;
 
 namespace Telbeno.Lmo.Gadgets
 {
@@ -335,9 +336,9 @@ namespace Telbeno.Lmo.Gadgets
             try
             {
                 double zoomValue = Browser.GadgetContainer.Notifier.ZoomValue;
-                zoomValue = zoomValue / 100;
+                zoomValue = zoomValue / LmoConstant.ValueHundred;
                 ContentGrid.LayoutTransform = new ScaleTransform(zoomValue, zoomValue);
-                int size = zoomValue < 1 ? Convert.ToInt32(zoomValue) : Convert.ToInt32(zoomValue * 2);
+                int size = zoomValue < 1 ? Convert.ToInt32(zoomValue) : Convert.ToInt32(zoomValue * LmoConstant.Two);
                 if (size >= 0 && size <= 4)
                 {
                     Browser.BrowserControl.ChangeTextSize(size);

@@ -10,6 +10,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Telbeno.Lmo.Gadgets.Common;
 using Telbeno.Lmo.Common;
+using Telbeno.Lmo.Common.LmoConstants;
 using Telbeno.Lmo.Helper;
 using System.Diagnostics.CodeAnalysis;
 
@@ -272,7 +273,7 @@ namespace Telbeno.Lmo.Gadgets
             try
             {
                 double zoomValue = _gadgetContainer.Notifier.ZoomValue;
-                zoomValue = zoomValue / 100;
+                zoomValue = zoomValue / LmoConstant.ValueHundred;
                 gridBrowserProgressBar.LayoutTransform = new System.Windows.Media.ScaleTransform(zoomValue, zoomValue);
 
 

@@ -199,8 +199,8 @@ namespace Telbeno.Lmo.Gadgets
 				if (GadgetContainer != null && GadgetContainer.Notifier != null)
 				{
 					double zoomPercentage = Notifier.ZoomValue;
-					zoomPercentage = zoomPercentage / 100;
-					int prefZoomVal = zoomPercentage < 1 ? Convert.ToInt32(zoomPercentage) : Convert.ToInt32(zoomPercentage * 2);
+					zoomPercentage = zoomPercentage / LmoConstant.ValueHundred;
+					int prefZoomVal = zoomPercentage < 1 ? Convert.ToInt32(zoomPercentage) : Convert.ToInt32(zoomPercentage * LmoConstant.Two);
 					if (prefZoomVal >= 0 && prefZoomVal <= 4)
 					{
 						m_browserControl.ChangeTextSize(prefZoomVal);

@@ -19,6 +19,7 @@ using Telbeno.Lmo.Gadgets.Gadgets;
 using Telbeno.Lmo.Gadgets.Helpers;
 using Telbeno.Lmo.Gadgets.ViewModels;
 using Telbeno.Lmo.Helper;
+using Telbeno.Lmo.Common.LmoConstants;
 using Telbeno.Lmo.Logger;
 
 
@@ -75,7 +76,7 @@ namespace Telbeno.Lmo.Gadgets
             try
             {
                 double zoomValue = GadgetContainer.Notifier.ZoomValue;
-                zoomValue /= 100;
+                zoomValue /= LmoConstant.ValueHundred;
                 LsaSearchGrid.LayoutTransform = new ScaleTransform(zoomValue, zoomValue);
             }
             catch (Exception ex)

@@ -25,6 +25,7 @@ using Telbeno.Lmo.Common;
 using Telbeno.Lmo.Helper;
 using Telbeno.Lmo.Gadgets.Helpers;
 using Telbeno.Lmo.Gadgets.Common;
+using Telbeno.Lmo.Common.LmoConstants;
 using Telbeno.Lmo.Logger;
 using Telbeno.Lmo.Diagnostics.Service;
 using Telbeno.LMO.Manager.Client;
@@ -2075,7 +2076,7 @@ namespace Telbeno.Lmo.Gadgets
             TxtZoom.Text = string.Format("Zoom: {0}%", this.Notifier.ZoomValue.ToString());
             this.Notifier.UpdateZoomValue(this.Notifier.ZoomValue);
             double zoomValue = this.Notifier.ZoomValue;
-            zoomValue = zoomValue / 100;
+            zoomValue = zoomValue / LmoConstant.ValueHundred;
             this.ContentGrid.LayoutTransform = new ScaleTransform(zoomValue, zoomValue);
         }
 

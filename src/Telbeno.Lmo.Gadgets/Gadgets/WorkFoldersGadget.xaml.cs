@@ -7,6 +7,7 @@ using System.Xml.Linq;
 using Telbeno.Lmo.Common;
 using Telbeno.Lmo.Gadgets.Common;
 using Telbeno.Lmo.Helper;
+using Telbeno.Lmo.Common.LmoConstants;
 using System.Diagnostics.CodeAnalysis;
 using Telbeno.Lmo.Preferences;
 
@@ -148,10 +149,10 @@ namespace Telbeno.Lmo.Gadgets
         private void UpdateZoomValue(object sender)
         {
             double val = Browser.GadgetContainer.Notifier.ZoomValue;
-            val /= 100;
+            val /= LmoConstant.ValueHundred;
             WorkFolderGrid.LayoutTransform = new ScaleTransform(val, val);
 
-            int factor = val < 1 ? Convert.ToInt32(val) : Convert.ToInt32(val * 2);
+            int factor = val < 1 ? Convert.ToInt32(val) : Convert.ToInt32(val * LmoConstant.Two);
             
             if (factor >= 0 && factor <= 4)
             {
