@@ -3,21 +3,21 @@ namespace Bing
     /// <summary>
     /// Object that represents the thumbnail of an image
     /// </summary>
-    public class Thumbnail2
+    public class ImageThumbnail
     {
     }
 
     /// <summary>
     /// Object that represents a news article
     /// </summary>
-    public class Value3
+    public class NewsArticle
     {
     }
 
     /// <summary>
     /// Object that represents a related search
     /// </summary>
-    public class Value4
+    public class RelatedSearch
     {
     }
 }

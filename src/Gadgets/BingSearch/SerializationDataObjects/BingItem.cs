@@ -21,6 +21,6 @@ namespace Bing
         /// <summary>
         /// Gets or sets the value
         /// </summary>
-        public Value6 value { get; set; }
+        public RankingItemValue value { get; set; }
     }
 }

@@ -16,6 +16,6 @@ namespace Bing
         /// <summary>
         /// Gets or sets the thumbnail
         /// </summary>
-        public Thumbnail2 thumbnail { get; set; }
+        public ImageThumbnail thumbnail { get; set; }
     }
 }

@@ -21,6 +21,6 @@ namespace Bing
         /// <summary>
         /// Gets or sets the value
         /// </summary>
-        public List<Value3> value { get; set; }
+        public List<NewsArticle> value { get; set; }
     }
 }

@@ -17,6 +17,6 @@ namespace Bing
         /// <summary>
         /// Gets or sets the value
         /// </summary>
-        public List<Value4> value { get; set; }
+        public List<RelatedSearch> value { get; set; }
     }
 }

@@ -22,6 +22,6 @@ namespace Bing
         /// <summary>
         /// Gets or sets the value
         /// </summary>
-        public List<Value> value { get; set; }
+        public List<WebPage> value { get; set; }
     }
 }

@@ -3,7 +3,7 @@ namespace Bing
     /// <summary>
     /// Object that represents a web page found
     /// </summary>
-    public class Value
+    public class WebPage
     {
         /// <summary>
         /// Gets or sets the title

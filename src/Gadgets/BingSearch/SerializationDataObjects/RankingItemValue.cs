@@ -6,7 +6,7 @@ namespace Bing
     /// <summary>
     /// Object that represents the Value
     /// </summary>
-    public class Value6
+    public class RankingItemValue
     {
         /// <summary>
         /// Gets or sets the id
