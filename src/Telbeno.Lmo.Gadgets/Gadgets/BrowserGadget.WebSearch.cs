@@ -562,9 +562,9 @@ namespace Telbeno.Lmo.Gadgets
             {
                 string[] requestParameters = CommonFunctions.GetTokens(CommonFunctions.GetRememberCookie(CookieHelper.GetUriCookieContainer(new Uri(TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("CookieDomainUrl")))));
 
-                string requestHeader = "X-BRALATRA-Request: " + requestParameters[0];
-                string applicationHeader = "X-BRALATRA-Application: " + requestParameters[1];
-                string sessionHeader = "X-BRALATRA-Session: " + requestParameters[2];
+                string requestHeader = "X-LN-Request: " + requestParameters[0];
+                string applicationHeader = "X-LN-Application: " + requestParameters[1];
+                string sessionHeader = "X-LN-Session: " + requestParameters[2];
                 string versionHeader = "LmoVersion: " + requestParameters[4];
 
                 string additionalHeaders = "Content-Type: application/x-www-form-urlencoded\r\n" + requestHeader + "\r\n" + applicationHeader + "\r\n" + sessionHeader + "\r\n" + versionHeader;
