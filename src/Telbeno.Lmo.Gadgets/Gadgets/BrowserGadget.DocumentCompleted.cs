@@ -120,22 +120,20 @@ namespace Telbeno.Lmo.Gadgets
                             {
                                 if (m_deliveryBar == null)
                                 {
-                                    bool _tmpShowButtonBar = false;
+                                    bool showButtonBar = false;
                                     if (tbDRBValue != null)
                                     {
-                                        bool tmpbDRBValue = false;
                                         try
                                         {
-                                            tmpbDRBValue = Convert.ToBoolean(tbDRBValue.Value);
+                                            showButtonBar = Convert.ToBoolean(tbDRBValue.Value);
                                         }
                                         catch (Exception ex)
                                         {
                                             AddInTrace.WriteInfo(ex.Message);
                                         }
-                                        _tmpShowButtonBar = tmpbDRBValue;
                                     }
 
-                                    m_deliveryBar = new DeliveryGadget(this, _tmpShowButtonBar, false);
+                                    m_deliveryBar = new DeliveryGadget(this, showButtonBar, false);
                                 }
                                 m_deliveryBar.SetVisibilityOfControls("LGB Page");
                             }
@@ -143,22 +141,20 @@ namespace Telbeno.Lmo.Gadgets
                             {
                                 if (m_deliveryBar == null)
                                 {
-                                    bool _tmpShowButtonBar = false;
+                                    bool showButtonBar = false;
                                     if (tbDRBValue != null)
                                     {
-                                        bool tmpbDRBValue = false;
                                         try
                                         {
-                                            tmpbDRBValue = Convert.ToBoolean(tbDRBValue.Value);
+                                            showButtonBar = Convert.ToBoolean(tbDRBValue.Value);
                                         }
                                         catch (Exception ex)
                                         {
                                             AddInTrace.WriteInfo(ex.Message);
                                         }
-                                        _tmpShowButtonBar = tmpbDRBValue;
                                     }
 
-                                    m_deliveryBar = new DeliveryGadget(this, _tmpShowButtonBar, false);
+                                    m_deliveryBar = new DeliveryGadget(this, showButtonBar, false);
                                 }
 
                                 if (this.GadgetParent is PageControl)
