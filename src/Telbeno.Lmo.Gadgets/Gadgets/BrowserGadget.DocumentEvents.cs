@@ -485,13 +485,13 @@ namespace Telbeno.Lmo.Gadgets
                                         if (!args.TabLink.Contains("GetContentView") && !args.TabLink.Contains("GetSearchResults") && !args.TabLink.Contains("GetShepardReport"))
                                         {
                                             var action_type = InstrumentationFunctionality.ValidationTabBrowse.ToString();
-                                            if (args.TabLink.ToString().Contains("martindale"))
+                                            if (args.TabLink.Contains("martindale"))
                                             {
                                                 if (!string.IsNullOrEmpty(m_gadgetTitle))
                                                 {
                                                     args.SearchText = m_gadgetTitle;
                                                 }
-                                                else if (args.TabLink.ToString().ToLower().Contains("mlink"))
+                                                else if (args.TabLink.ToLower().Contains("mlink"))
                                                 {
                                                     args.SearchText = args.TabLink.Split(new string[] { "mlink=/" }, StringSplitOptions.None)[1].Split(new string[] { "/" }, StringSplitOptions.None)[0];
                                                 }

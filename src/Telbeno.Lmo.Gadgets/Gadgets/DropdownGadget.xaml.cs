@@ -63,7 +63,7 @@ namespace Telbeno.Lmo.Gadgets.Gadgets
             try
             {
                 var element = cmbContentType.SelectedValue as XElement;
-                txtTitle.Text = element.Attribute("title").Value.ToString();
+                txtTitle.Text = element.Attribute("title").Value;
             }
             catch (Exception ex)
             {

@@ -119,7 +119,7 @@ namespace Telbeno.Lmo.Gadgets
                         if (virtualModule.Attribute("value").Value != "LpaHome")
                         {
                             virtualModules.Add(virtualModule);
-                            listOfModules.Add(moduleDetail.Value.ToString());
+                            listOfModules.Add(moduleDetail.Value);
                         }
                     }
                 }
@@ -166,7 +166,7 @@ namespace Telbeno.Lmo.Gadgets
                             AddInTrace.WriteException(ex);
                         }
                     }
-                    string selectedModuledisplayName = (virtualModules.Elements("checkbox").SingleOrDefault(x => x.Attribute("value").Value == selectedModule) ?? virtualModules.Elements("checkbox").First()).Attribute("name").Value.ToString();
+                    string selectedModuledisplayName = (virtualModules.Elements("checkbox").SingleOrDefault(x => x.Attribute("value").Value == selectedModule) ?? virtualModules.Elements("checkbox").First()).Attribute("name").Value;
 
                     cmblpamodules.DataContext = listOfModules;
                     cmblpamodules.Text = selectedModuledisplayName;
@@ -183,7 +183,7 @@ namespace Telbeno.Lmo.Gadgets
         #region Events
         private void cmblpamodules_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            string ModuleId = (cmblpamodules.SelectedValue as XElement).Attribute("value").Value.ToString();
+            string ModuleId = (cmblpamodules.SelectedValue as XElement).Attribute("value").Value;
             string url = TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("LCADomainUrl").ToLower() + "/Lpa/TopicTreeView?moduleid=" + ModuleId;
             string[] lpatoken = CommonFunctions.GetLPATokens(CommonFunctions.GetRememberCookie(CookieHelper.GetUriCookieContainer(new Uri(TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("CookieDomainUrl")))));
             string LR = "X-LN-Request: " + lpatoken[0];

@@ -337,7 +337,7 @@ namespace Telbeno.Lmo.Gadgets
                         GadgetArray[i] = (IGadget)Activator.CreateInstance(type, this, GadgetContainer, GadgetPage);
                         ((BaseGadget)GadgetArray[i]).ParentGadgetEventId = lnkElement.EventId;
 
-                        bool isContentTypeLink = secElement.Attribute("Type").Value.ToString() == "ContentType" ? true : false;
+                        bool isContentTypeLink = secElement.Attribute("Type").Value == "ContentType" ? true : false;
                         if (!(secElement.ToString().Contains("Expander") || secElement.ToString().Contains("Link") || secElement.ToString().Contains("LPADropdown")) || isContentTypeLink)
                         {
                             string btnText = secElement.Attribute("Title") == null ? "" : secElement.Attribute("Title").Value;
@@ -352,7 +352,7 @@ namespace Telbeno.Lmo.Gadgets
                         else
                         {
                             GadgetArray[i].Load(secElement, GadgetParameters);
-                            if(secElement.Attribute("Type").Value.ToString()=="LPADropdown")
+                            if(secElement.Attribute("Type").Value=="LPADropdown")
                             GadgetArray[i].InvokeGadget(secElement, GadgetParameters);
                             ChildGadgets.Add(GadgetArray[i]);
                         }
